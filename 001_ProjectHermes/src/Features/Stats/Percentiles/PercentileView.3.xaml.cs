@@ -1,0 +1,6 @@
+namespace ProjectHermes.Features.Stats.Percentiles
+{
+  public partial class PercentileView
+  {
+  }
+}

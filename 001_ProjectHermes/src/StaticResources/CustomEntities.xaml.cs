@@ -1,0 +1,4 @@
+namespace ProjectHermes.StaticResources
+{
+    public partial class CustomEntities : Xamarin.Forms.ResourceDictionary { public CustomEntities() => InitializeComponent(); }
+}

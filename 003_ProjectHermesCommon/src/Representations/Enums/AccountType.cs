@@ -1,0 +1,20 @@
+using System.Runtime.Serialization;
+
+namespace ProjectHermes.Common.Representations.Enums
+{
+    public enum AccountType
+    {
+        /// <summary>
+        /// EnumMember values are the numbers as strings, so member names can change without
+        /// altering the mapped value.
+        /// </summary>
+        [EnumMember(Value = "0")]
+        Free = 0,
+
+        [EnumMember(Value = "1")]
+        Paid = 1,
+
+        [EnumMember(Value = "2")]
+        Linked = 2
+    }
+}

@@ -1,0 +1,32 @@
+using System;
+using System.IO;
+using VelriVik.Mobile.Common.Shared.Services.IO;
+
+// ReSharper disable once CheckNamespace
+namespace VelriVik.Mobile.Common.Platforms.Android.Services.IO
+{
+    public class FileService : IFileService
+    {
+        /// <summary>
+        /// Both paths point to the same personal folder, so the database and documents share one
+        /// directory.
+        /// </summary>
+        public string DatabasePath => Environment.GetFolderPath(Environment.SpecialFolder.Personal);
+
+        public string DocumentsPath => Environment.GetFolderPath(Environment.SpecialFolder.Personal);
+
+        /// <summary>
+        /// Creates an empty file only when none exists, so existing content is never truncated.
+        /// </summary>
+        public void CreateFile(string filePath)
+        {
+            if (File.Exists(filePath))
+            {
+                return;
+            }
+            // File.Create returns an open stream, and it is disposed at once so the file is not
+            // left locked.
+            File.Create(filePath).Dispose();
+        }
+    }
+}
