@@ -1,0 +1,8 @@
+namespace VelriVik.Common.Enums
+{
+    public enum Environment
+    {
+        QA,
+        Production,
+    }
+}

@@ -1,0 +1,10 @@
+namespace VelriVik.Common.ExtensionMethods
+{
+    public enum TextCaseType
+    {
+        None,
+        UpperCase,
+        LowerCase,
+        TitleCase,
+    }
+}

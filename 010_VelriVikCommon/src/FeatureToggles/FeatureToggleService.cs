@@ -1,0 +1,6 @@
+namespace VelriVik.Common.FeatureToggles
+{
+    public class FeatureToggleService : IFeatureToggleService
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace VelriVik.Common.FeatureToggles
+{
+    public interface IFeatureToggleService
+    {
+    }
+}

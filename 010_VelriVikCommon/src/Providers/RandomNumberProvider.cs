@@ -1,0 +1,6 @@
+namespace VelriVik.Common.Providers
+{
+    public class RandomNumberProvider : IRandomNumberProvider
+    {
+    }
+}

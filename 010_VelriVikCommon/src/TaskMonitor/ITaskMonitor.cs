@@ -1,0 +1,6 @@
+namespace VelriVik.Common.TaskMonitor
+{
+    public interface ITaskMonitor
+    {
+    }
+}
