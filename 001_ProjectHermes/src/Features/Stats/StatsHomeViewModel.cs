@@ -75,7 +75,7 @@ namespace ProjectHermes.Features.Stats
         /// </summary>
         [DoNotNotify]
         public ICommand AddChildCommand =>
-            AwaitCommand.Create(() => this.NavigationService.NavigateTo<ManageChildViewModel>(keepHistory: true));
+            AwaitCommand.Create(() => this.NavigationService.NavigateTo<ManageChildViewModel>());
 
         [DoNotNotify]
         public ICommand ViewEventStatsCommand =>
@@ -252,54 +252,51 @@ namespace ProjectHermes.Features.Stats
 
             if (type == typeof(DiaperEvent))
             {
-                await this.NavigationService.NavigateTo<DiaperStatsViewModel>(keepHistory: true);
+                await this.NavigationService.NavigateTo<DiaperStatsViewModel>();
             }
             else if (type == typeof(BreastFeedEvent))
             {
-                await this.NavigationService.NavigateTo<BreastFeedStatsViewModel>(keepHistory: true);
+                await this.NavigationService.NavigateTo<BreastFeedStatsViewModel>();
             }
             else if (type == typeof(SleepEvent))
             {
-                await this.NavigationService.NavigateTo<SleepStatsViewModel>(keepHistory: true);
+                await this.NavigationService.NavigateTo<SleepStatsViewModel>();
             }
             else if (type == typeof(BottleEvent))
             {
-                await this.NavigationService.NavigateTo<BottleStatsViewModel>(keepHistory: true);
+                await this.NavigationService.NavigateTo<BottleStatsViewModel>();
             }
             else if (type == typeof(Common.Representations.DailyChildEvent.SubEvents.FeedingEvent))
             {
-                await this.NavigationService.NavigateTo<FeedingStatsViewModel>(keepHistory: true);
+                await this.NavigationService.NavigateTo<FeedingStatsViewModel>();
             }
             else if (type == typeof(MedicineEvent))
             {
-                await this.NavigationService.NavigateTo<MedicineStatsViewModel>(keepHistory: true);
+                await this.NavigationService.NavigateTo<MedicineStatsViewModel>();
             }
             else if (type == typeof(TemperatureEvent))
             {
-                await this.NavigationService.NavigateTo<TemperatureStatsViewModel>(keepHistory: true);
+                await this.NavigationService.NavigateTo<TemperatureStatsViewModel>();
             }
             else if (type == typeof(BathEvent))
             {
-                await this.NavigationService.NavigateTo<BathStatsViewModel>(keepHistory: true);
+                await this.NavigationService.NavigateTo<BathStatsViewModel>();
             }
             else if (type == typeof(PumpEvent))
             {
-                await this.NavigationService.NavigateTo<PumpStatsViewModel>(keepHistory: true);
+                await this.NavigationService.NavigateTo<PumpStatsViewModel>();
             }
             else if (type == typeof(WeightEvent))
             {
-                await this.NavigationService.NavigateTo<PercentileViewModel>(PercentileCategory.Weight,
-                    keepHistory: true);
+                await this.NavigationService.NavigateTo<PercentileViewModel>(PercentileCategory.Weight);
             }
             else if (type == typeof(HeightEvent))
             {
-                await this.NavigationService.NavigateTo<PercentileViewModel>(PercentileCategory.Height,
-                    keepHistory: true);
+                await this.NavigationService.NavigateTo<PercentileViewModel>(PercentileCategory.Height);
             }
             else if (type == typeof(HeadCircumferenceEvent))
             {
-                await this.NavigationService.NavigateTo<PercentileViewModel>(PercentileCategory.HeadCircumference,
-                    keepHistory: true);
+                await this.NavigationService.NavigateTo<PercentileViewModel>(PercentileCategory.HeadCircumference);
             }
         }
     }

@@ -74,7 +74,7 @@ namespace ProjectHermes.Features.Settings.Reminders
         }
 
         [DoNotNotify]
-        public ICommand CloseCommand => AwaitCommand.Create(() => NavigationService.NavigateBack(animate: true));
+        public ICommand CloseCommand => AwaitCommand.Create(() => NavigationService.NavigateBack(animated: true));
 
         [DoNotNotify]
         public ICommand SaveReminderCommand => AwaitCommand.Create(async () => await SaveReminder());
@@ -152,7 +152,7 @@ namespace ProjectHermes.Features.Settings.Reminders
                 }
             }
 
-            await NavigationService.NavigateBack(LocalReminder, animate: true);
+            await NavigationService.NavigateBack(LocalReminder, animated: true);
         }
 
         /// <summary>
