@@ -7,6 +7,7 @@ namespace VelriVik.Mobile.InAppPurchase.Common.Enums
     {
         Unknown,
         Product,
-        Subscription
+        Subscription,
+        Consumable
     }
 }
