@@ -1,5 +1,6 @@
 using VelriVik.Common.ExtensionMethods;
 using System;
+using System.ComponentModel;
 using System.Linq;
 using System.Runtime.Serialization;
 
@@ -11,6 +12,7 @@ namespace ProjectHermes.Common.Representations.Enums
         /// Zero is the default, returned when no product matches.
         /// </summary>
         [EnumMember(Value = "0")]
+        [Description("Unknown")]
         Unknown = 0,
 
         /// <summary>
@@ -23,6 +25,22 @@ namespace ProjectHermes.Common.Representations.Enums
         [EnumMember(Value = "2")]
         [StringValue("hermes_premium")]
         Subscription = 2,
+
+        /// <summary>
+        /// Each Description holds the store product id. Changing one breaks matching against
+        /// purchases made under the old id.
+        /// </summary>
+        [EnumMember(Value = "3")]
+        [Description("com.velrivik.projecthermes.inappproduct.premium.monthly")]
+        MonthlyPremium = 3,
+
+        [EnumMember(Value = "4")]
+        [Description("com.velrivik.projecthermes.inappproduct.premium.yearly")]
+        YearlyPremium = 4,
+
+        [EnumMember(Value = "5")]
+        [Description("com.velrivik.projecthermes.inappproduct.premium.lifetime")]
+        LifetimePremium = 5,
     }
 
     public static class InAppProductExtensionsMethods
