@@ -1,7 +1,24 @@
-// Stand-in for Mono.Android: Android.OS.Bundle.
+// Stand-in for Mono.Android: Android.OS.Bundle and Build.
 namespace Android.OS
 {
     public class Bundle
     {
+    }
+
+    public static class Build
+    {
+        public static class VERSION
+        {
+            /// <summary>
+            /// The stand-in device runs Android 13 (API 33), the level the Forms 5 Android build targets.
+            /// </summary>
+            public static BuildVersionCodes SdkInt => (BuildVersionCodes)33;
+        }
+    }
+
+    public enum BuildVersionCodes
+    {
+        Lollipop = 21,
+        M = 23,
     }
 }
