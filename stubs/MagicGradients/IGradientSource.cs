@@ -1,0 +1,7 @@
+// Stand-in for MagicGradients: what a GradientView paints.
+namespace MagicGradients
+{
+    public interface IGradientSource
+    {
+    }
+}
