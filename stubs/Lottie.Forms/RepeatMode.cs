@@ -1,0 +1,10 @@
+// Stand-in for Lottie.Forms: how an animation repeats.
+namespace Lottie.Forms
+{
+    public enum RepeatMode
+    {
+        Infinite,
+        Restart,
+        Reverse
+    }
+}
