@@ -40,7 +40,8 @@ namespace Android.Net
             if (rest.StartsWith("//"))
             {
                 var end = rest.IndexOf('/', 2);
-                Authority = System.Uri.UnescapeDataString(end < 0 ? rest.Substring(2) : rest.Substring(2, end - 2));
+                var authority = end < 0 ? rest.Substring(2) : rest.Substring(2, end - 2);
+                Authority = authority.Length == 0 ? null : System.Uri.UnescapeDataString(authority);
                 rest = end < 0 ? "" : rest.Substring(end);
             }
 

@@ -21,7 +21,18 @@ namespace Android.OS
 
         internal static bool IsMainThread => Environment.CurrentManagedThreadId == _mainThreadId;
 
-        internal static void SetMainThread() => _mainThreadId = Environment.CurrentManagedThreadId;
+        /// <summary>
+        /// Makes this thread the main thread. Like Android's main thread it gets a synchronization
+        /// context that posts to the queue, unless it has one already (a test runner's).
+        /// </summary>
+        internal static void SetMainThread()
+        {
+            _mainThreadId = Environment.CurrentManagedThreadId;
+            if (SynchronizationContext.Current == null)
+            {
+                SynchronizationContext.SetSynchronizationContext(new MainQueueSynchronizationContext());
+            }
+        }
 
         internal static void Post(Action action) => PostDelayed(action, TimeSpan.Zero);
 
@@ -101,5 +112,35 @@ namespace Android.OS
                 return action != null;
             }
         }
+    }
+
+    internal sealed class MainQueueSynchronizationContext : SynchronizationContext
+    {
+        public override void Post(SendOrPostCallback d, object state) => MainQueue.Post(() => d(state));
+
+        public override void Send(SendOrPostCallback d, object state)
+        {
+            if (MainQueue.IsMainThread)
+            {
+                d(state);
+                return;
+            }
+
+            using var done = new ManualResetEventSlim();
+            MainQueue.Post(() =>
+            {
+                try
+                {
+                    d(state);
+                }
+                finally
+                {
+                    done.Set();
+                }
+            });
+            done.Wait();
+        }
+
+        public override SynchronizationContext CreateCopy() => this;
     }
 }
