@@ -16,7 +16,7 @@ namespace VelriVik.Mobile.Common.Shared.ExtensionMethods
             {
                 case PurchaseType.Subscription:
                     return ItemType.Subscription;
-                case PurchaseType.OneTimePurchase:
+                case PurchaseType.Product:
                     return ItemType.InAppPurchase;
                 default:
                     throw new Exception($"PurchaseTypeExtensionMethods - Unable to convert from PurchaseType -{purchaseType} to ItemType");

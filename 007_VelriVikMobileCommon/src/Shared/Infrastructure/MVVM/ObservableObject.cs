@@ -1,4 +1,6 @@
+using System;
 using System.ComponentModel;
+using System.Linq.Expressions;
 using System.Runtime.CompilerServices;
 
 namespace VelriVik.Mobile.Common.Shared.Infrastructure.MVVM
@@ -18,6 +20,14 @@ namespace VelriVik.Mobile.Common.Shared.Infrastructure.MVVM
         protected virtual void RaisePropertyChanged([CallerMemberName] string propertyName = null)
         {
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+        }
+
+        /// <summary>
+        /// Raises the event for the property named by a lambda such as () =&gt; Weight.
+        /// </summary>
+        protected void RaisePropertyChanged<T>(Expression<Func<T>> propertyExpression)
+        {
+            RaisePropertyChanged(((MemberExpression)propertyExpression.Body).Member.Name);
         }
     }
 }

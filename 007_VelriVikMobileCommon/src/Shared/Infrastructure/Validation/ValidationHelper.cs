@@ -6,9 +6,9 @@ namespace VelriVik.Mobile.Common.Shared.Infrastructure.Validation
     /// <summary>
     /// Runs every IValidatable public property of a view model and combines the results.
     /// </summary>
-    public class ValidationHelper {
+    public static class ValidationHelper {
 
-        public static bool IsValid(object viewModel)
+        public static bool IsValid(this object viewModel)
         {
             var result = true;
             var validatables = GetValidatableProperties(viewModel);

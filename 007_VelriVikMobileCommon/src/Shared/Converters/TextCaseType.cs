@@ -1,0 +1,10 @@
+namespace VelriVik.Mobile.Common.Shared.Converters
+{
+    public enum TextCaseType
+    {
+        None,
+        UpperCase,
+        LowerCase,
+        TitleCase
+    }
+}

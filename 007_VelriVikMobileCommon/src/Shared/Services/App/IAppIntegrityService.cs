@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace VelriVik.Mobile.Common.Shared.Services.App
+{
+    public interface IAppIntegrityService
+    {
+        bool IsValid(IList<string> signatures);
+    }
+}

@@ -1,0 +1,7 @@
+namespace VelriVik.Mobile.Common.Shared.Services.OperatingSystem
+{
+    public interface IOperatingSystemSettingsService
+    {
+        void OpenApplicationSettings();
+    }
+}
