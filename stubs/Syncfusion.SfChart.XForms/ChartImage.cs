@@ -1,5 +1,6 @@
 // Stand-in for Syncfusion SfChart (Syncfusion.SfChart.XForms): SaveAsImage's drawing, done with
-// SkiaSharp: title, axes with their labels, every series' points, annotation lines and legend.
+// SkiaSharp: title, axes with their labels, every series' points, annotation lines and legend;
+// a doughnut series as its slices.
 using System;
 using System.IO;
 using System.Linq;
@@ -29,6 +30,12 @@ namespace Syncfusion.SfChart.XForms
         /// </summary>
         internal static void Save(SfChart chart, string path)
         {
+            if (chart.Series.OfType<DoughnutSeries>().FirstOrDefault() is DoughnutSeries doughnut)
+            {
+                SaveDoughnut(chart, doughnut, path);
+                return;
+            }
+
             var series = chart.Series.Select(x => (Series: x, Points: x.GetDataPoints().Where(p => !double.IsNaN(p.YValue)).ToList())).ToList();
             var categories = series.SelectMany(x => x.Points.Select(p => p.XValue)).Distinct().ToList();
             var stacks = categories.Select(c => series.Where(x => x.Series is StackingColumnSeries).Sum(x => x.Points.Where(p => Equals(p.XValue, c)).Sum(p => p.YValue))).ToList();
@@ -103,6 +110,51 @@ namespace Syncfusion.SfChart.XForms
                 canvas.DrawLine(Left, Y(line.Y1), Right, Y(line.Y1), paint);
             }
 
+            Encode(bitmap, path);
+        }
+
+        /// <summary>
+        /// A doughnut chart: one slice per point, sized by its share of the total, clockwise from
+        /// the top, with the selected slice pulled out and a legend of the slices' names.
+        /// </summary>
+        private static void SaveDoughnut(SfChart chart, DoughnutSeries series, string path)
+        {
+            var points = series.GetDataPoints().Where(p => !double.IsNaN(p.YValue) && p.YValue > 0).ToList();
+            var total = points.Sum(p => p.YValue);
+
+            using var bitmap = new SKBitmap(Width, Height);
+            using var canvas = new SKCanvas(bitmap);
+            using var font = new SKFont(SKTypeface.Default, 14);
+            using var paint = new SKPaint { IsAntialias = true, Color = SKColors.Black };
+            var background = ToSkia(chart.BackgroundColor, SKColors.White);
+            canvas.Clear(background);
+            canvas.DrawText(chart.Title?.Text ?? string.Empty, Width / 2f, 30, SKTextAlign.Center, font, paint);
+
+            var start = -90f;
+            for (var i = 0; i < points.Count; i++)
+            {
+                var sweep = (float)(points[i].YValue / total * 360);
+                var middle = (start + sweep / 2) * Math.PI / 180;
+                var offset = i == series.SelectedDataPointIndex ? 15 : 0;
+                var centre = new SKPoint(Width / 2f + (float)Math.Cos(middle) * offset, 280 + (float)Math.Sin(middle) * offset);
+                paint.Color = SeriesColor(chart, series, i);
+                canvas.DrawArc(new SKRect(centre.X - 200, centre.Y - 200, centre.X + 200, centre.Y + 200), start, sweep, true, paint);
+
+                var legendX = Left + i % 5 * 140;
+                var legendY = Height - 45 + i / 5 * 20;
+                canvas.DrawRect(SKRect.Create(legendX, legendY, 12, 12), paint);
+                paint.Color = SKColors.Black;
+                canvas.DrawText(Convert.ToString(points[i].XValue), legendX + 16, legendY + 11, SKTextAlign.Left, font, paint);
+                start += sweep;
+            }
+
+            paint.Color = background;
+            canvas.DrawCircle(Width / 2f, 280, 100, paint);
+            Encode(bitmap, path);
+        }
+
+        private static void Encode(SKBitmap bitmap, string path)
+        {
             var png = string.Equals(Path.GetExtension(path), ".png", StringComparison.OrdinalIgnoreCase);
             using var file = File.Create(path);
             bitmap.Encode(file, png ? SKEncodedImageFormat.Png : SKEncodedImageFormat.Jpeg, 90);

@@ -1,5 +1,6 @@
 // Stand-in for Syncfusion SfChart (Syncfusion.SfChart.XForms): the series kinds the stats pages
-// use, each reading its points from ItemsSource through XBindingPath and YBindingPath.
+// use (columns, bars, lines, doughnuts), each reading its points from ItemsSource through
+// XBindingPath and YBindingPath.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -104,5 +105,22 @@ namespace Syncfusion.SfChart.XForms
         public Color StrokeColor { get; set; }
 
         public double Spacing { get; set; }
+    }
+
+    /// <summary>
+    /// One ring of slices, one per item, each the item's share of the total; the selected slice
+    /// is the one the user last tapped (-1 for none).
+    /// </summary>
+    public class DoughnutSeries : ChartSeries
+    {
+        public static readonly BindableProperty SelectedDataPointIndexProperty = BindableProperty.Create(nameof(SelectedDataPointIndex), typeof(int), typeof(DoughnutSeries), -1);
+
+        public int SelectedDataPointIndex
+        {
+            get => (int)GetValue(SelectedDataPointIndexProperty);
+            set => SetValue(SelectedDataPointIndexProperty, value);
+        }
+
+        public bool EnableDataPointSelection { get; set; }
     }
 }
