@@ -1,8 +1,8 @@
 #!/usr/bin/env bash
 # Stand-in servers for the Hermes server and Azure Blob Storage: starts Azurite (blob only, from the npm
 # registry, installed when missing) and stubs/HermesApi, each on a free port of 127.0.0.1, and writes their
-# addresses to $HERMES_RUN_DIR/env. Arguments are passed on to the server (e.g. --sessionSeconds 5,
-# --store seeded.json). Stop both with stop.sh.
+# addresses to $HERMES_RUN_DIR/env (default /tmp/hermes-servers). Arguments are passed on to the server
+# (e.g. --sessionSeconds 5, --store seeded.json). Stop both with stop.sh.
 set -euo pipefail
 
 here="$(cd "$(dirname "$0")" && pwd)"
@@ -10,6 +10,8 @@ run_dir="${HERMES_RUN_DIR:-/tmp/hermes-servers}"
 azurite_home="${HERMES_AZURITE_HOME:-$HOME/.cache/hermes-azurite}"
 # 3.35.0 is the last Azurite that runs on Node 20.
 azurite_version="3.35.0"
+# Each start begins with no kept data, unless an argument --store names a file.
+rm -rf "$run_dir/store.json" "$run_dir/azurite"
 mkdir -p "$run_dir"
 
 if [ ! -x "$azurite_home/node_modules/.bin/azurite-blob" ]; then
@@ -32,7 +34,10 @@ wait_for() {
     return 1
 }
 
-dotnet build "$here/HermesApi.csproj" -o "$run_dir/server" -nologo -v q >&2
+if ! dotnet build "$here/HermesApi.csproj" -o "$run_dir/server" -nologo >"$run_dir/build.log" 2>&1; then
+    cat "$run_dir/build.log" >&2
+    exit 1
+fi
 
 blob_port="$(free_port)"
 nohup "$azurite_home/node_modules/.bin/azurite-blob" --blobHost 127.0.0.1 --blobPort "$blob_port" \
