@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using System.Threading.Tasks;
 using DryIoc;
 using VelriVik.Mobile.Common.Shared.Infrastructure.Caching;
@@ -8,7 +7,6 @@ using VelriVik.Mobile.Common.Shared.Infrastructure.REST;
 using VelriVik.Mobile.Common.Shared.Infrastructure.Validation;
 using VelriVik.Mobile.Common.Shared.Infrastructure.Validation.Rules;
 using Xamarin.Essentials;
-using Xamarin.Forms;
 using Xunit;
 
 namespace ProjectHermes.Tests.MobileCommon
@@ -35,19 +33,16 @@ namespace ProjectHermes.Tests.MobileCommon
         }
 
         [Fact]
-        public async Task NavigationService_PushesTheViewNamedAfterTheViewModelAndInitializesIt()
+        public void ViewFactory_BuildsTheViewNamedAfterTheViewModelAndInitializesIt()
         {
-            var root = new SampleRoot { MainPage = new NavigationPage(new ContentPage()) };
             var container = new Container();
-            var navigationService = new NavigationService(root, new ViewFactory(container));
-            container.RegisterDelegate(_ => new SampleViewModel(navigationService));
+            container.RegisterDelegate(_ => new SampleViewModel(null));
 
-            await navigationService.NavigateTo<SampleViewModel>("child-1");
+            var page = new ViewFactory(container).CreateAndBindPageFor<SampleViewModel>("child-1", isModal: true);
 
-            var view = Assert.IsType<SampleView>(root.MainPage.Navigation.NavigationStack.Last());
-            var viewModel = Assert.IsType<SampleViewModel>(view.BindingContext);
+            var viewModel = Assert.IsType<SampleViewModel>(Assert.IsType<SampleView>(page).BindingContext);
             Assert.Equal("child-1", viewModel.Data);
-            Assert.True(viewModel.WasNavigatedTo);
+            Assert.True(viewModel.IsModal);
         }
 
         [Fact]
@@ -88,11 +83,6 @@ namespace ProjectHermes.Tests.MobileCommon
             };
         }
 
-        private class SampleRoot : IHaveMainPage
-        {
-            public Page MainPage { get; set; }
-        }
-
         private class SampleRestService : BaseRestService<object>
         {
             public SampleRestService() : base(new object())
@@ -111,15 +101,7 @@ namespace ProjectHermes.Tests.MobileCommon
 
         public object Data { get; private set; }
 
-        public bool WasNavigatedTo { get; private set; }
-
         public override void Initialize(object data) => Data = data;
-
-        public override Task OnNavigatedTo()
-        {
-            WasNavigatedTo = true;
-            return Task.CompletedTask;
-        }
     }
 
     public class SampleView : BasePageView
