@@ -18,6 +18,23 @@ namespace ProjectHermes.Common.Representations.Child
         public bool IsPremature { get; set; }
         public string ImageUrl { get; set; }
 
+        public Child()
+        {
+        }
+
+        public Child(string accountId, string childId, string name, Gender gender, DateTime dateOfBirth, bool isPremature,
+            string imageUrl = null, string createdBy = "")
+            : base(createdBy)
+        {
+            AccountId = accountId;
+            ChildId = childId;
+            Name = name;
+            Gender = gender;
+            DateOfBirth = dateOfBirth.StartOfDay(DateTimeKind.Utc);
+            IsPremature = isPremature;
+            ImageUrl = imageUrl;
+        }
+
         public void Update(string name, Gender gender, DateTime dateOfBirth, bool isPremature, string imageUrl,
             string userName)
         {
