@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using Android.Content;
 using Android.OS;
 using Xamarin.Forms.Internals;
@@ -18,10 +19,11 @@ namespace Xamarin.Forms
         /// device's screen and idiom, the system styles, and registers every ExportRenderer,
         /// ExportEffect and Dependency attribute of the app's assemblies.
         /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
         public static void Init(Context activity, Bundle bundle)
         {
             MainQueue.SetMainThread();
-            LoadAppAssemblies(activity.GetType().Assembly);
+            LoadAppAssemblies(activity.GetType().Assembly, Assembly.GetCallingAssembly());
 
             Device.PlatformServices = new AndroidPlatformServices(activity);
             Device.Info = new AndroidDeviceInfo();
@@ -33,13 +35,13 @@ namespace Xamarin.Forms
         }
 
         /// <summary>
-        /// Xamarin.Android loads all of the app's assemblies at start; here they are the ones the
-        /// activity's and the entry assembly reference, directly or not.
+        /// Xamarin.Android loads all of the app's assemblies at start; here they are the ones that
+        /// the activity's, the caller's and the entry assembly reference, directly or not.
         /// </summary>
-        private static void LoadAppAssemblies(Assembly activityAssembly)
+        private static void LoadAppAssemblies(Assembly activityAssembly, Assembly callingAssembly)
         {
             var seen = new HashSet<string>();
-            var pending = new Stack<Assembly>(new[] { activityAssembly, Assembly.GetEntryAssembly() });
+            var pending = new Stack<Assembly>(new[] { activityAssembly, callingAssembly, Assembly.GetEntryAssembly() });
             while (pending.Count > 0)
             {
                 var assembly = pending.Pop();
