@@ -39,7 +39,6 @@ namespace Android.App
     {
         Low = 2,
         Default = 3,
-        High = 4,
     }
 
     [AttributeUsage(AttributeTargets.Class)]

@@ -32,19 +32,13 @@ namespace Android.Gms.Ads
 
     public sealed class AdSize : Java.Lang.Object
     {
-        private AdSize(int width, int height)
+        private AdSize()
         {
-            Width = width;
-            Height = height;
         }
 
-        public static AdSize Banner { get; } = new AdSize(320, 50);
+        public static AdSize Banner { get; } = new AdSize();
 
-        public static AdSize SmartBanner { get; } = new AdSize(-1, -2);
-
-        public int Width { get; }
-
-        public int Height { get; }
+        public static AdSize SmartBanner { get; } = new AdSize();
     }
 
     public sealed class AdRequest : Java.Lang.Object

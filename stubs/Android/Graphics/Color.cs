@@ -20,7 +20,5 @@ namespace Android.Graphics
         public byte G { get; }
 
         public byte B { get; }
-
-        public int ToArgb() => (A << 24) | (R << 16) | (G << 8) | B;
     }
 }
