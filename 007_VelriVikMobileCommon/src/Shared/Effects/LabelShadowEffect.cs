@@ -5,7 +5,7 @@ namespace VelriVik.Mobile.Common.Shared.Effects
 {
     /// <summary>
     /// Attached shadow settings for a label. HasShadow adds or removes the routing effect that the
-    /// platform exports as group "LabelShadowEffectRouter" with the name "LabelShadowEffect".
+    /// platform exports as group "VelriVik" with the name "LabelShadowEffect".
     /// </summary>
     public static class LabelShadowEffect
     {
@@ -65,7 +65,7 @@ namespace VelriVik.Mobile.Common.Shared.Effects
 
         private class LabelShadowRoutingEffect : RoutingEffect
         {
-            public LabelShadowRoutingEffect() : base("LabelShadowEffectRouter.LabelShadowEffect")
+            public LabelShadowRoutingEffect() : base("VelriVik.LabelShadowEffect")
             {
             }
         }

@@ -5,6 +5,8 @@ using Xamarin.Essentials;
 using Xamarin.Forms.Platform.Android;
 using VelriVik.Mobile.Ads.Common.Shared.Renderers;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(AdMobView), typeof(VelriVik.Mobile.Ads.Common.Platforms.Android.Renderers.AdMobViewRenderer))]
+
 namespace VelriVik.Mobile.Ads.Common.Platforms.Android.Renderers
 {
     public class AdMobViewRenderer : ViewRenderer<VelriVik.Mobile.Ads.Common.Shared.Renderers.AdMobView, global::Android.Gms.Ads.AdView>

@@ -1,6 +1,5 @@
 using System;
 using VelriVik.Mobile.Common.Platforms.Android.Effects;
-using VelriVik.Mobile.Common.Shared.Effects;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 

@@ -8,7 +8,7 @@ using VelriVik.Mobile.Common.Shared.Effects;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
-[assembly: ResolutionGroupName(nameof(LabelShadowEffectRouter))]
+[assembly: ResolutionGroupName("VelriVik")]
 [assembly: ExportEffect(typeof(LabelShadowEffectRouter), nameof(LabelShadowEffect))]
 
 // ReSharper disable once CheckNamespace

@@ -8,6 +8,8 @@ using VelriVik.Mobile.Common.Shared.Services.App;
 using Xamarin.Essentials;
 using Build = Android.OS.Build;
 
+[assembly: Xamarin.Forms.Dependency(typeof(VelriVik.Mobile.Common.Platforms.Android.Services.App.AppIntegrityService))]
+
 // ReSharper disable once CheckNamespace
 namespace VelriVik.Mobile.Common.Platforms.Android.Services.App
 {

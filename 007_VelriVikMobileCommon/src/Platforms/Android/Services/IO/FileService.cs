@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using VelriVik.Mobile.Common.Shared.Services.IO;
 
+[assembly: Xamarin.Forms.Dependency(typeof(VelriVik.Mobile.Common.Platforms.Android.Services.IO.FileService))]
+
 // ReSharper disable once CheckNamespace
 namespace VelriVik.Mobile.Common.Platforms.Android.Services.IO
 {

@@ -6,6 +6,8 @@ using Serilog;
 using VelriVik.Mobile.Common.Platforms.Android.ExtensionMethods;
 using VelriVik.Mobile.Common.Shared.Services.Media;
 
+[assembly: Xamarin.Forms.Dependency(typeof(VelriVik.Mobile.Common.Platforms.Android.Services.Media.ImageResizeService))]
+
 // ReSharper disable once CheckNamespace
 namespace VelriVik.Mobile.Common.Platforms.Android.Services.Media
 {

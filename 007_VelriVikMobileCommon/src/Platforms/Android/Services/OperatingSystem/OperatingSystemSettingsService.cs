@@ -4,6 +4,8 @@ using Android.Net;
 using VelriVik.Mobile.Common.Shared.Services.OperatingSystem;
 using Xamarin.Essentials;
 
+[assembly: Xamarin.Forms.Dependency(typeof(VelriVik.Mobile.Common.Platforms.Android.Services.OperatingSystem.OperatingSystemSettingsService))]
+
 // ReSharper disable once CheckNamespace
 namespace VelriVik.Mobile.Common.Platforms.Android.Services.OperatingSystem
 {

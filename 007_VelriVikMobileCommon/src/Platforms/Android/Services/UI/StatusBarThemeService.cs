@@ -6,6 +6,8 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.Dependency(typeof(VelriVik.Mobile.Common.Platforms.Android.Services.UI.StatusBarThemeService))]
+
 // ReSharper disable once CheckNamespace
 namespace VelriVik.Mobile.Common.Platforms.Android.Services.UI
 {

@@ -10,6 +10,8 @@ using VelriVik.Common.TaskMonitor;
 
 using VelriVik.Mobile.Auth.Common.Shared.Services.Authentication.Providers;
 
+[assembly: Xamarin.Forms.Dependency(typeof(VelriVik.Mobile.Auth.Common.Platforms.Android.Services.Authentication.Providers.AppleAuthService))]
+
 namespace VelriVik.Mobile.Auth.Common.Platforms.Android.Services.Authentication.Providers
 {
     [Preserve(AllMembers = true)]
@@ -36,7 +38,7 @@ namespace VelriVik.Mobile.Auth.Common.Platforms.Android.Services.Authentication.
         }
 
         public IAppleWebAuthService AppleWebAuthService { get; set; }
-        public Func<string, System.Threading.Tasks.Task<(string IdToken, string AccessToken)>> ExchangeAuthCodeTokenFunc { get; set; }
+        public Func<string, System.Threading.Tasks.Task<(string refreshToken, string accessToken)>> ExchangeAuthCodeTokenFunc { get; set; }
 
         private async System.Threading.Tasks.Task LoadProfileData()
         {

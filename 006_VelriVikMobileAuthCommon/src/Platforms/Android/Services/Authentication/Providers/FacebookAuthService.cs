@@ -7,6 +7,8 @@ using VelriVik.Common.Attributes;
 
 using VelriVik.Mobile.Auth.Common.Shared.Services.Authentication.Providers;
 
+[assembly: Xamarin.Forms.Dependency(typeof(VelriVik.Mobile.Auth.Common.Platforms.Android.Services.Authentication.Providers.FacebookAuthService))]
+
 namespace VelriVik.Mobile.Auth.Common.Platforms.Android.Services.Authentication.Providers
 {
     [Preserve(AllMembers = true)]

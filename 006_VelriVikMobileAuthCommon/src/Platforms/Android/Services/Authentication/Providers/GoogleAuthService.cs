@@ -9,6 +9,8 @@ using Xamarin.Essentials;
 
 using VelriVik.Mobile.Auth.Common.Shared.Services.Authentication.Providers;
 
+[assembly: Xamarin.Forms.Dependency(typeof(VelriVik.Mobile.Auth.Common.Platforms.Android.Services.Authentication.Providers.GoogleAuthService))]
+
 namespace VelriVik.Mobile.Auth.Common.Platforms.Android.Services.Authentication.Providers
 {
     using Common = VelriVik.Mobile.Auth.Common.Shared.Localisation.Common;
