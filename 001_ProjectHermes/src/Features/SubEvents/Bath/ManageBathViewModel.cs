@@ -7,7 +7,6 @@ using ProjectHermes.Database;
 using ProjectHermes.Features.SubEvents.Common;
 using ProjectHermes.Rest.Services;
 using ProjectHermes.Services.Platform;
-using ProjectHermes.Services.TutorialManager;
 using VelriVik.Mobile.Common.Shared.Infrastructure.MVVM;
 using System;
 using System.Windows.Input;

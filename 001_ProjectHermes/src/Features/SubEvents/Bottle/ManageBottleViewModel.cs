@@ -44,7 +44,7 @@ namespace ProjectHermes.Features.SubEvents.Bottle
             : base(navigationService, userDialogs, blobSignatureApiService, dailyChildEventRepository, preferencesService, childRepository, profileRepository, localNotificationScheduler, clientSyncService, reviewService, messagingCenter)
         {
             // The default amount depends on the unit: 50 when metric, otherwise 1.7.
-            AmountDrunk = PreferencesService.UnitOfMeasureVolume == UnitOfMeasureVolume.Metric ? 50.0 : 1.7;
+            AmountDrunk = PreferencesService.UnitOfMeasureVolume == UnitOfMeasureVolume.Milliliter ? 50.0 : 1.7;
         }
 
         /// <summary>
@@ -55,7 +55,7 @@ namespace ProjectHermes.Features.SubEvents.Bottle
         {
             get
             {
-                if (PreferencesService.UnitOfMeasureVolume == UnitOfMeasureVolume.Metric)
+                if (PreferencesService.UnitOfMeasureVolume == UnitOfMeasureVolume.Milliliter)
                     return AmountDrunk;
                 else
                     return AmountDrunk.ToMilliliter();
@@ -121,16 +121,16 @@ namespace ProjectHermes.Features.SubEvents.Bottle
         /// Metric amounts show no decimals and step by 10; other units show 2 decimals and step by
         /// 0.5.
         /// </summary>
-        public int VolumeMeasurementDecimalPoints => PreferencesService.UnitOfMeasureVolume == UnitOfMeasureVolume.Metric ? 0 : 2;
+        public int VolumeMeasurementDecimalPoints => PreferencesService.UnitOfMeasureVolume == UnitOfMeasureVolume.Milliliter ? 0 : 2;
 
-        public double VolumeMeasurementStepValue => PreferencesService.UnitOfMeasureVolume == UnitOfMeasureVolume.Metric ? 10 : 0.5;
+        public double VolumeMeasurementStepValue => PreferencesService.UnitOfMeasureVolume == UnitOfMeasureVolume.Milliliter ? 10 : 0.5;
 
         /// <summary>
         /// The range is 1 to 500 when metric, otherwise 0.1 to 17.
         /// </summary>
-        public double MinimumBottleAmount => PreferencesService.UnitOfMeasureVolume == UnitOfMeasureVolume.Metric ? 1.0 : 0.1;
+        public double MinimumBottleAmount => PreferencesService.UnitOfMeasureVolume == UnitOfMeasureVolume.Milliliter ? 1.0 : 0.1;
 
-        public double MaximumBottleAmount => PreferencesService.UnitOfMeasureVolume == UnitOfMeasureVolume.Metric ? 500 : 17;
+        public double MaximumBottleAmount => PreferencesService.UnitOfMeasureVolume == UnitOfMeasureVolume.Milliliter ? 500 : 17;
 
         [DoNotNotify]
         public ICommand SelectBreastMilkCommand => AwaitCommand.Create(
@@ -151,9 +151,9 @@ namespace ProjectHermes.Features.SubEvents.Bottle
             Notes = existingEvent.Notes;
             LoggedDate = existingEvent.LoggedDate.LocalDateTime.Date;
             LoggedTime = existingEvent.LoggedDate.LocalDateTime.TimeOfDay;
-            // MilkType.FormulaAndBreastMilk turns on both toggles.
-            IsFormulaMilkSelected = (existingEvent.MilkType == MilkType.Formula || existingEvent.MilkType == MilkType.FormulaAndBreastMilk);
-            IsBreastMilkSelected = (existingEvent.MilkType == MilkType.BreastMilk || existingEvent.MilkType == MilkType.FormulaAndBreastMilk);
+            // MilkType.Both turns on both toggles.
+            IsFormulaMilkSelected = (existingEvent.MilkType == MilkType.Formula || existingEvent.MilkType == MilkType.Both);
+            IsBreastMilkSelected = (existingEvent.MilkType == MilkType.BreastMilk || existingEvent.MilkType == MilkType.Both);
             // The stored millilitre amount is shown in the preferred unit, rounded to 2 decimals.
             AmountDrunk = existingEvent.AmountDrunk.ToPreferredVolume(PreferencesService.UnitOfMeasureVolume, 2);
             // default does not copy the list so in order to not edit underlying data we are making a copy
@@ -178,16 +178,16 @@ namespace ProjectHermes.Features.SubEvents.Bottle
                                 () =>
                                 {
                                     IsFormulaMilkSelected = (lastEvent.MilkType == MilkType.Formula ||
-                                                             lastEvent.MilkType == MilkType.FormulaAndBreastMilk);
+                                                             lastEvent.MilkType == MilkType.Both);
 
                                     IsBreastMilkSelected = (lastEvent.MilkType == MilkType.BreastMilk ||
-                                                            lastEvent.MilkType == MilkType.FormulaAndBreastMilk);
+                                                            lastEvent.MilkType == MilkType.Both);
 
                                     // The amount is rounded a second time to the display
                                     // precision, for example 0 decimals when metric, so a
                                     // pre-filled value matches what the stepper shows.
                                     AmountDrunk = Math.Round(lastEvent.AmountDrunk.ToPreferredVolume(PreferencesService.UnitOfMeasureVolume, 2),
-                                                             PreferencesService.UnitOfMeasureVolume == UnitOfMeasureVolume.Metric ? 0 : 2);
+                                                             PreferencesService.UnitOfMeasureVolume == UnitOfMeasureVolume.Milliliter ? 0 : 2);
                                 });
                     }
                 });
@@ -209,12 +209,12 @@ namespace ProjectHermes.Features.SubEvents.Bottle
         protected override void AddEvent(DailyChildEvent dailyChildEvent,
                                          Profile profile)
         {
-            var bottleEvent = new BottleEvent(amountDrunkInMilliliter: AmountDrunkInMilliliter,
+            var bottleEvent = new BottleEvent(amountDrunk: AmountDrunkInMilliliter,
                                               milkType: DetermineMilkType(),
                                               notes: Notes,
                                               images: Images,
                                               loggedDate: LoggedDateAndTime,
-                                              loggedByName: profile.FullName);
+                                              createdBy: profile.FullName);
 
             dailyChildEvent.AddBottle(bottleEvent);
         }
@@ -231,13 +231,13 @@ namespace ProjectHermes.Features.SubEvents.Bottle
         protected override void UpdateEvent(DailyChildEvent dailyChildEvent,
                                             Profile profile)
         {
-            dailyChildEvent.UpdateBottle(eventId: ExistingEvent.Id,
+            dailyChildEvent.UpdateBottle(id: ExistingEvent.Id,
                                          loggedDate: LoggedDateAndTime,
                                          amountDrunk: AmountDrunkInMilliliter,
                                          milkType: DetermineMilkType(),
                                          notes: Notes,
                                          images: Images,
-                                         updatedByName: profile.FullName);
+                                         userName: profile.FullName);
         }
 
         /// <summary>
@@ -257,7 +257,7 @@ namespace ProjectHermes.Features.SubEvents.Bottle
         /// Breast milk only when formula is off; both when both are on. If breast milk is off, the
         /// result is Formula, whatever the formula toggle says.
         /// </summary>
-        MilkType DetermineMilkType() => IsBreastMilkSelected ? (IsFormulaMilkSelected ? MilkType.FormulaAndBreastMilk : MilkType.BreastMilk) : MilkType.Formula;
+        MilkType DetermineMilkType() => IsBreastMilkSelected ? (IsFormulaMilkSelected ? MilkType.Both : MilkType.BreastMilk) : MilkType.Formula;
 
         void SwitchSelectedMilk()
         {

@@ -162,7 +162,7 @@ namespace ProjectHermes.Features.SubEvents.BreastFeed
 			}
 		}
 
-		protected override void AddEvent(Common.Representations.DailyChildEvent.DailyChildEvent dailyChildEvent, Common.Representations.Profile.Profile profile)
+		protected override void AddEvent(ProjectHermes.Common.Representations.DailyChildEvent.DailyChildEvent dailyChildEvent, ProjectHermes.Common.Representations.Profile.Profile profile)
 		{
 
 			// Keeps the new event as ExistingEvent so later taps update it instead of adding
@@ -174,7 +174,7 @@ namespace ProjectHermes.Features.SubEvents.BreastFeed
 
 		}
 
-		protected override void DeleteEvent(Common.Representations.DailyChildEvent.DailyChildEvent dailyChildEvent, Common.Representations.Profile.Profile profile)
+		protected override void DeleteEvent(ProjectHermes.Common.Representations.DailyChildEvent.DailyChildEvent dailyChildEvent, ProjectHermes.Common.Representations.Profile.Profile profile)
 		{
 			if (ExistingEvent != null)
 			{
@@ -186,7 +186,7 @@ namespace ProjectHermes.Features.SubEvents.BreastFeed
 			}
 		}
 
-		protected override void UpdateEvent(Common.Representations.DailyChildEvent.DailyChildEvent dailyChildEvent, Common.Representations.Profile.Profile profile)
+		protected override void UpdateEvent(ProjectHermes.Common.Representations.DailyChildEvent.DailyChildEvent dailyChildEvent, ProjectHermes.Common.Representations.Profile.Profile profile)
 		{
 			dailyChildEvent.UpdateBreastFeed(ExistingEvent.Id, LoggedDateAndTime,
 				_inProgressStartTime, InProgressBreast,

@@ -12,7 +12,6 @@ using ProjectHermes.Common.Representations.Profile;
 using ProjectHermes.Database;
 using ProjectHermes.Features.Common.Images;
 using ProjectHermes.Infrastructure.Notifications;
-using ProjectHermes.Infrastructure.ViewParameters;
 using ProjectHermes.Rest.Services;
 using ProjectHermes.Services.Platform;
 using ProjectHermes.Services.Reviews;
@@ -260,7 +259,7 @@ namespace ProjectHermes.Features.SubEvents.Common
 
             TaskMonitor.Create(async () =>
             {
-                var sas = await blobSignatureApiService.GetBlobReadAccessSignature(BlobContainerType.ChildInfo);
+                var sas = await blobSignatureApiService.GetBlobReadAccessSignature(BlobContainerType.Profile);
                 SASToken = sas;
             });
 
@@ -295,6 +294,23 @@ namespace ProjectHermes.Features.SubEvents.Common
 
         protected virtual void InitializeNewEvent()
         {
+        }
+
+        /// <summary>
+        /// An event handed over by navigation opens for editing with its values; anything else
+        /// starts a new one.
+        /// </summary>
+        public override void Initialize(object data)
+        {
+            if (data is T existingEvent)
+            {
+                ExistingEvent = existingEvent;
+                InitializeExistingEvent(existingEvent);
+            }
+            else
+            {
+                InitializeNewEvent();
+            }
         }
 
         /// <summary>

@@ -2,9 +2,7 @@
 
 using Acr.UserDialogs;
 using ProjectHermes.Rest.Services;
-using ProjectHermes.Common.Emoticons;
 using ProjectHermes.Common.Representations.DailyGeneralEvent;
-using ProjectHermes.Common.Representations.Notification;
 using ProjectHermes.Database;
 using ProjectHermes.Features.Common.Images;
 using ProjectHermes.Infrastructure.ExtensionMethods;
@@ -71,7 +69,7 @@ namespace ProjectHermes.Features.SubEvents.Common
             });
             TaskMonitor.Create(async () =>
             {
-                var result = await blobSignatureApiService.GetBlobReadAccessSignature(ProjectHermes.Common.Messages.Enums.BlobContainerType.EventUpload);
+                var result = await blobSignatureApiService.GetBlobReadAccessSignature(ProjectHermes.Common.Messages.Enums.BlobContainerType.Profile);
                 SASToken = result;
             });
             TaskMonitor.Create(async () =>
@@ -322,6 +320,23 @@ namespace ProjectHermes.Features.SubEvents.Common
 
         protected virtual void InitializeNewEvent()
         {
+        }
+
+        /// <summary>
+        /// An event handed over by navigation opens for editing with its values; anything else
+        /// starts a new one.
+        /// </summary>
+        public override void Initialize(object data)
+        {
+            if (data is T existingEvent)
+            {
+                ExistingEvent = existingEvent;
+                InitializeExistingEvent(existingEvent);
+            }
+            else
+            {
+                InitializeNewEvent();
+            }
         }
         #endregion
 

@@ -98,8 +98,7 @@ namespace ProjectHermes.Features.SubEvents.Diaper
             LoggedDate = existingEvent.LoggedDate.LocalDateTime.Date;
             LoggedTime = existingEvent.LoggedDate.LocalDateTime.TimeOfDay;
 
-            // HasFlag checks bits, so a stored WetAndDirty turns on both toggles only if that
-            // value holds both the Wet and Dirty bits.
+            // HasFlag checks bits, so a stored Wet | Dirty turns on both toggles.
             IsWetDiaperSelected = existingEvent.DiaperState.HasFlag(DiaperState.Wet);
             IsDirtyDiaperSelected = existingEvent.DiaperState.HasFlag(DiaperState.Dirty);
 
@@ -162,17 +161,17 @@ namespace ProjectHermes.Features.SubEvents.Diaper
                 MobileResources.Okay,
                 MobileResources.Cancel);
         /// <summary>
-        /// Both toggles off gives DiaperState.None, which is passed on as it is. Both on gives
-        /// WetAndDirty, never two separate flags combined here.
+        /// Both toggles off gives DiaperState.Dry, which is passed on as it is. Both on gives
+        /// Wet | Dirty.
         /// </summary>
         private DiaperState DetermineDiaperState()
         {
-            var diaperState = DiaperState.None;
+            var diaperState = DiaperState.Dry;
             // The combined case must be tested first; otherwise the single Dirty or Wet branch
             // would match and drop the other half.
             if (IsDirtyDiaperSelected && IsWetDiaperSelected)
             {
-                diaperState = DiaperState.WetAndDirty;
+                diaperState = DiaperState.Wet | DiaperState.Dirty;
             }
             else if (IsDirtyDiaperSelected)
             {

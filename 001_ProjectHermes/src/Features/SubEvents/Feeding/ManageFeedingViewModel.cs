@@ -126,9 +126,8 @@ namespace ProjectHermes.Features.SubEvents.Feeding
             // pickers show the device's local clock.
             LoggedDate = existingEvent.LoggedDate.LocalDateTime.Date;
             LoggedTime = existingEvent.LoggedDate.LocalDateTime.TimeOfDay;
-            // A new ValidatableObject replaces the existing one, so the rule added in the
-            // constructor is not on this instance.
-            Food = new ValidatableObject<string> { Value = existingEvent.Food };
+            // The value goes into the constructor's object, so an edit keeps its rule.
+            Food.Value = existingEvent.Food;
             // Copies the images into a new collection, so adding or removing photos on screen
             // leaves the existing event's list untouched.
             Images = new ObservableCollection<string>(existingEvent.Images);

@@ -28,7 +28,7 @@ namespace ProjectHermes.Features.SubEvents.Height
 		/// <summary>
 		/// Used for binding where we make sure it is in CM.
 		/// </summary>
-		double HeightInCentimeter => PreferencesService.UnitOfMeasureLength == Common.Representations.Enums.UnitOfMeasureLength.Inches ? Height.ToCentimeter() : Height;
+		double HeightInCentimeter => PreferencesService.UnitOfMeasureLength == ProjectHermes.Common.Representations.Enums.UnitOfMeasureLength.Inch ? Height.ToCentimeter() : Height;
 
 		double temp;
 		public double Height
@@ -55,7 +55,7 @@ namespace ProjectHermes.Features.SubEvents.Height
 		/// <summary>
 		/// Matches the rounding applied when prefilling from the last measurement.
 		/// </summary>
-		public int HeightMeasurementDecimalPoints => PreferencesService.UnitOfMeasureLength == Common.Representations.Enums.UnitOfMeasureLength.Inches ? 2 : 0;
+		public int HeightMeasurementDecimalPoints => PreferencesService.UnitOfMeasureLength == ProjectHermes.Common.Representations.Enums.UnitOfMeasureLength.Inch ? 2 : 0;
 		#endregion End Bindable Properties
 
 		#region Properties
@@ -63,8 +63,8 @@ namespace ProjectHermes.Features.SubEvents.Height
 		/// <summary>
 		/// The slider bounds are in the preferred unit, so each unit has its own pair.
 		/// </summary>
-		public double MinimumHeight => PreferencesService.UnitOfMeasureLength == Common.Representations.Enums.UnitOfMeasureLength.Inches ? 6 : 15;
-		public double MaximumHeight => PreferencesService.UnitOfMeasureLength == Common.Representations.Enums.UnitOfMeasureLength.Inches ? 99 : 250;
+		public double MinimumHeight => PreferencesService.UnitOfMeasureLength == ProjectHermes.Common.Representations.Enums.UnitOfMeasureLength.Inch ? 6 : 15;
+		public double MaximumHeight => PreferencesService.UnitOfMeasureLength == ProjectHermes.Common.Representations.Enums.UnitOfMeasureLength.Inch ? 99 : 250;
 		#endregion End Properties
 
 		#region Constructor
@@ -76,7 +76,7 @@ namespace ProjectHermes.Features.SubEvents.Height
 		{
 			// Starting value in the preferred unit, 20 for inches and 50 for centimetres, used
 			// until a previous measurement or existing event replaces it.
-			Height = PreferencesService.UnitOfMeasureLength == Common.Representations.Enums.UnitOfMeasureLength.Inches ? 20 : 50;
+			Height = PreferencesService.UnitOfMeasureLength == ProjectHermes.Common.Representations.Enums.UnitOfMeasureLength.Inch ? 20 : 50;
 		}
 
 		#endregion End Constructor
@@ -99,7 +99,7 @@ namespace ProjectHermes.Features.SubEvents.Height
 						{
 							// Rounds the prefill to the number of decimals the view shows, 2 for
 							// inches and 0 for centimetres, so a stored 52.37 cm shows as 52.
-							Height = Math.Round(lastEvent.Height.ToPreferredLength(PreferencesService.UnitOfMeasureLength), PreferencesService.UnitOfMeasureLength == Common.Representations.Enums.UnitOfMeasureLength.Inches ? 2 : 0);
+							Height = Math.Round(lastEvent.Height.ToPreferredLength(PreferencesService.UnitOfMeasureLength), PreferencesService.UnitOfMeasureLength == ProjectHermes.Common.Representations.Enums.UnitOfMeasureLength.Inch ? 2 : 0);
 						});
 					}
 				}
@@ -127,20 +127,20 @@ namespace ProjectHermes.Features.SubEvents.Height
 			}
 		}
 
-		protected override void AddEvent(Common.Representations.DailyChildEvent.DailyChildEvent dailyChildEvent, Profile profile)
+		protected override void AddEvent(ProjectHermes.Common.Representations.DailyChildEvent.DailyChildEvent dailyChildEvent, Profile profile)
 		{
 			// Always stored in centimetres regardless of the display unit, through
 			// HeightInCentimeter.
 			dailyChildEvent.AddHeight(new HeightEvent(HeightInCentimeter, LoggedDateAndTime, Notes, Images, profile.FullName));
 		}
 
-		protected override void DeleteEvent(Common.Representations.DailyChildEvent.DailyChildEvent dailyChildEvent, Profile profile)
+		protected override void DeleteEvent(ProjectHermes.Common.Representations.DailyChildEvent.DailyChildEvent dailyChildEvent, Profile profile)
 		{
 			if (ExistingEvent != null)
 				dailyChildEvent.DeleteHeight(ExistingEvent.Id, profile.FullName);
 		}
 
-		protected override void UpdateEvent(Common.Representations.DailyChildEvent.DailyChildEvent dailyChildEvent, Profile profile)
+		protected override void UpdateEvent(ProjectHermes.Common.Representations.DailyChildEvent.DailyChildEvent dailyChildEvent, Profile profile)
 		{
 			// ExistingEvent is dereferenced without a null check here, unlike in DeleteEvent, so
 			// this must only run when an existing event is being edited.

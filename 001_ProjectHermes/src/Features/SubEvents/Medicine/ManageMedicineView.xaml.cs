@@ -3,7 +3,6 @@ using Xamarin.Essentials;
 using System.Threading.Tasks;
 using System.CodeDom.Compiler;
 using System;
-using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;
 using Xamarin.Forms.Xaml.Diagnostics;
 using ProjectHermes.Resources;

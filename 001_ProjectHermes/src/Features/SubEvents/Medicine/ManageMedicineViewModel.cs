@@ -120,13 +120,8 @@ namespace ProjectHermes.Features.SubEvents.Medicine
             LoggedDate = existingEvent.LoggedDate.LocalDateTime.Date;
             LoggedTime = existingEvent.LoggedDate.LocalDateTime.TimeOfDay;
 
-            // This object is built without the rules SetupValidations added to the constructor's
-            // instance, so after editing an existing event the name is no longer checked for being
-            // empty.
-            Medicine = new ValidatableObject<string>
-                       {
-                           Value = existingEvent.Medicine
-                       };
+            // The value goes into the constructor's object, so an edit keeps its rule.
+            Medicine.Value = existingEvent.Medicine;
 
             // A new list is built from the event's images, so adding or removing images on this
             // screen does not change the loaded event's list.

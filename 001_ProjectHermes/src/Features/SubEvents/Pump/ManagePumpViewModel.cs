@@ -14,9 +14,9 @@ using VelriVik.Mobile.Common.Shared.Infrastructure.MVVM;
 using System;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
-using Xamarin.CommunityToolkit.ObjectModel;
 using ProjectHermes.Services.Sync;
 using ProjectHermes.Services.Reviews;
+using Profile = ProjectHermes.Common.Representations.Profile;
 
 namespace ProjectHermes.Features.SubEvents.Pump
 {
@@ -45,7 +45,7 @@ namespace ProjectHermes.Features.SubEvents.Pump
         {
             // Amounts are kept in the user's chosen unit while editing and converted to
             // millilitres only here, so stored events are always in millilitres.
-            get => this.PreferencesService.UnitOfMeasureVolume == UnitOfMeasureVolume.Ounces ? 
+            get => this.PreferencesService.UnitOfMeasureVolume == UnitOfMeasureVolume.FluidOunce ? 
                LeftBreastAmount.ToMilliliter() : (double)LeftBreastAmount;
         }
 
@@ -66,7 +66,7 @@ namespace ProjectHermes.Features.SubEvents.Pump
 
         private double RightBreastAmountInMilliliter
         {
-            get => this.PreferencesService.UnitOfMeasureVolume == UnitOfMeasureVolume.Ounces ?
+            get => this.PreferencesService.UnitOfMeasureVolume == UnitOfMeasureVolume.FluidOunce ?
                RightBreastAmount.ToMilliliter() : (double)RightBreastAmount;
         }
 
@@ -76,14 +76,14 @@ namespace ProjectHermes.Features.SubEvents.Pump
         /// Ounces show two decimals to match the rounding used when loading an existing event;
         /// millilitres show whole numbers.
         /// </summary>
-        public int VolumeMeasurementDecimalPoints => this.PreferencesService.UnitOfMeasureVolume == UnitOfMeasureVolume.Ounces ? 2 : 0;
+        public int VolumeMeasurementDecimalPoints => this.PreferencesService.UnitOfMeasureVolume == UnitOfMeasureVolume.FluidOunce ? 2 : 0;
 
-        public double VolumeMeasurementStepValue => this.PreferencesService.UnitOfMeasureVolume == UnitOfMeasureVolume.Ounces ? 0.5  : 10;
+        public double VolumeMeasurementStepValue => this.PreferencesService.UnitOfMeasureVolume == UnitOfMeasureVolume.FluidOunce ? 0.5  : 10;
 
         /// <summary>
         /// Upper bound for the amount input, in the current unit.
         /// </summary>
-        public double MaximumBreastAmount => this.PreferencesService.UnitOfMeasureVolume == UnitOfMeasureVolume.Ounces ? 50 : 1500;
+        public double MaximumBreastAmount => this.PreferencesService.UnitOfMeasureVolume == UnitOfMeasureVolume.FluidOunce ? 50 : 1500;
     
         protected override string LastEventText => MobileResources.LastPump;
 

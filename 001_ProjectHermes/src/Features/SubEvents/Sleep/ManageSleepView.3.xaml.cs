@@ -18,12 +18,9 @@ using ProjectHermes.Database;
 using VelriVik.Common.Providers;
 using VelriVik.Common.TaskMonitor;
 using VelriVik.Mobile.Common.Shared.Infrastructure.MVVM;
-using Xamarin.CommunityToolkit.Helpers;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using ProjectHermes.Common.Representations.Child;
-using ProjectHermes.Infrastructure.Extensions;
-using ProjectHermes.Services.Ads;
 using VelriVik.Mobile.InAppPurchase.Common;
 using Color = Xamarin.Forms.Color;
 

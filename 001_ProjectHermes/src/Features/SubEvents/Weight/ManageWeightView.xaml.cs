@@ -3,9 +3,11 @@ using VelriVik.Mobile.Common.Shared.ExtensionMethods;
 using VelriVik.Mobile.Common.Shared.Infrastructure.MVVM;
 using Xamarin.Essentials;
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 
 namespace ProjectHermes.Features.SubEvents.Weight
 {
+    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ManageWeightView : BasePageView
     {
         /// <summary>

@@ -12,7 +12,6 @@ using ProjectHermes.Features.SubEvents.Common;
 using ProjectHermes.Infrastructure;
 using ProjectHermes.Infrastructure.ExtensionMethods;
 using ProjectHermes.Infrastructure.Notifications;
-using ProjectHermes.Manager.Services;
 using ProjectHermes.Resources;
 using ProjectHermes.Rest.Services;
 using ProjectHermes.Services.Platform;
@@ -46,7 +45,7 @@ namespace ProjectHermes.Features.SubEvents.Weight
         /// <summary>
         /// Always stores it in Kilograms
         /// </summary>
-        private double WeightInKilograms => PreferencesService.UnitOfMeasureWeight == UnitOfMeasureWeight.Metric
+        private double WeightInKilograms => PreferencesService.UnitOfMeasureWeight == UnitOfMeasureWeight.Kilogram
             ? Weight
             : Weight.ToKilograms();
 
@@ -120,7 +119,7 @@ namespace ProjectHermes.Features.SubEvents.Weight
         public UnitOfMeasureWeight UnitOfMeasurement => PreferencesService.UnitOfMeasureWeight;
 
         /// <embed src="ManageWeightViewModel.xml" path="Doc/Property[@Name='MaximumWeight']/*"/>
-        public double MaximumWeight => PreferencesService.UnitOfMeasureWeight == UnitOfMeasureWeight.Metric ? 50 : 109;
+        public double MaximumWeight => PreferencesService.UnitOfMeasureWeight == UnitOfMeasureWeight.Kilogram ? 50 : 109;
 
         #endregion
 
@@ -151,7 +150,7 @@ namespace ProjectHermes.Features.SubEvents.Weight
                    messagingCenter)
         {
             // By default we are going to wweight 8 pounds or 3.5 kilograms
-            Weight = PreferencesService.UnitOfMeasureWeight == UnitOfMeasureWeight.Metric ? 3.5 : 7.7;
+            Weight = PreferencesService.UnitOfMeasureWeight == UnitOfMeasureWeight.Kilogram ? 3.5 : 7.7;
         }
 
         /// <inheritdoc />
