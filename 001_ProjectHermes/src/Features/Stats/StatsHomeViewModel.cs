@@ -266,7 +266,7 @@ namespace ProjectHermes.Features.Stats
             {
                 await this.NavigationService.NavigateTo<BottleStatsViewModel>();
             }
-            else if (type == typeof(Common.Representations.DailyChildEvent.SubEvents.FeedingEvent))
+            else if (type == typeof(ProjectHermes.Common.Representations.DailyChildEvent.SubEvents.FeedingEvent))
             {
                 await this.NavigationService.NavigateTo<FeedingStatsViewModel>();
             }

@@ -7,13 +7,17 @@ using Syncfusion.SfChart.XForms;
 using ProjectHermes.Features.Common.Profile;
 using ProjectHermes.Features.Stats.Percentiles.Converters;
 using ProjectHermes.Features.Stats.SubEvents.Common;
+using ProjectHermes.Resources;
 using VelriVik.Mobile.Common.Shared.Infrastructure.MVVM;
 
 namespace ProjectHermes.Features.Stats.Percentiles
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PercentileView : BasePageView
     {
+        private PercentileView Page;
+        private MaterialFrame DetailsFrame;
+        private SfChart PercentileChart;
+
         /// <summary>
         /// Builds the page in code: resources must be assigned before FindStaticResource lookups,
         /// and the eight percentile series are added before the child series.
@@ -197,6 +201,60 @@ namespace ProjectHermes.Features.Stats.Percentiles
             grid.Children.Add(PercentileChart);
             DetailsFrame.Content = grid;
             Content = DetailsFrame;
+        }
+
+        /// <summary>
+        /// The chart's tooltip for one PercentileModel: the age, then the chart title and the
+        /// formatted value.
+        /// </summary>
+        private sealed class TooltipTemplateLoader
+        {
+            internal object[] parentValues;
+            internal PercentileView root;
+
+            internal object LoadDataTemplate()
+            {
+                var daysSpan = new Span();
+                daysSpan.SetBinding(Span.TextProperty, new Binding("Days", converter: (IValueConverter)FindStaticResource("PercentileDaysConverter")));
+                var ageLabel = new Label
+                {
+                    FormattedText = new FormattedString
+                    {
+                        Spans = { new Span { Text = MobileResources.StatsAgeLabel }, new Span { Text = " : " }, daysSpan }
+                    }
+                };
+
+                var chartTitleSpan = new Span();
+                chartTitleSpan.SetBinding(Span.TextProperty, new Binding("BindingContext.ChartTitle", source: root));
+                var valueSpan = new Span();
+                valueSpan.SetBinding(Span.TextProperty, new Binding("FormattedValue"));
+                var valueLabel = new Label
+                {
+                    FormattedText = new FormattedString
+                    {
+                        Spans = { chartTitleSpan, new Span { Text = " : " }, valueSpan }
+                    }
+                };
+
+                return new StackLayout
+                {
+                    Orientation = StackOrientation.Vertical,
+                    Children = { ageLabel, valueLabel }
+                };
+            }
+
+            private object FindStaticResource(string key)
+            {
+                foreach (var parent in parentValues)
+                {
+                    if (parent is ResourceDictionary resources && resources.TryGetValue(key, out var value))
+                    {
+                        return value;
+                    }
+                }
+
+                return null;
+            }
         }
     }
 }

@@ -95,7 +95,7 @@ namespace ProjectHermes.Features.Stats.Percentiles {
         }
 
         string DetermineHeightLabel(double axisAmount) {
-            if (_preferencesService.UnitOfMeasureLength == UnitOfMeasureLength.Imperial) {
+            if (_preferencesService.UnitOfMeasureLength == UnitOfMeasureLength.Inch) {
                 // Axis values arrive in inches when the preference is imperial; dividing by
                 // 0.393701 gives centimetres, because the formatter expects centimetres and
                 // converts to the preferred unit itself. E.g. 20 in -> about 50.8 cm.
@@ -105,7 +105,7 @@ namespace ProjectHermes.Features.Stats.Percentiles {
         }
 
         string DetermineWeightLabel(double axisAmount) {
-            if (_preferencesService.UnitOfMeasureWeight == UnitOfMeasureWeight.Imperial) {
+            if (_preferencesService.UnitOfMeasureWeight == UnitOfMeasureWeight.PoundAndOunce) {
                 // Axis values arrive in pounds when the preference is imperial; multiplying by
                 // 0.45359237 gives kilograms for the formatter. E.g. 10 lb -> about 4.54 kg.
                 axisAmount *= 0.45359237; //convert back to KG since its converted in the ViewModel
@@ -114,7 +114,7 @@ namespace ProjectHermes.Features.Stats.Percentiles {
         }
 
         string DetermineHeadCircumferenceLabel(double axisAmount) {
-            if (_preferencesService.UnitOfMeasureLength == UnitOfMeasureLength.Imperial) {
+            if (_preferencesService.UnitOfMeasureLength == UnitOfMeasureLength.Inch) {
                 axisAmount /= 0.393701; //convert back to CM since its converted in the ViewModel
             }
             return axisAmount.ToPreferredFormattedLength(_preferencesService.UnitOfMeasureLength);
@@ -126,12 +126,12 @@ namespace ProjectHermes.Features.Stats.Percentiles {
                     case PercentileCategory.Weight:
                         // The chart is saved under the selected child's name, with the event type
                         // matching the current category.
-                        await PercentileChart.SaveGraph<Common.Representations.DailyChildEvent.SubEvents.WeightEvent>(viewModel.SelectedChild.Name);
+                        await PercentileChart.SaveGraph<ProjectHermes.Common.Representations.DailyChildEvent.SubEvents.WeightEvent>(viewModel.SelectedChild.Name);
                         break;
 
-                    case PercentileCategory.Height: await PercentileChart.SaveGraph<Common.Representations.DailyChildEvent.SubEvents.HeightEvent>(viewModel.SelectedChild.Name); break;
+                    case PercentileCategory.Height: await PercentileChart.SaveGraph<ProjectHermes.Common.Representations.DailyChildEvent.SubEvents.HeightEvent>(viewModel.SelectedChild.Name); break;
 
-                    case PercentileCategory.HeadCircumference: await PercentileChart.SaveGraph<Common.Representations.DailyChildEvent.SubEvents.HeadCircumferenceEvent>(viewModel.SelectedChild.Name); break;
+                    case PercentileCategory.HeadCircumference: await PercentileChart.SaveGraph<ProjectHermes.Common.Representations.DailyChildEvent.SubEvents.HeadCircumferenceEvent>(viewModel.SelectedChild.Name); break;
 
                     default:
                         // Only the three known categories can be saved; any other value throws

@@ -186,7 +186,7 @@ namespace ProjectHermes.Features.Stats.Percentiles
             // returns.
             TaskMonitor.Create(async () =>
             {
-                var sasToken = await blobSignatureApiService.GetBlobReadAccessSignature(BlobContainerType.Research);
+                var sasToken = await blobSignatureApiService.GetBlobReadAccessSignature(BlobContainerType.Photos);
                 SASToken = sasToken;
             });
         }

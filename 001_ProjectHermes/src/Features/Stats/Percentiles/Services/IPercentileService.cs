@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using ProjectHermes.Common.Representations.Child;
 using ProjectHermes.Common.Representations.Enums;
 using ProjectHermes.Features.Stats.Percentiles.Models;
 
@@ -14,7 +15,7 @@ namespace ProjectHermes.Features.Stats.Percentiles.Services
         /// <summary>
         /// Returns "" when no band can be determined.
         /// </summary>
-        string DeterminePercentileRange(Common.Representations.Child.Child child, PercentileCategory category, IList<PercentileModel> childData);
+        string DeterminePercentileRange(Child child, PercentileCategory category, IList<PercentileModel> childData);
         /// <summary>
         /// Throws ArgumentException for combinations that have no table.
         /// </summary>

@@ -103,7 +103,7 @@ namespace ProjectHermes.Features.Stats.Percentiles.Services
         /// Returns "" when there is no data, no child, or no reference row for the latest
         /// measurement's month.
         /// </summary>
-        public string DeterminePercentileRange(Common.Representations.Child.Child child, PercentileCategory category,
+        public string DeterminePercentileRange(ProjectHermes.Common.Representations.Child.Child child, PercentileCategory category,
             IList<PercentileModel> childData)
         {
             if (childData.IsNullOrEmpty() || child == null)

@@ -11,6 +11,11 @@ namespace ProjectHermes.Features.Stats.SubEvents.Bath
 {
     public partial class BathStatsView : VelriVik.Mobile.Common.Shared.Infrastructure.MVVM.BasePageView
     {
+        private BathStatsView Page;
+        private Sharpnado.MaterialFrame.MaterialFrame GraphFrame;
+        private SfChart TotalEventBarChart;
+        private Grid TotalMiniStatsGrid;
+
         [GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
         private void InitializeComponent()
         {
@@ -80,7 +85,7 @@ namespace ProjectHermes.Features.Stats.SubEvents.Bath
             bathsSeries.XBindingPath = "Date";
             bathsSeries.YBindingPath = "Amount";
             bathsSeries.SetBinding(ChartSeries.ItemsSourceProperty, "Baths");
-            bathsSeries.TooltipTemplate = new DataTemplate(() => new StatsTooltip());
+            bathsSeries.TooltipTemplate = CreateBathsToolTipTemplate();
             totalEventBarChart.Series.Add(bathsSeries);
 
             var bathsWithHairWashesSeries = new StackingColumnSeries();
@@ -91,7 +96,7 @@ namespace ProjectHermes.Features.Stats.SubEvents.Bath
             bathsWithHairWashesSeries.XBindingPath = "Date";
             bathsWithHairWashesSeries.YBindingPath = "Amount";
             bathsWithHairWashesSeries.SetBinding(ChartSeries.ItemsSourceProperty, "BathsWithHairWashes");
-            bathsWithHairWashesSeries.TooltipTemplate = new DataTemplate(() => new StatsTooltip());
+            bathsWithHairWashesSeries.TooltipTemplate = CreateBathsAndHairWashToolTipTemplate();
             totalEventBarChart.Series.Add(bathsWithHairWashesSeries);
 
             var legend = new ChartLegend();

@@ -9,19 +9,6 @@ namespace ProjectHermes.Features.Stats.SubEvents.Bath
 {
     public partial class BathStatsView
     {
-        /// <summary>
-        /// Loads the XAML first, then looks up each named element, so these fields stay null until
-        /// LoadFromXaml has run.
-        /// </summary>
-        private void __InitComponentRuntime()
-        {
-            this.LoadFromXaml(typeof(BathStatsView));
-            Page = this.FindByName<VelriVik.Mobile.Common.Shared.Infrastructure.MVVM.BasePageView>("Page");
-            GraphFrame = this.FindByName<Sharpnado.MaterialFrame.MaterialFrame>("GraphFrame");
-            TotalEventBarChart = this.FindByName<Syncfusion.SfChart.XForms.SfChart>("TotalEventBarChart");
-            TotalMiniStatsGrid = this.FindByName<Grid>("TotalMiniStatsGrid");
-        }
-
         private DataTemplate CreateBathsToolTipTemplate()
         {
             return CreateToolTipTemplate(MobileResources.StatsBaths);

@@ -2,7 +2,6 @@ using ProjectHermes.Resources;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using ProjectHermes.Features.Stats.SubEvents.Common.Models;
-using VelriVik.Mobile.Common.Utilities;
 using System;
 
 namespace ProjectHermes.Features.Stats.SubEvents.Bottle

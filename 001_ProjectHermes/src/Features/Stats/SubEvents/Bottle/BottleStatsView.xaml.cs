@@ -1,5 +1,4 @@
 using ProjectHermes.Common.Representations.DailyChildEvent.SubEvents;
-using ProjectHermes.Features.Stats.SubEvents.Bottle.ViewModels;
 using ProjectHermes.Features.Stats.SubEvents.Common.ExtensionMethods;
 using Serilog;
 using VelriVik.Mobile.Common.Shared.ExtensionMethods;
@@ -27,6 +26,10 @@ namespace ProjectHermes.Features.Stats.SubEvents.Bottle
         public BottleStatsView()
         {
             InitializeComponent();
+            FormulaSeries.TooltipTemplate = FormulaToolTipTemplate;
+            BreastMilkSeries.TooltipTemplate = BreastMilkToolTipTemplate;
+            BothSeries.TooltipTemplate = BothToolTipTemplate;
+            VolumesDrunkSeries.TooltipTemplate = TotalDrunkToolTipTemplate;
         }
 
         protected override void OnSizeAllocated(double width, double height)
@@ -50,8 +53,8 @@ namespace ProjectHermes.Features.Stats.SubEvents.Bottle
             // The flag is cleared only on Android, where the animation runs.
             if (_needsToPlayAnimation && DeviceInfo.Platform == DevicePlatform.Android)
             {
-                GraphFrame.SlideIn(duration: 600, name: "Slide In");
-                BottlesMiniStatsGrid.SlideUp(duration: 600, name: "Slide Up");
+                GraphFrame.SlideIn(duration: 600, animationName: "Slide In");
+                BottlesMiniStatsGrid.SlideUp(duration: 600, animationName: "Slide Up");
 
                 _needsToPlayAnimation = false;
             }
@@ -92,23 +95,23 @@ namespace ProjectHermes.Features.Stats.SubEvents.Bottle
             if (BottlesDrunkBarChart.IsVisible)
             {
                 //Switch To Bar Graph 2
-                BottlesDrunkBarChart.FadeOut(duration: 400, name: "Fade Out");
-                BottlesMiniStatsGrid.FadeOut(duration: 400, name: "Fade Out");
+                BottlesDrunkBarChart.FadeOut(duration: 400, animationName: "Fade Out");
+                BottlesMiniStatsGrid.FadeOut(duration: 400, animationName: "Fade Out");
 
                 // The volume chart fades in together with its own mini stats grid, so the stats
                 // shown always match the chart.
-                VolumeDrunkBarChart.FadeIn(duration: 400, name: "Fade In");
-                VolumeMiniStatsGrid.FadeIn(duration: 400, name: "Fade In");
+                VolumeDrunkBarChart.FadeIn(duration: 400, animationName: "Fade In");
+                VolumeMiniStatsGrid.FadeIn(duration: 400, animationName: "Fade In");
 
                 Log.Logger.Information("Stats - Bottle - Volume Bar Graph Viewed");
             }
             else if (VolumeDrunkBarChart.IsVisible)
             {
-                VolumeDrunkBarChart.FadeOut(duration: 400, name: "Fade Out");
-                VolumeMiniStatsGrid.FadeOut(duration: 400, name: "Fade Out");
+                VolumeDrunkBarChart.FadeOut(duration: 400, animationName: "Fade Out");
+                VolumeMiniStatsGrid.FadeOut(duration: 400, animationName: "Fade Out");
 
-                BottlesDrunkBarChart.FadeIn(duration: 400, name: "Fade In");
-                BottlesMiniStatsGrid.FadeIn(duration: 400, name: "Fade In");
+                BottlesDrunkBarChart.FadeIn(duration: 400, animationName: "Fade In");
+                BottlesMiniStatsGrid.FadeIn(duration: 400, animationName: "Fade In");
 
                 Log.Logger.Information("Stats - Bottle - Bottles Bar Graph Viewed");
             }

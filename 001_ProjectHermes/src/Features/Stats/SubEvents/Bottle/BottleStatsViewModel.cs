@@ -10,7 +10,6 @@ using ProjectHermes.Database;
 using ProjectHermes.Features.Stats.SubEvents.Common;
 using ProjectHermes.Features.Stats.SubEvents.Common.Factories;
 using ProjectHermes.Features.Stats.SubEvents.Common.Models;
-using ProjectHermes.Features.Stats.SubEvents.Common.Models.Charts;
 using ProjectHermes.Infrastructure.ExtensionMethods;
 using ProjectHermes.Rest.Services;
 using ProjectHermes.Services.Platform;
@@ -247,7 +246,7 @@ namespace ProjectHermes.Features.Stats.SubEvents.Bottle
 				= new List<ChartEvent>(
 									ChartEventsFactory.Create(
 										EventData,
-										x => x.MilkType == MilkType.BothMilkTypes,
+										x => x.MilkType == MilkType.Both,
 										events => events.Count(),
 										StartDate,
 										EndDate));

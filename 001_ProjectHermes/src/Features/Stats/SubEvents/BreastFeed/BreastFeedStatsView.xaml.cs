@@ -22,6 +22,7 @@ namespace ProjectHermes.Features.Stats.SubEvents.BreastFeed
         public BreastFeedStatsView()
         {
             InitializeComponent();
+            RightBreastSeries.TooltipTemplate = CreateRightBreastToolTipTemplate();
         }
 
         protected override void OnSizeAllocated(double width, double height)

@@ -1,4 +1,5 @@
 using DryIoc;
+using ProjectHermes.Common.Representations.Profile;
 using ProjectHermes.Database;
 using ProjectHermes.Features.InAppPurchases;
 using ProjectHermes.Resources.Fonts;

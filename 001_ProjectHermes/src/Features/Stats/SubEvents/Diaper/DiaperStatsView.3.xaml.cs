@@ -19,7 +19,6 @@ using Label = Xamarin.Forms.Label;
 
 namespace ProjectHermes.Features.Stats.SubEvents.Diaper
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class DiaperStatsView : BasePageView
     {
         public DataTemplate WetToolTipTemplate => CreateToolTipTemplate(MobileResources.DiaperWet);

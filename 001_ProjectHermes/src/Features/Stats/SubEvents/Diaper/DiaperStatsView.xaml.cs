@@ -22,6 +22,10 @@ namespace ProjectHermes.Features.Stats.SubEvents.Diaper
                 public DiaperStatsView()
                 {
                 InitializeComponent();
+                DrySeries.TooltipTemplate = DryTooltipTemplate;
+                WetSeries.TooltipTemplate = WetToolTipTemplate;
+                DirtySeries.TooltipTemplate = DirtyTooltipTemplate;
+                WetAndDirtySeries.TooltipTemplate = WetAndDirtyToolTipTemplate;
                 }
 
                 protected override void OnSizeAllocated(double width, double height)

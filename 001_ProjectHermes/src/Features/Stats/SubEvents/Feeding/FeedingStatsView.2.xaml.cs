@@ -11,7 +11,6 @@ using ProjectHermes.Features.Stats.SubEvents.Common.Factories;
 using System.Collections.Generic;
 using ProjectHermes.Features.Stats.SubEvents.Common.Models;
 using System.Globalization;
-using ProjectHermes.Extensions;
 using ProjectHermes.Resources;
 
 namespace ProjectHermes.Features.Stats.SubEvents.Feeding

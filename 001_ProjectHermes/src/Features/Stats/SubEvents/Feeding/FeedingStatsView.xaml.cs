@@ -9,7 +9,6 @@ using Xamarin.Forms.Xaml;
 
 namespace ProjectHermes.Features.Stats.SubEvents.Feeding
 {
-    [global::Xamarin.Forms.Xaml.XamlFilePath("Features/Stats/SubEvents/Feeding/FeedingStatsView.xaml")]
     [global::Xamarin.Forms.Xaml.XamlCompilation(global::Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
     public partial class FeedingStatsView : BasePageView
     {
@@ -21,6 +20,7 @@ namespace ProjectHermes.Features.Stats.SubEvents.Feeding
         public FeedingStatsView()
         {
             InitializeComponent();
+            TotalFeedsSeries.TooltipTemplate = CreateToolTipTemplate();
         }
 
         // Override the OnSizeAllocated method to get width and height on screen rotation

@@ -17,29 +17,8 @@ using System.Collections.Generic;
 
 namespace ProjectHermes.Features.Stats.SubEvents.Medicine
 {
-    [XamlCompilationAttribute(XamlCompilationOptions.Compile)]
     public partial class MedicineStatsView : BasePageView
     {
-        public MedicineStatsView()
-        {
-            InitializeComponent();
-        }
-
-        /// <summary>
-        /// Named elements are looked up after the XAML loads, so each nameof must match an x:Name
-        /// in the XAML. If a name is missing, its field is left null.
-        /// </summary>
-        private void InitializeComponent()
-        {
-            this.LoadFromXaml(typeof(MedicineStatsView));
-            Page = this.FindByName<BasePageView>(nameof(Page));
-            GraphFrame = this.FindByName<Sharpnado.MaterialFrame.MaterialFrame>(nameof(GraphFrame));
-            TotalMedicinesBarChart = this.FindByName<Syncfusion.SfChart.XForms.SfChart>(nameof(TotalMedicinesBarChart));
-            MedicineTypesPieChart = this.FindByName<Syncfusion.SfChart.XForms.SfChart>(nameof(MedicineTypesPieChart));
-            TotalsMiniStatsGrid = this.FindByName<Grid>(nameof(TotalsMiniStatsGrid));
-            TypesMiniStatsGrid = this.FindByName<Grid>(nameof(TypesMiniStatsGrid));
-        }
-
         private DataTemplate CreateToolTipTemplate()
         {
             // The factory runs each time a tooltip is created, so every tooltip gets its own label

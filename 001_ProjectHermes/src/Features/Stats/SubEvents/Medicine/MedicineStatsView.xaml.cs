@@ -23,6 +23,7 @@ namespace ProjectHermes.Features.Stats.SubEvents.Medicine
         public MedicineStatsView()
         {
             InitializeComponent();
+            TotalMedicinesSeries.TooltipTemplate = CreateToolTipTemplate();
         }
 
         protected override void OnSizeAllocated(double width, double height)

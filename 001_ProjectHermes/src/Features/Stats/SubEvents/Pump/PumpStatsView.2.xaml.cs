@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 using Xamarin.Essentials;
 namespace ProjectHermes.Features.Stats.SubEvents.Pump
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PumpStatsView : BasePageView
 	{
         /// <summary>

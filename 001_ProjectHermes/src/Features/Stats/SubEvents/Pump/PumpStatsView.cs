@@ -4,13 +4,14 @@ using ProjectHermes.Resources;
 using VelriVik.Mobile.Common.Shared.Infrastructure.MVVM;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using VelriVik.Mobile.Common.Shared.Auth.Services;
 
 namespace ProjectHermes.Features.Stats.SubEvents.Pump
 {
     public partial class PumpStatsView : BasePageView
     {
         private sealed partial class fu {
+            internal object[] parentValues;
+
             /// <summary>
             /// Builds the tooltip label: a fixed side label, a separator and the point's Amount,
             /// bound one time because each tooltip is built for a single data point.

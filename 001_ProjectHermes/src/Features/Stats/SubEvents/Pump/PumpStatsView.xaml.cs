@@ -1,5 +1,4 @@
 using Plugin.InAppBilling;
-using ProjectHermes.Features.Stats.SubEvents.Way.PeriodOrDuration;
 using ProjectHermes.Features.Stats.SubEvents.Common;
 using ProjectHermes.Features.Stats.SubEvents.Common.ExtensionMethods;
 using Sharpnado.MaterialFrame;
@@ -22,6 +21,9 @@ namespace ProjectHermes.Features.Stats.SubEvents.Pump
         public PumpStatsView()
         {
             InitializeComponent();
+            TotalPumpsSeries.TooltipTemplate = TotalToolTipTemplate;
+            LeftBreastSeries.TooltipTemplate = LeftBreastToolTipTemplate;
+            RightBreastSeries.TooltipTemplate = new DataTemplate(new fu { parentValues = new object[] { this } }.LoadDataTemplate);
         }
 
         protected override void OnSizeAllocated(double width, double height)

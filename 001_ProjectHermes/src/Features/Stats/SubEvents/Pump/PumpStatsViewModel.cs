@@ -14,7 +14,6 @@ using ProjectHermes.Services.Platform;
 using Xamarin.Forms;
 using Humanizer;
 using Acr.UserDialogs;
-using VelriVik.Mobile.Common.Shared.Auth.Services;
 using VelriVik.Mobile.Common.Shared.Infrastructure.MVVM;
 
 namespace ProjectHermes.Features.Stats.SubEvents.Pump

@@ -6,8 +6,6 @@ using ProjectHermes.Features.Stats.SubEvents.Common.Models;
 using ProjectHermes.Resources;
 using Sharpnado.MaterialFrame;
 using VelriVik.Mobile.Common.Shared.Infrastructure.MVVM;
-using VelriVik.Mobile.Common.Shared.Infrastructure.MVVM.Popups.DatePicker;
-using VelriVik.Mobile.Common.Shared.Infrastructure.MVVM.Popups.ProfileDateRangePicker;
 using Syncfusion.SfChart.XForms;
 using Xamarin.CommunityToolkit.UI.Views;
 using Xamarin.Forms;

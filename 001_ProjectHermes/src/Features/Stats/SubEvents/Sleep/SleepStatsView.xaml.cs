@@ -1,5 +1,4 @@
 using ProjectHermes.Common.Representations.DailyChildEvent.SubEvents;
-using ProjectHermes.Features.Stats.SubEvents.BreastFeed;
 using ProjectHermes.Features.Stats.SubEvents.Common.ExtensionMethods;
 using VelriVik.Mobile.Common.Shared.ExtensionMethods;
 
@@ -19,6 +18,8 @@ namespace ProjectHermes.Features.Stats.SubEvents.Sleep
         public SleepStatsView()
         {
             InitializeComponent();
+            TotalSleepsSeries.TooltipTemplate = new DataTemplate(LoadDataTemplate);
+            SleepDurationsSeries.TooltipTemplate = new DataTemplate(LoadDataTemplate1);
         }
 
         protected override void OnSizeAllocated(double width, double height)
@@ -51,7 +52,7 @@ namespace ProjectHermes.Features.Stats.SubEvents.Sleep
 
         async void SaveGraph(object sender, System.EventArgs e)
         {
-            var viewModel = this.BindingContext as BreastFeedStatsViewModel;
+            var viewModel = this.BindingContext as SleepStatsViewModel;
 
             // Nothing is saved when the binding context is not of this view model type.
             if (viewModel is not null)
@@ -59,10 +60,10 @@ namespace ProjectHermes.Features.Stats.SubEvents.Sleep
                 // The two checks are independent, so if both charts were visible, both would be
                 // saved.
                 if(TotalEventBarChart.IsVisible)
-                    await this.TotalEventBarChart.SaveGraph<BreastFeedEvent>(viewModel.SelectedChild.Name);
+                    await this.TotalEventBarChart.SaveGraph<SleepEvent>(viewModel.SelectedChild.Name);
 
                 if (DurationsBarChart.IsVisible)
-                    await this.DurationsBarChart.SaveGraph<BreastFeedEvent>(viewModel.SelectedChild.Name);
+                    await this.DurationsBarChart.SaveGraph<SleepEvent>(viewModel.SelectedChild.Name);
             }
         }
 

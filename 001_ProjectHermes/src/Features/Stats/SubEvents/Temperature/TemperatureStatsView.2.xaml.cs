@@ -1,13 +1,8 @@
 using ProjectHermes.Features.Common.Profile;
-using ProjectHermes.Features.Events;
 using ProjectHermes.Features.Stats.SubEvents.Common;
 using ProjectHermes.Features.Stats.SubEvents.Common.Models;
 using ProjectHermes.Resources;
 using Serilog;
-using VelriVik.Mobile.Auth.Common.Contracts;
-using VelriVik.Mobile.Common.Shared.Infrastructure.DependencyInjection;
-using VelriVik.Mobile.Common.Shared.Infrastructure.Dialogs;
-using VelriVik.Mobile.Common.Shared.Infrastructure.Formatter;
 using VelriVik.Mobile.Common.Shared.Infrastructure.MVVM;
 using System;
 using Xamarin.Essentials;
@@ -17,29 +12,15 @@ using Xamarin.Forms.Xaml;
 using Syncfusion.SfChart.XForms;
 using Sharpnado.MaterialFrame;
 using System.Collections.Generic;
-using VelriVik.Mobile.Common.Shared.Common;
 
 namespace ProjectHermes.Features.Stats.SubEvents.Temperature
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class TemperatureStatsView : BasePageView
 	{
 		private TemperatureStatsView Page;
 		private MaterialFrame GraphFrame;
 		private SfChart TotalEventBarChart;
 		private Grid TotalMiniStatsGrid;
-
-		public TemperatureStatsView()
-		{
-			InitializeComponent();
-		}
-
-		public void SaveGraph(object sender, EventArgs e)
-		{
-			// The chart field is assigned only at the end of InitializeComponent, which the
-			// constructor always runs first, so it is set before any tap can arrive.
-			TotalEventBarChart.SaveToFile(Constants.SystemFileNames.TemperatureGraph);
-		}
 
 		/// <summary>
 		/// Resources must be assigned before any GetStaticResource call, because lookups check the
@@ -133,7 +114,7 @@ namespace ProjectHermes.Features.Stats.SubEvents.Temperature
 			};
 			ApplyDynamicResource(lineSeries, ChartSeries.ColorProperty, "TemperatureColor");
 			lineSeries.SetBinding(ChartSeries.ItemsSourceProperty, new Binding("TotalTemperatureEvents"));
-			lineSeries.TooltipTemplate = new DataTemplate(LoadTooltipTemplate);
+			lineSeries.TooltipTemplate = CreateToolTipTemplate();
 			chart.Series.Add(lineSeries);
 
 			chart.ChartBehaviors.Add(new ChartZoomPanBehavior { EnableDoubleTap = true, EnablePanning = true });

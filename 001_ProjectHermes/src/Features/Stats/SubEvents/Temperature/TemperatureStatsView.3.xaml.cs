@@ -2,7 +2,6 @@ using Humanizer;
 using ProjectHermes.Common.Representations.Child;
 using ProjectHermes.Common.Representations.DailyChildEvent.SubEvents;
 using ProjectHermes.Database;
-using ProjectHermes.Database.Update.Decorators;
 using ProjectHermes.Features.Common.Profile;
 using ProjectHermes.Features.Stats.SubEvents.Common;
 using ProjectHermes.Features.Stats.SubEvents.Common.Factories;

@@ -1,6 +1,0 @@
-namespace ProjectHermes.Features.Stats.Percentiles
-{
-  public partial class PercentileView
-  {
-  }
-}
