@@ -1,5 +1,7 @@
 using System;
 
+using VelriVik.Common.Providers;
+
 namespace ProjectHermes
 {
 	public static class Constants

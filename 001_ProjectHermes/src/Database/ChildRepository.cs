@@ -64,7 +64,7 @@ namespace ProjectHermes.Database
                 {
                     // A missing child, an inactive child and a failed lookup all return an empty
                     // Child, never null.
-                    return (await Retrieve(x => x.ChildId == childId && x.State == Common.Representations.ModelState.Active).ConfigureAwait(false))?.FirstOrDefault() ?? new Common.Representations.Child.Child();
+                    return (await Retrieve(x => x.ChildId == childId && x.State == Common.Representations.Enums.RepresentationState.Active).ConfigureAwait(false))?.FirstOrDefault() ?? new Common.Representations.Child.Child();
                 });
         }
 
@@ -74,7 +74,7 @@ namespace ProjectHermes.Database
                 .WrapAsync(LiteDbPolicies.CreateRetryPolicy())
                 .ExecuteAsync(async () =>
                 {
-                    return (await Retrieve(x => x.AccountId == accountId && x.State == Common.Representations.ModelState.Active).ConfigureAwait(false)).ToList();
+                    return (await Retrieve(x => x.AccountId == accountId && x.State == Common.Representations.Enums.RepresentationState.Active).ConfigureAwait(false)).ToList();
                 });
         }
 

@@ -8,7 +8,8 @@ using System.Threading.Tasks;
 
 using LiteDB;
 using LiteDB.Async;
-using ProjectHermes.Common.Enumerations;
+using Polly;
+using ProjectHermes.Common.Representations.Enums;
 using ProjectHermes.Common.Representations.DailyChildEvent;
 using ProjectHermes.Common.Representations.DailyChildEvent.SubEvents;
 using ProjectHermes.Infrastructure.Messaging;
@@ -268,31 +269,31 @@ namespace ProjectHermes.Database
                     var query = type switch
                     {
                         Type breastFeedType when breastFeedType == typeof(BreastFeedEvent) =>
-                            $"SELECT MAX(*.{columnName}[@.state = {(int)EventState.Normal}].loggedDate) " +
+                            $"SELECT MAX(*.{columnName}[@.state = {(int)RepresentationState.Active}].loggedDate) " +
                             $"FROM {nameof(DailyChildEvent)} " +
                             $"WHERE childId = @childId AND " +
-                            $"COUNT($.{columnName}[@.state = {(int)EventState.Normal}]) > 0 AND " +
+                            $"COUNT($.{columnName}[@.state = {(int)RepresentationState.Active}]) > 0 AND " +
                             $"COUNT($.{columnName}[@.{nameof(IInProgressEvent.IsInProgress).ToCamelCase()} = false]) > 0 AND " +
-                            $"$.state = {(int)EventState.Normal} " +
+                            $"$.state = {(int)RepresentationState.Active} " +
                             $"ORDER BY $.loggedDate DESC LIMIT 1",
                         
-                        // NOTE: Must specifically skip since any in-progress sleeps with state of normal will be included.
+                        // NOTE: Must specifically skip since any in-progress sleeps with an active state will be included.
                         Type sleepEvent when sleepEvent == typeof(SleepEvent) =>
-                            $"SELECT MAX(*.{columnName}[@.state = {(int)EventState.Normal}].loggedDate) " +
+                            $"SELECT MAX(*.{columnName}[@.state = {(int)RepresentationState.Active}].loggedDate) " +
                             $"FROM {nameof(DailyChildEvent)} " +
                             $"WHERE childId = @childId AND " +
-                            $"COUNT($.{columnName}[@.state = {(int)EventState.Normal}]) > 0 AND " +
+                            $"COUNT($.{columnName}[@.state = {(int)RepresentationState.Active}]) > 0 AND " +
                             $"COUNT($.{columnName}[@.{nameof(IInProgressEvent.IsInProgress).ToCamelCase()} = false]) > 0 AND " +
-                            $"$.state = {(int)EventState.Normal} " +
+                            $"$.state = {(int)RepresentationState.Active} " +
                             $"ORDER BY $.loggedDate DESC LIMIT 1",
 
                         // NOTE: For all other collection sub-events, the max value can be fetched solely by matching dailychildevents with at least one sub-event and then taking a max of the matching subevents date properties.
                         _ =>
-                            $"SELECT MAX(*.{columnName}[@.state = {(int)EventState.Normal}].loggedDate) " +
+                            $"SELECT MAX(*.{columnName}[@.state = {(int)RepresentationState.Active}].loggedDate) " +
                             $"FROM {nameof(DailyChildEvent)} " +
                             $"WHERE childId = @childId AND " +
-                            $"COUNT($.{columnName}[@.state = {(int)EventState.Normal}]) > 0 AND " +
-                            $"$.state = {(int)EventState.Normal} " +
+                            $"COUNT($.{columnName}[@.state = {(int)RepresentationState.Active}]) > 0 AND " +
+                            $"$.state = {(int)RepresentationState.Active} " +
                             $"ORDER BY $.loggedDate DESC LIMIT 1",
                     };
                     var parameters = new BsonDocument { ["childId"] = childId };
@@ -326,12 +327,12 @@ namespace ProjectHermes.Database
                                 $"FROM {nameof(DailyChildEvent)} " +
                                 $"WHERE childId = @childId " +
                                 $"AND ((" +
-                                    $"COUNT($.{DetermineColumnName(typeof(BreastFeedEvent))}[@.state = {(int)EventState.Normal}]) > 0 AND " +
+                                    $"COUNT($.{DetermineColumnName(typeof(BreastFeedEvent))}[@.state = {(int)RepresentationState.Active}]) > 0 AND " +
                                     $"COUNT($.{DetermineColumnName(typeof(BreastFeedEvent))}[@.{nameof(IInProgressEvent.IsInProgress).ToCamelCase()} = true]) > 0) " +
                                 $"OR (" +
-                                    $"COUNT($.{DetermineColumnName(typeof(SleepEvent))}[@.state = {(int)EventState.Normal}]) > 0 AND " +
+                                    $"COUNT($.{DetermineColumnName(typeof(SleepEvent))}[@.state = {(int)RepresentationState.Active}]) > 0 AND " +
                                     $"COUNT($.{DetermineColumnName(typeof(SleepEvent))}[@.{nameof(IInProgressEvent.IsInProgress).ToCamelCase()} = true]) > 0)) " +
-                                $"AND $.state = {(int)EventState.Normal}";
+                                $"AND $.state = {(int)RepresentationState.Active}";
                     var parameters = new BsonDocument { ["childId"] = childId };
 
                     var result = this.LiteDbFactory.RetrieveDatabaseInstance()?
@@ -358,25 +359,25 @@ namespace ProjectHermes.Database
                     var query = typeof(T) switch
                     {
                         Type breastFeedType when breastFeedType == typeof(BreastFeedEvent) =>
-                            $"SELECT FIRST(SORT(*.{columnName}[@.state = {(int)EventState.Normal} AND @.{nameof(IInProgressEvent.IsInProgress).ToCamelCase()} = false] => @.loggedDate, 'DESC')) " +
+                            $"SELECT FIRST(SORT(*.{columnName}[@.state = {(int)RepresentationState.Active} AND @.{nameof(IInProgressEvent.IsInProgress).ToCamelCase()} = false] => @.loggedDate, 'DESC')) " +
                             $"FROM {nameof(DailyChildEvent)} WHERE childId = @childId AND " +
-                            $"COUNT($.{columnName}[@.state = {(int)EventState.Normal}]) > 0 AND " +
-                            $"$.state = {(int)EventState.Normal} " +
+                            $"COUNT($.{columnName}[@.state = {(int)RepresentationState.Active}]) > 0 AND " +
+                            $"$.state = {(int)RepresentationState.Active} " +
                             $"ORDER BY $.loggedDate DESC LIMIT 1",
 
                         // NOTE: Must specifically skip InProgress Sleeps.
                         Type sleepEvent when sleepEvent == typeof(SleepEvent) =>
-                            $"SELECT FIRST(SORT(*.{columnName}[@.state = {(int)EventState.Normal} AND @.{nameof(IInProgressEvent.IsInProgress).ToCamelCase()} = false] => @.loggedDate, 'DESC')) " +
+                            $"SELECT FIRST(SORT(*.{columnName}[@.state = {(int)RepresentationState.Active} AND @.{nameof(IInProgressEvent.IsInProgress).ToCamelCase()} = false] => @.loggedDate, 'DESC')) " +
                             $"FROM {nameof(DailyChildEvent)} WHERE childId = @childId AND " +
-                            $"COUNT($.{columnName}[@.state = {(int)EventState.Normal}]) > 0 AND " +
-                            $"$.state = {(int)EventState.Normal} " +
+                            $"COUNT($.{columnName}[@.state = {(int)RepresentationState.Active}]) > 0 AND " +
+                            $"$.state = {(int)RepresentationState.Active} " +
                             $"ORDER BY $.loggedDate DESC LIMIT 1",
 
                         _ =>
-                            $"SELECT FIRST(SORT(*.{columnName}[@.state = {(int)EventState.Normal}] => @.loggedDate, 'DESC')) " +
+                            $"SELECT FIRST(SORT(*.{columnName}[@.state = {(int)RepresentationState.Active}] => @.loggedDate, 'DESC')) " +
                             $"FROM {nameof(DailyChildEvent)} WHERE childId = @childId AND " +
-                            $"COUNT($.{columnName}[@.state = {(int)EventState.Normal}]) > 0 AND " +
-                            $"$.state = {(int)EventState.Normal} " +
+                            $"COUNT($.{columnName}[@.state = {(int)RepresentationState.Active}]) > 0 AND " +
+                            $"$.state = {(int)RepresentationState.Active} " +
                             $"ORDER BY $.loggedDate DESC LIMIT 1",
                     };
                     var parameters = new BsonDocument { ["childId"] = childId };
@@ -413,10 +414,10 @@ namespace ProjectHermes.Database
                 .WrapAsync(retryPolicy)
                 .ExecuteAsync(() => Task.Run(() =>
                 {
-                    var query = @$"SELECT $.{DetermineColumnName<T>()}[@.state = {(int)EventState.Normal}] FROM {nameof(DailyChildEvent)} " +
+                    var query = @$"SELECT $.{DetermineColumnName<T>()}[@.state = {(int)RepresentationState.Active}] FROM {nameof(DailyChildEvent)} " +
                                 $"WHERE childId = @childId AND " +
-                                $"COUNT($.{DetermineColumnName<T>()}[@.state = {(int)EventState.Normal}]) > 0 AND " +
-                                $"$.state = {(int)EventState.Normal} " +
+                                $"COUNT($.{DetermineColumnName<T>()}[@.state = {(int)RepresentationState.Active}]) > 0 AND " +
+                                $"$.state = {(int)RepresentationState.Active} " +
                                 $"ORDER BY $.loggedDate DESC " +
                                 $"LIMIT {amount} OFFSET {skip}";
                     var parameters = new BsonDocument { ["childId"] = childId };
@@ -438,11 +439,11 @@ namespace ProjectHermes.Database
                 .WrapAsync(retryPolicy)
                 .ExecuteAsync(() => Task.Run(() =>
                 {
-                    var query = $"SELECT SORT(*.{DetermineColumnName<T>()}[@.state = {(int)EventState.Normal}] => @.loggedDate, 'DESC') " +
+                    var query = $"SELECT SORT(*.{DetermineColumnName<T>()}[@.state = {(int)RepresentationState.Active}] => @.loggedDate, 'DESC') " +
                                 $"FROM {nameof(DailyChildEvent)} " +
                                 $"WHERE childId = @childId AND " +
-                                $"COUNT($.{DetermineColumnName<T>()}[@.state = {(int)EventState.Normal}]) > 0 AND " +
-                                $"$.state = {(int)EventState.Normal} " +
+                                $"COUNT($.{DetermineColumnName<T>()}[@.state = {(int)RepresentationState.Active}]) > 0 AND " +
+                                $"$.state = {(int)RepresentationState.Active} " +
                                 $"ORDER BY $.loggedDate DESC";
                     var parameters = new BsonDocument { ["childId"] = childId };
 
@@ -468,20 +469,20 @@ namespace ProjectHermes.Database
                     var query = type switch
                     {
                         Type breastFeedType when breastFeedType == typeof(BreastFeedEvent) =>
-                            $"SELECT COUNT(*.{DetermineColumnName<T>()}[@.state = {(int)EventState.Normal} AND @.{nameof(IInProgressEvent.IsInProgress).ToCamelCase()} = false]) " +
+                            $"SELECT COUNT(*.{DetermineColumnName<T>()}[@.state = {(int)RepresentationState.Active} AND @.{nameof(IInProgressEvent.IsInProgress).ToCamelCase()} = false]) " +
                             $"FROM {nameof(DailyChildEvent)} " +
-                            $"WHERE childId = @childId AND $.state = {(int)EventState.Normal}",
+                            $"WHERE childId = @childId AND $.state = {(int)RepresentationState.Active}",
 
                         // NOTE: Must specifically skip InProgress Sleeps.
                         Type sleepEvent when sleepEvent == typeof(SleepEvent) =>
-                            $"SELECT COUNT(*.{DetermineColumnName<T>()}[@.state = {(int)EventState.Normal} AND @.{nameof(IInProgressEvent.IsInProgress).ToCamelCase()} = false]) " +
+                            $"SELECT COUNT(*.{DetermineColumnName<T>()}[@.state = {(int)RepresentationState.Active} AND @.{nameof(IInProgressEvent.IsInProgress).ToCamelCase()} = false]) " +
                             $"FROM {nameof(DailyChildEvent)} " +
-                            $"WHERE childId = @childId AND $.state = {(int)EventState.Normal}",
+                            $"WHERE childId = @childId AND $.state = {(int)RepresentationState.Active}",
 
                         _ =>
-                            $"SELECT COUNT(*.{DetermineColumnName<T>()}[@.state = {(int)EventState.Normal}]) " +
+                            $"SELECT COUNT(*.{DetermineColumnName<T>()}[@.state = {(int)RepresentationState.Active}]) " +
                             $"FROM {nameof(DailyChildEvent)} " +
-                            $"WHERE childId = @childId AND $.state = {(int)EventState.Normal}",
+                            $"WHERE childId = @childId AND $.state = {(int)RepresentationState.Active}",
                     };
                     var parameters = new BsonDocument { ["childId"] = childId };
 
@@ -543,13 +544,13 @@ namespace ProjectHermes.Database
                 {
                     var query = new StringBuilder();
 
-                    query.Append($"SELECT SORT(*.{DetermineColumnName<T>()}[@.state = {(int)EventState.Normal}] => @.loggedDate, 'DESC') " +
+                    query.Append($"SELECT SORT(*.{DetermineColumnName<T>()}[@.state = {(int)RepresentationState.Active}] => @.loggedDate, 'DESC') " +
                                  $"FROM {nameof(DailyChildEvent)} ");
                     query.Append($"WHERE $.loggedDate >= {{\"$date\": \"{startDate.StartOfDay(DateTimeKind.Utc):o} \"}} AND ");
                     query.Append($"$.loggedDate <= {{\"$date\": \"{endDate.StartOfDay(DateTimeKind.Utc):o} \"}} AND ");
                     query.Append($"childId = @childId AND ");
-                    query.Append($"COUNT($.{DetermineColumnName<T>()}[@.state = {(int)EventState.Normal}]) > 0 AND ");
-                    query.Append($"$.state = {(int)EventState.Normal} " +
+                    query.Append($"COUNT($.{DetermineColumnName<T>()}[@.state = {(int)RepresentationState.Active}]) > 0 AND ");
+                    query.Append($"$.state = {(int)RepresentationState.Active} " +
                                  $"ORDER BY $.loggedDate DESC");
                     var parameters = new BsonDocument { ["childId"] = childId };
 
@@ -570,9 +571,9 @@ namespace ProjectHermes.Database
                 .WrapAsync(retryPolicy)
                 .ExecuteAsync(() => Task.Run(() =>
                 {
-                    var query = @$"SELECT $.{DetermineColumnName<T>()}[@.state = {(int)EventState.Normal}] FROM {nameof(DailyChildEvent)} " +
+                    var query = @$"SELECT $.{DetermineColumnName<T>()}[@.state = {(int)RepresentationState.Active}] FROM {nameof(DailyChildEvent)} " +
                                 $"WHERE $.loggedDate = {{\"$date\": \"{date.StartOfDay(DateTimeKind.Utc):o} \"}} AND " +
-                                $"childId = @childId AND $.state = {(int)EventState.Normal}";
+                                $"childId = @childId AND $.state = {(int)RepresentationState.Active}";
                     var parameters = new BsonDocument { ["childId"] = childId };
 
                     var result = this.LiteDbFactory.RetrieveDatabaseInstance()?
@@ -619,11 +620,11 @@ namespace ProjectHermes.Database
                 .WrapAsync(retryPolicy)
                 .ExecuteAsync(() => Task.Run(() =>
                 {
-                    var query = $"SELECT $.{DetermineColumnName<T>()}[@.{nameof(IInProgressEvent.IsInProgress).ToCamelCase()} = true AND @.state = {(int)EventState.Normal}] " +
+                    var query = $"SELECT $.{DetermineColumnName<T>()}[@.{nameof(IInProgressEvent.IsInProgress).ToCamelCase()} = true AND @.state = {(int)RepresentationState.Active}] " +
                                 $"FROM {nameof(DailyChildEvent)} " +
                                 $"WHERE childId = @childId AND " +
                                 $"COUNT($.{DetermineColumnName<T>()}[@.{nameof(IInProgressEvent.IsInProgress).ToCamelCase()} = true]) > 0 AND " +
-                                $"$.state = {(int)EventState.Normal} " +
+                                $"$.state = {(int)RepresentationState.Active} " +
                                 $"ORDER BY $.loggedDate DESC";
                     var parameters = new BsonDocument { ["childId"] = childId };
 

@@ -1,9 +1,7 @@
 using LiteDB;
 using Polly;
-using ProjectHermes.Common.Interfaces;
 using ProjectHermes.Common.Representations.DailyGeneralEvent;
 using ProjectHermes.Common.Representations.DailyGeneralEvent.SubEvents;
-using ProjectHermes.Infrastructure.Database;
 using ProjectHermes.Infrastructure.Messaging;
 using Serilog;
 using VelriVik.Common.ExtensionMethods;
@@ -42,7 +40,7 @@ namespace ProjectHermes.Database
 			// Sent only after the base write returns, so listeners never hear about a day that was
 			// not written. The day is sent as the date part alone, without the time.
 			MessagingCenter.Send(this, "DailyGeneralEventsModified",
-				new DailyGeneralEventsModifiedMessage(new() { item.LoggedDate.Date }));
+				new DailyGeneralEventsModifiedMessage(new List<DateTime> { item.LoggedDate.Date }));
 
 			// If the base write returns null, the caller gets back the item it passed in.
 			return response ?? item;

@@ -38,7 +38,7 @@ namespace ProjectHermes.Database
         /// Returns DateTime.MinValue for null, empty or non-date input. Only the date part is kept,
         /// after the optional local-time conversion.
         /// </summary>
-        public static DateTime BsonDocumentToDate(BsonDocument bsonDocument, bool convertToLocalTime)
+        public static DateTime BsonDocumentToDate(BsonDocument bsonDocument, bool convertToLocalTime = false)
         {
             if (bsonDocument == null || bsonDocument.Values.Count == 0)
             {

@@ -8,19 +8,7 @@ namespace ProjectHermes.Rest
     using System.Reflection;
     using System.Threading;
     using System.Threading.Tasks;
-    using ProjectHermes.Common.Client;
-    using ProjectHermes.Common.Messages.AppleAuthTokenExchange;
-    using ProjectHermes.Common.Messages.AssociateInAppPurchase;
-    using ProjectHermes.Common.Messages.ClientSync;
-    using ProjectHermes.Common.Messages.CreateBlobReadSignature;
-    using ProjectHermes.Common.Messages.CreateBlobWriteSignature;
     using ProjectHermes.Common.Messages.Enums;
-    using ProjectHermes.Common.Messages.InAppPurchaseVerification;
-    using ProjectHermes.Common.Messages.LinkAccount;
-    using ProjectHermes.Common.Messages.ProfileSync;
-    using ProjectHermes.Common.Messages.PushNotificationRegister;
-    using ProjectHermes.Common.Messages.PushNotificationUnregister;
-    using ProjectHermes.Common.Messages.RetrieveProfile;
     using Refit;
     using VelriVik.Mobile.InAppPurchase.Common;
     

@@ -1,7 +1,11 @@
 using System;
+using System.Linq;
 using System.Net.Http;
+using System.Reflection;
 using System.Text;
 using System.Text.Json;
+using System.Text.Json.Serialization;
+using System.Threading;
 using System.Threading.Tasks;
 using Refit;
 
@@ -11,7 +15,7 @@ namespace ProjectHermes.Rest
     /// Refit content serializer backed by System.Text.Json, so every request body and response is
     /// read and written with the one options instance given here.
     /// </summary>
-    public sealed class CustomSystemTextJsonContentSerializer : IContentSerializer
+    public sealed class CustomSystemTextJsonContentSerializer : IHttpContentSerializer
     {
         private readonly JsonSerializerOptions _serializerOptions;
 
@@ -20,17 +24,21 @@ namespace ProjectHermes.Rest
             _serializerOptions = serializerOptions;
         }
         
-        public async Task<T> DeserializeAsync<T>(HttpContent content)
+        public async Task<T> FromHttpContentAsync<T>(HttpContent content, CancellationToken cancellationToken = default)
         {
-            await using var stream = await content.ReadAsStreamAsync().ConfigureAwait(false);
-            return await JsonSerializer.DeserializeAsync<T>(stream, _serializerOptions).ConfigureAwait(false);
+            await using var stream = await content.ReadAsStreamAsync(cancellationToken).ConfigureAwait(false);
+            return await JsonSerializer.DeserializeAsync<T>(stream, _serializerOptions, cancellationToken).ConfigureAwait(false);
         }
 
-        public Task<HttpContent> SerializeAsync<T>(T item)
+        public HttpContent ToHttpContent<T>(T item)
         {
-            // Serialization is synchronous, so the task is already complete; the body is sent as a
-            // JSON string with the platform default encoding.
-            return Task.FromResult<HttpContent>(new StringContent(JsonSerializer.Serialize(item, _serializerOptions), Encoding.Default, "application/json"));
+            // The body is sent as a JSON string with the platform default encoding.
+            return new StringContent(JsonSerializer.Serialize(item, _serializerOptions), Encoding.Default, "application/json");
+        }
+
+        public string GetFieldNameForProperty(PropertyInfo propertyInfo)
+        {
+            return propertyInfo.GetCustomAttributes<JsonPropertyNameAttribute>(true).Select(x => x.Name).FirstOrDefault();
         }
     }
 }

@@ -53,7 +53,7 @@ namespace ProjectHermes.Rest
             }
             catch(AuthorisationTokenException ex)
             {
-                if(ex.FailureReason == AuthorisationTokenFailureReason.NoTokenAvailable)
+                if(ex.FailureReason == AuthorisationTokenFailureReason.NotLoggedIn)
                 {
                     // Fire and forget: the prompt is queued on the UI thread and the method
                     // returns an empty token at once, so this request goes out without a token

@@ -12,5 +12,14 @@ namespace ProjectHermes.StaticResources
 			// Loads the XAML-defined styles; without it the dictionary stays empty.
 			InitializeComponent();
 		}
+
+		/// <summary>
+		/// Parses Styles.xaml at runtime into this dictionary; resources defined there exist only
+		/// after this call runs.
+		/// </summary>
+		private void __InitComponentRuntime()
+		{
+			global::Xamarin.Forms.Xaml.Extensions.LoadFromXaml(this, typeof(global::ProjectHermes.StaticResources.Styles));
+		}
 	}
 }

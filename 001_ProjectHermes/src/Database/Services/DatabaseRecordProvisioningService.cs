@@ -1,4 +1,3 @@
-using ProjectHermes.Common.Extensions;
 using ProjectHermes.Common.Representations.Child;
 using ProjectHermes.Common.Representations.DailyChildEvent;
 using ProjectHermes.Common.Representations.DailyGeneralEvent;

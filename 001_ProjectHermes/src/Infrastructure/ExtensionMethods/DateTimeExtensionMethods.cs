@@ -33,7 +33,7 @@ namespace ProjectHermes.Infrastructure.ExtensionMethods
 
             if (duration.TotalHours < 1)
             {
-                return duration.Humanize(1, maxUnit: Humanizer.Localisation.TimeUnit.Minute);
+                return duration.Humanize(1, maxUnit: Humanizer.TimeUnit.Minute);
             }
 
             if (duration.TotalDays < 1)
@@ -47,32 +47,32 @@ namespace ProjectHermes.Infrastructure.ExtensionMethods
                     return string.Format(MobileResources.HoursElapsed, numHours);
                 }
 
-                return duration.Humanize(1, maxUnit: Humanizer.Localisation.TimeUnit.Hour);
+                return duration.Humanize(1, maxUnit: Humanizer.TimeUnit.Hour);
             }
 
             if (duration.TotalDays < 7)
             {
-                return duration.Humanize(1, maxUnit: Humanizer.Localisation.TimeUnit.Day);
+                return duration.Humanize(1, maxUnit: Humanizer.TimeUnit.Day);
             }
 
             if (!startDateIsOlderThan1Month)
             {
-                return duration.Humanize(1, maxUnit: Humanizer.Localisation.TimeUnit.Week);
+                return duration.Humanize(1, maxUnit: Humanizer.TimeUnit.Week);
             }
 
             if (!startDateIsOlderThan1Year)
             {
-                return duration.Humanize(1, maxUnit: Humanizer.Localisation.TimeUnit.Month);
+                return duration.Humanize(1, maxUnit: Humanizer.TimeUnit.Month);
             }
 
             // Between one and two years two units are shown, for example a year and some months;
             // after that only the year count is shown.
             if (!startDateIsOlderThan2Years)
             {
-                return duration.Humanize(2, maxUnit: Humanizer.Localisation.TimeUnit.Year);
+                return duration.Humanize(2, maxUnit: Humanizer.TimeUnit.Year);
             }
 
-            return duration.Humanize(1, maxUnit: Humanizer.Localisation.TimeUnit.Year);
+            return duration.Humanize(1, maxUnit: Humanizer.TimeUnit.Year);
         }
     }
 }

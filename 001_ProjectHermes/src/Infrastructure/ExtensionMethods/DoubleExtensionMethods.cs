@@ -41,7 +41,7 @@ namespace ProjectHermes.Infrastructure.ExtensionMethods
         /// </summary>
         public static double ToPreferredWeight(this double weight, UnitOfMeasureWeight unitOfMeasure, int decimals = 2)
         {
-            return unitOfMeasure == UnitOfMeasureWeight.Pound
+            return unitOfMeasure == UnitOfMeasureWeight.PoundAndOunce
                        ? Math.Round(weight * 2.205, decimals)
                        : weight;
         }
@@ -61,7 +61,7 @@ namespace ProjectHermes.Infrastructure.ExtensionMethods
         /// </summary>
         public static string ToPreferredFormattedWeight(this double weight, UnitOfMeasureWeight unitOfMeasure)
         {
-            if (unitOfMeasure == UnitOfMeasureWeight.Pound)
+            if (unitOfMeasure == UnitOfMeasureWeight.PoundAndOunce)
             {
                 var totalpounds = weight.ToPreferredWeight(unitOfMeasure);
                 var fullPound = Math.Floor(totalpounds);

@@ -12,8 +12,8 @@ namespace ProjectHermes.Infrastructure.ExtensionMethods
         /// Subscriptions are checked before products, so a value listed in both arrays would count
         /// as a subscription.
         /// </summary>
-        private static readonly InAppProduct[] SubscriptionTypes = { InAppProduct.YearlySubscription, InAppProduct.MonthlySubscription };
-        private static readonly InAppProduct[] ProductTypes = { InAppProduct.NoAds };
+        private static readonly InAppProduct[] SubscriptionTypes = { InAppProduct.YearlyPremium, InAppProduct.MonthlyPremium };
+        private static readonly InAppProduct[] ProductTypes = { InAppProduct.LifetimePremium };
 
         public static PurchaseType DetermineType(this InAppProduct inAppProduct)
         {
@@ -24,7 +24,7 @@ namespace ProjectHermes.Infrastructure.ExtensionMethods
 
             if (ProductTypes.Contains(inAppProduct))
             {
-                return PurchaseType.NonConsumable;
+                return PurchaseType.Product;
             }
 
             // Any product not listed in either array is treated as consumable, including new enum

@@ -17,26 +17,26 @@ namespace ProjectHermes.Infrastructure.ExtensionMethods
             // one.
             if (duration.TotalHours < 1)
             {
-                return duration.Humanize(2, maxUnit: Humanizer.Localisation.TimeUnit.Minute);
+                return duration.Humanize(2, maxUnit: Humanizer.TimeUnit.Minute);
             }
 
             if (duration.TotalDays < 1)
             {
-                return duration.Humanize(2, maxUnit: Humanizer.Localisation.TimeUnit.Hour);
+                return duration.Humanize(2, maxUnit: Humanizer.TimeUnit.Hour);
             }
 
             if (duration.TotalDays < 7)
             {
-                return duration.Humanize(1, maxUnit: Humanizer.Localisation.TimeUnit.Day);
+                return duration.Humanize(1, maxUnit: Humanizer.TimeUnit.Day);
             }
 
             // Anything from a week up to 365 days is expressed in weeks, so no month unit is used.
             if (duration.TotalDays < NumberDaysInYear)
             {
-                return duration.Humanize(1, maxUnit: Humanizer.Localisation.TimeUnit.Week);
+                return duration.Humanize(1, maxUnit: Humanizer.TimeUnit.Week);
             }
 
-            return duration.Humanize(2, maxUnit: Humanizer.Localisation.TimeUnit.Year);
+            return duration.Humanize(2, maxUnit: Humanizer.TimeUnit.Year);
         }
     }
 }

@@ -2,7 +2,7 @@ using System;
 using System.Threading;
 using System.Threading.Tasks;
 using Acr.UserDialogs;
-using ProjectHermes.Common.Messages.AppleAuthTokenExchange;
+using static ProjectHermes.Common.Messages.AppleAuthTokenExchange;
 using VelriVik.Mobile.Auth.Common.Shared.Services.EasyAuth;
 using VelriVik.Mobile.Common.Shared.Infrastructure.MVVM;
 using VelriVik.Mobile.Common.Shared.Infrastructure.REST;

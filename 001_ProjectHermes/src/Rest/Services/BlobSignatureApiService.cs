@@ -2,8 +2,6 @@ using System;
 using System.Threading;
 using System.Threading.Tasks;
 using Acr.UserDialogs;
-using ProjectHermes.Common.Messages.CreateBlobReadSignature;
-using ProjectHermes.Common.Messages.CreateBlobWriteSignature;
 using ProjectHermes.Common.Messages.Enums;
 using VelriVik.Common.Providers;
 using VelriVik.Mobile.Auth.Common.Shared.Services.Authentication;

@@ -1,7 +1,6 @@
 using Acr.UserDialogs;
-using ProjectHermes.Rest.Interfaces;
 using ProjectHermes.Services.Platform;
-using ProjectHermes.Common.Messages.ClientSync;
+using static ProjectHermes.Common.Messages.ClientSync;
 using Serilog;
 using VelriVik.Mobile.Auth.Common.Shared.Services.Authentication;
 using VelriVik.Mobile.Auth.Common.Shared.Services.EasyAuth;

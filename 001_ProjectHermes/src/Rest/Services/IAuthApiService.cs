@@ -1,5 +1,5 @@
 using System.Threading.Tasks;
-using ProjectHermes.Common.Messages.AppleAuthTokenExchange;
+using static ProjectHermes.Common.Messages.AppleAuthTokenExchange;
 using ProjectHermes.Common.Messages.Enums;
 using VelriVik.Mobile.Common.Shared.Infrastructure.REST;
 

@@ -1,5 +1,5 @@
 using System.Threading.Tasks;
-using ProjectHermes.Common.Messages.CreateBlobWriteSignature;
+using static ProjectHermes.Common.Messages.CreateBlobWriteSignature;
 using ProjectHermes.Common.Messages.Enums;
 
 namespace ProjectHermes.Rest.Services

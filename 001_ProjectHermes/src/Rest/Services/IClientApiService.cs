@@ -1,6 +1,6 @@
 using System.Threading.Tasks;
 using VelriVik.Mobile.Common.Shared.Infrastructure.REST;
-using ProjectHermes.Common.Messages.ClientSync;
+using static ProjectHermes.Common.Messages.ClientSync;
 
 namespace ProjectHermes.Rest.Services
 {

@@ -1,5 +1,5 @@
 using System.Threading.Tasks;
-using ProjectHermes.Common.Messages.InAppPurchaseVerification;
+using static ProjectHermes.Common.Messages.InAppPurchaseVerification;
 using VelriVik.Mobile.Common.Shared.Infrastructure.REST;
 using VelriVik.Mobile.InAppPurchase.Common;
 

@@ -1,5 +1,5 @@
 using System.Threading.Tasks;
-using ProjectHermes.Common.Messages.PushNotificationRegister;
+using static ProjectHermes.Common.Messages.PushNotificationRegister;
 using VelriVik.Mobile.Common.Shared.Infrastructure.REST;
 
 namespace ProjectHermes.Rest.Services

@@ -1,5 +1,4 @@
 using Acr.UserDialogs;
-using ProjectHermes.Rest.Interfaces;
 using VelriVik.Mobile.Auth.Common.Shared.Services.Authentication;
 using VelriVik.Mobile.Auth.Common.Shared.Services.EasyAuth;
 using VelriVik.Mobile.Common.Shared.Infrastructure.MVVM;
@@ -8,7 +7,7 @@ using VelriVik.Mobile.InAppPurchase.Common;
 using System.Threading;
 using System.Threading.Tasks;
 using System;
-using ProjectHermes.Common.Messages.InAppPurchaseVerification;
+using static ProjectHermes.Common.Messages.InAppPurchaseVerification;
 
 namespace ProjectHermes.Rest.Services
 {

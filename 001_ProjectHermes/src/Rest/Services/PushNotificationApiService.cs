@@ -1,5 +1,4 @@
 using Acr.UserDialogs;
-using ProjectHermes.Rest.Interfaces;
 using VelriVik.Mobile.Auth.Common.Shared.Services.Authentication;
 using VelriVik.Mobile.Auth.Common.Shared.Services.EasyAuth;
 using VelriVik.Mobile.Common.Shared.Infrastructure.MVVM;

@@ -4,7 +4,6 @@ using System.Globalization;
 using Humanizer;
 using ProjectHermes.Common.ExtensionMethods;
 using ProjectHermes.Common.Representations;
-using ProjectHermes.Common.Representations.BreastfeedingSession;
 using ProjectHermes.Common.Representations.DailyChildEvent.SubEvents;
 using ProjectHermes.Common.Representations.DailyGeneralEvent.SubEvents;
 using ProjectHermes.Common.Representations.Enums;
@@ -26,7 +25,7 @@ namespace ProjectHermes.Services.Export
             // throw for a duplicate key.
             IDictionary<string, string> dictionaryData = new Dictionary<string, string>();
 
-            if (subEvent.State == RepresentationState.Enabled)
+            if (subEvent.State == RepresentationState.Active)
             {
                 // The logged date column is always added first, followed by the event's own
                 // fields.
@@ -46,7 +45,7 @@ namespace ProjectHermes.Services.Export
         {
             IDictionary<string, string> dictionaryData = new Dictionary<string, string>();
 
-            if (subEvent.State == RepresentationState.Enabled)
+            if (subEvent.State == RepresentationState.Active)
             {
                 dictionaryData.Add(MobileResources.ExportLoggedDateColumn, FormatDate(subEvent.LoggedDate));
                 // The header includes the unit name and the value is rounded to 2 places in that
@@ -67,7 +66,7 @@ namespace ProjectHermes.Services.Export
             IDictionary<string, string> dictionaryData = new Dictionary<string, string>();
 
             // Feeds still in progress are left out because their durations are not final yet.
-            if (subEvent.State == RepresentationState.Enabled &&
+            if (subEvent.State == RepresentationState.Active &&
                 !subEvent.IsInProgress)
             {
                 dictionaryData.Add(MobileResources.ExportLoggedDateColumn, FormatDate(subEvent.LoggedDate));
@@ -87,7 +86,7 @@ namespace ProjectHermes.Services.Export
         {
             IDictionary<string, string> dictionaryData = new Dictionary<string, string>();
 
-            if (subEvent.State == RepresentationState.Enabled)
+            if (subEvent.State == RepresentationState.Active)
             {
                 dictionaryData.Add(MobileResources.ExportLoggedDateColumn, FormatDate(subEvent.LoggedDate));
                 dictionaryData.Add(MobileResources.ExportDiaperStateColumn, subEvent.DiaperState.ToReadableString());
@@ -103,7 +102,7 @@ namespace ProjectHermes.Services.Export
         {
             IDictionary<string, string> dictionaryData = new Dictionary<string, string>();
 
-            if (subEvent.State == RepresentationState.Enabled)
+            if (subEvent.State == RepresentationState.Active)
             {
                 dictionaryData.Add(MobileResources.ExportLoggedDateColumn, FormatDate(subEvent.LoggedDate));
                 dictionaryData.Add(MobileResources.ExportFoodColumn, subEvent.Food);
@@ -119,7 +118,7 @@ namespace ProjectHermes.Services.Export
         {
             IDictionary<string, string> dictionaryData = new Dictionary<string, string>();
 
-            if (subEvent.State == RepresentationState.Enabled)
+            if (subEvent.State == RepresentationState.Active)
             {
                 dictionaryData.Add(MobileResources.ExportLoggedDateColumn, FormatDate(subEvent.LoggedDate));
                 dictionaryData.Add(string.Format(MobileResources.ExportHeadCircumference, preferredLengthMeasurement.GetDescription()), subEvent.HeadCircumference.ToPreferredLength(preferredLengthMeasurement, 2).ToString(CultureInfo.CurrentCulture));
@@ -135,7 +134,7 @@ namespace ProjectHermes.Services.Export
         {
             IDictionary<string, string> dictionaryData = new Dictionary<string, string>();
 
-            if (subEvent.State == RepresentationState.Enabled)
+            if (subEvent.State == RepresentationState.Active)
             {
                 dictionaryData.Add(MobileResources.ExportLoggedDateColumn, FormatDate(subEvent.LoggedDate));
                 dictionaryData.Add(string.Format(MobileResources.ExportHeightColumn, preferredLengthMeasurement.GetDescription()), subEvent.Height.ToPreferredLength(preferredLengthMeasurement, 2).ToString(CultureInfo.CurrentCulture));
@@ -151,7 +150,7 @@ namespace ProjectHermes.Services.Export
         {
             IDictionary<string, string> dictionaryData = new Dictionary<string, string>();
 
-            if (subEvent.State == RepresentationState.Enabled)
+            if (subEvent.State == RepresentationState.Active)
             {
                 dictionaryData.Add(MobileResources.ExportLoggedDateColumn, FormatDate(subEvent.LoggedDate));
                 dictionaryData.Add(MobileResources.ExportMedicineColumn, subEvent.Medicine);
@@ -167,7 +166,7 @@ namespace ProjectHermes.Services.Export
         {
             IDictionary<string, string> dictionaryData = new Dictionary<string, string>();
 
-            if (subEvent.State == RepresentationState.Enabled)
+            if (subEvent.State == RepresentationState.Active)
             {
                 dictionaryData.Add(MobileResources.ExportLoggedDateColumn, FormatDate(subEvent.LoggedDate));
                 dictionaryData.Add(string.Format(MobileResources.ExportPumpLeftBreastColumn, preferredVolumeMeasurement.GetDescription()), subEvent.LeftBreastAmount.ToPreferredVolume(preferredVolumeMeasurement, 2).ToString(CultureInfo.CurrentCulture));
@@ -185,7 +184,7 @@ namespace ProjectHermes.Services.Export
             IDictionary<string, string> dictionaryData = new Dictionary<string, string>();
 
             // Sleeps still in progress are left out because their duration is not final yet.
-            if (subEvent.State == RepresentationState.Enabled &&
+            if (subEvent.State == RepresentationState.Active &&
                 !subEvent.IsInProgress)
             {
                 dictionaryData.Add(MobileResources.ExportLoggedDateColumn, FormatDate(subEvent.LoggedDate));
@@ -202,7 +201,7 @@ namespace ProjectHermes.Services.Export
         {
             IDictionary<string, string> dictionaryData = new Dictionary<string, string>();
 
-            if (subEvent.State == RepresentationState.Enabled)
+            if (subEvent.State == RepresentationState.Active)
             {
                 dictionaryData.Add(MobileResources.ExportLoggedDateColumn, FormatDate(subEvent.LoggedDate));
                 dictionaryData.Add(string.Format(MobileResources.ExportTemperatureColumn, preferredTemperatureMeasurement.GetDescription()), subEvent.Temperature.ToPreferredTemperature(preferredTemperatureMeasurement, 2).ToString(CultureInfo.CurrentCulture));
@@ -218,7 +217,7 @@ namespace ProjectHermes.Services.Export
         {
             IDictionary<string, string> dictionaryData = new Dictionary<string, string>();
 
-            if (subEvent.State == RepresentationState.Enabled)
+            if (subEvent.State == RepresentationState.Active)
             {
                 dictionaryData.Add(MobileResources.ExportLoggedDateColumn, FormatDate(subEvent.LoggedDate));
                 dictionaryData.Add(string.Format(MobileResources.ExportWeightColumn, preferredWeightMeasurement.GetDescription()), subEvent.Weight.ToPreferredWeight(preferredWeightMeasurement, 2).ToString(CultureInfo.CurrentCulture));

@@ -22,14 +22,14 @@ namespace ProjectHermes.Services.InAppPurchase
             string purchaseToken,
             bool isRestorePurchase)
         {
-            // Platforms other than Android and iOS are sent as Undefined, and the server decides
+            // Platforms other than Android and iOS are sent as Unknown, and the server decides
             // how to handle that.
             var operatingSystem = Xamarin.Essentials.DeviceInfo.Platform ==
                                   DevicePlatform.Android
                 ? OperatingSystem.Android
                 : DeviceInfo.Platform.Equals(DevicePlatform.iOS)
                     ? OperatingSystem.iOS
-                    : OperatingSystem.Undefined;
+                    : OperatingSystem.Unknown;
 
             // Anonymous users send an empty profile id, so the purchase is checked without being
             // tied to an account.
@@ -65,7 +65,7 @@ namespace ProjectHermes.Services.InAppPurchase
                 ? OperatingSystem.Android
                 : DeviceInfo.Platform.Equals(DevicePlatform.iOS)
                     ? OperatingSystem.iOS
-                    : OperatingSystem.Undefined;
+                    : OperatingSystem.Unknown;
 
             var purchaseType = productId.ToInAppProduct().DetermineType();
 

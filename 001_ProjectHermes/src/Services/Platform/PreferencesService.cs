@@ -41,7 +41,7 @@ namespace ProjectHermes.Services.Platform
 
         public void ResetLastSyncDate()
         {
-            LastSyncDate = Constants.Date.MinimumSyncDate;
+            LastSyncDate = Common.Constants.Date.MinimumSyncDate;
         }
 
         public DateTimeOffset LastSyncDate
@@ -50,16 +50,16 @@ namespace ProjectHermes.Services.Platform
             {
                 // When the key is unset, the default is the current time, so a fresh install reads
                 // as already synced now rather than at the minimum date.
-                var lastSynDateString = Preferences.Get(LastSyncDateSetting, SystemTime.UtcNow.ToString(Constants.Formats.StandardDateTimeFormat, CultureInfo.InvariantCulture));
+                var lastSynDateString = Preferences.Get(LastSyncDateSetting, SystemTime.UtcNow.ToString(Common.Constants.Formats.StandardDateTimeFormat, CultureInfo.InvariantCulture));
                 var result = DateTimeOffset.TryParse(lastSynDateString, out var lastSyncDate);
                 if (!result)
                 {
                     Log.Logger.Debug("Preferences Service - Resetting LastSyncDate - {lastSynDateString}", lastSynDateString);
                 }
                 // A stored value that cannot be parsed falls back to the minimum sync date.
-                return result ? lastSyncDate : Constants.Date.MinimumSyncDate;
+                return result ? lastSyncDate : Common.Constants.Date.MinimumSyncDate;
             }
-            set => Preferences.Set(LastSyncDateSetting, value.ToString(Constants.Formats.StandardDateTimeFormat, CultureInfo.InvariantCulture));
+            set => Preferences.Set(LastSyncDateSetting, value.ToString(Common.Constants.Formats.StandardDateTimeFormat, CultureInfo.InvariantCulture));
         }
 
         public string SelectedChildId
@@ -83,31 +83,31 @@ namespace ProjectHermes.Services.Platform
         {
             // An unset value reads as the default shown here. An int stored for a member that no
             // longer exists is cast without any check.
-            get => (UnitOfMeasureVolume)Preferences.Get(UnitOfMeasureVolumeSetting, (int)UnitOfMeasureVolume.Oz_US);
+            get => (UnitOfMeasureVolume)Preferences.Get(UnitOfMeasureVolumeSetting, (int)UnitOfMeasureVolume.FluidOunce);
             set => Preferences.Set(UnitOfMeasureVolumeSetting, (int)value);
         }
 
         public UnitOfMeasureLength UnitOfMeasureLength
         {
-            get => (UnitOfMeasureLength)Preferences.Get(UnitOfMeasureLengthSetting, (int)UnitOfMeasureLength.In);
+            get => (UnitOfMeasureLength)Preferences.Get(UnitOfMeasureLengthSetting, (int)UnitOfMeasureLength.Inch);
             set => Preferences.Set(UnitOfMeasureLengthSetting, (int)value);
         }
 
         public UnitOfMeasureWeight UnitOfMeasureWeight
         {
-            get => (UnitOfMeasureWeight)Preferences.Get(UnitOfMeasureWeightSetting, (int)UnitOfMeasureWeight.Oz);
+            get => (UnitOfMeasureWeight)Preferences.Get(UnitOfMeasureWeightSetting, (int)UnitOfMeasureWeight.PoundAndOunce);
             set => Preferences.Set(UnitOfMeasureWeightSetting, (int)value);
         }
 
         public UnitOfMeasureTemperature UnitOfMeasureTemperature
         {
-            get => (UnitOfMeasureTemperature)Preferences.Get(UnitOfMeasureTemperatureSetting, (int)UnitOfMeasureTemperature.F);
+            get => (UnitOfMeasureTemperature)Preferences.Get(UnitOfMeasureTemperatureSetting, (int)UnitOfMeasureTemperature.Fahrenheit);
             set => Preferences.Set(UnitOfMeasureTemperatureSetting, (int)value);
         }
 
         public SupportedLanguages Language
         {
-            get => (SupportedLanguages)Preferences.Get(LanguageSetting, (int)SupportedLanguages.en_GB);
+            get => (SupportedLanguages)Preferences.Get(LanguageSetting, (int)SupportedLanguages.English);
             set
             {
                 Preferences.Set(LanguageSetting, (int)value);
@@ -128,7 +128,7 @@ namespace ProjectHermes.Services.Platform
             {
                 // The unset default is one minute ago, and an unparsable value reads as now.
                 // Either way the 5-day review wait starts from the present.
-                var lastReviewPromptDate = Preferences.Get(LastReviewPromptDateSetting, SystemTime.UtcNow.AddMinutes(-1).ToString(Constants.Formats.StandardDateTimeFormat, CultureInfo.InvariantCulture));
+                var lastReviewPromptDate = Preferences.Get(LastReviewPromptDateSetting, SystemTime.UtcNow.AddMinutes(-1).ToString(Common.Constants.Formats.StandardDateTimeFormat, CultureInfo.InvariantCulture));
                 var result = DateTimeOffset.TryParse(lastReviewPromptDate, out var lastSyncDate);
                 if (!result)
                 {
@@ -136,7 +136,7 @@ namespace ProjectHermes.Services.Platform
                 }
                 return result ? lastSyncDate : SystemTime.UtcNow;
             }
-            set => Preferences.Set(LastReviewPromptDateSetting, value.ToString(Constants.Formats.StandardDateTimeFormat, CultureInfo.InvariantCulture));
+            set => Preferences.Set(LastReviewPromptDateSetting, value.ToString(Common.Constants.Formats.StandardDateTimeFormat, CultureInfo.InvariantCulture));
         }
 
         public string PendingPayments

@@ -2,8 +2,7 @@ using System;
 using System.Threading;
 using System.Threading.Tasks;
 using Serilog;
-using ProjectHermes.Common.Messages.PushNotificationRegister;
-using ProjectHermes.Common.Messages.PushNotificationUnregister;
+using ProjectHermes.Common.Messages;
 using ProjectHermes.Database;
 using ProjectHermes.Rest.Services;
 using ProjectHermes.Services.Platform;
@@ -59,7 +58,7 @@ namespace ProjectHermes.Services.PushNotification
                 // that is not blank. If any of these is missing, the flag stays set.
                 if (_authenticationManager.IsLoggedIn && profileTask.Result.HasPremiumAccess && profileTask.Result.IsLinkedAccount && !string.IsNullOrWhiteSpace(tokenTask.Result))
                 {
-                    await _pushNotificationApiService.Value.Register(new Request(_preferencesService.DeviceId, tokenTask.Result, operatingSystem));
+                    await _pushNotificationApiService.Value.Register(new PushNotificationRegister.Request(_preferencesService.DeviceId, tokenTask.Result, operatingSystem));
                     _preferencesService.SyncPushNotificationToken = false;
                     Log.Debug("Push Notification Token Sync Service - Registered {DeviceId}", _preferencesService.DeviceId);
                 }
@@ -86,7 +85,7 @@ namespace ProjectHermes.Services.PushNotification
                 // is cleared either way so no later registration runs.
                 if (_authenticationManager.IsLoggedIn && profile.HasPremiumAccess)
                 {
-                    await _pushNotificationApiService.Value.Unregister(new Request(_preferencesService.DeviceId));
+                    await _pushNotificationApiService.Value.Unregister(new PushNotificationUnregister.Request(_preferencesService.DeviceId));
                 }
 
                 

@@ -1,5 +1,5 @@
 using DryIoc;
-using ProjectHermes.Common.Messages.ClientSync;
+using static ProjectHermes.Common.Messages.ClientSync;
 using ProjectHermes.Common.Representations.Child;
 using ProjectHermes.Common.Representations.Profile;
 using ProjectHermes.Database;

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using DryIoc;
-using ProjectHermes.Common.Messages.ProfileSync;
+using static ProjectHermes.Common.Messages.ProfileSync;
 using ProjectHermes.Common.Representations.Enums;
 using ProjectHermes.Common.Representations.Profile;
 using ProjectHermes.Database;

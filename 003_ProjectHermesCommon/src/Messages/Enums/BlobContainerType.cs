@@ -7,5 +7,6 @@ namespace ProjectHermes.Common.Messages.Enums
         /// </summary>
         Unknown = 0,
         Photos = 1,
+        Profile = 2,
     }
 }

@@ -2,7 +2,6 @@ using PropertyChanged;
 using System;
 using System.Text.Json.Serialization;
 using Humanizer;
-using Humanizer.Localisation;
 using LiteDB;
 using ProjectHermes.Common.Representations.DailyChildEvent.SubEvents;
 using ProjectHermes.Common.Representations.DailyGeneralEvent.SubEvents;

@@ -1,6 +1,6 @@
 using System.Threading.Tasks;
 
-using ProjectHermes.Common.Messages.CreateBlobWriteSignature;
+using static ProjectHermes.Common.Messages.CreateBlobWriteSignature;
 using ProjectHermes.Common.Messages.Enums;
 using ProjectHermes.Rest.Services;
 
