@@ -137,7 +137,7 @@ namespace ProjectHermes.Features.Children
 
                 var childrenTask = _childRepository.RetrieveActiveChildrenForAccount(_preferencesService.ActiveAccountId);
 
-                var accessTokenTask = _blobSignatureApiService.GetBlobReadAccessSignature(BlobContainerType.Children);
+                var accessTokenTask = _blobSignatureApiService.GetBlobReadAccessSignature(BlobContainerType.Profile);
 
                 // Both requests run at once; if either fails the exception leaves the method, so
                 // neither token nor list is updated, but the finally block still clears IsBusy.

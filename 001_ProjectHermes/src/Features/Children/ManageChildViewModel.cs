@@ -101,7 +101,7 @@ namespace ProjectHermes.Features.Children
             }
         }
 
-        private Gender _gender = Gender.Girl;
+        private Gender _gender = Gender.Female;
         public Gender Gender
         {
             get => _gender;
@@ -123,10 +123,10 @@ namespace ProjectHermes.Features.Children
         /// Only the selected gender gets the coloured image. The other one uses a themed disabled
         /// variant named after the preferred theme.
         /// </summary>
-        public string BoyImageSource => "resource://ProjectHermes.Resources.SVG." + (Gender == Gender.Boy
+        public string BoyImageSource => "resource://ProjectHermes.Resources.SVG." + (Gender == Gender.Male
             ? "Image.BoyColoured.svg"
             : $"Image.BoyDisabled.{_themeHelper.PreferredTheme}.svg");
-        public string GirlImageSource => "resource://ProjectHermes.Resources.SVG." + (Gender == Gender.Girl
+        public string GirlImageSource => "resource://ProjectHermes.Resources.SVG." + (Gender == Gender.Female
             ? "Image.GirlColoured.svg"
             : $"Image.GirlDisabled.{_themeHelper.PreferredTheme}.svg");
 
@@ -245,7 +245,7 @@ namespace ProjectHermes.Features.Children
 
             // Fire-and-forget fetch of the avatar read signature, so the constructor does not wait
             // on the network. SASToken stays empty until the fetch completes.
-            TaskMonitor.Create(async () => SASToken = await _blobSignatureApiService.GetBlobReadAccessSignature(BlobContainerType.SmallChildAvatar));
+            TaskMonitor.Create(async () => SASToken = await _blobSignatureApiService.GetBlobReadAccessSignature(BlobContainerType.Profile));
         }
 
         /// <summary>
@@ -296,7 +296,7 @@ namespace ProjectHermes.Features.Children
             IsUploading = true;
             // The read signature is refreshed for every photo pick so it is current for the newly
             // uploaded image. Like the constructor's fetch, it is not awaited.
-            TaskMonitor.Create(async () => SASToken = await _blobSignatureApiService.GetBlobReadAccessSignature(BlobContainerType.SmallChildAvatar));
+            TaskMonitor.Create(async () => SASToken = await _blobSignatureApiService.GetBlobReadAccessSignature(BlobContainerType.Profile));
             string uploadedImage = await _photoUploadService.UploadPhotoFromGallery(CancellationToken.None);
 
             // An empty or whitespace result, such as a cancelled pick, keeps the current photo

@@ -84,9 +84,9 @@ namespace ProjectHermes.Features.Children.Managers
             // been deleted.
             await UpdateSelectedChildIfDeleted(child);
 
-            var dailyChildEventsTask = _dailyChildEventRepository.DeleteEventsForChild(child.Id, profile.FullName);
+            var dailyChildEventsTask = _dailyChildEventRepository.DeleteEventsForChild(child.ChildId, profile.FullName);
             var createChildTask = _childRepository.CreateOrUpdate(child);
-            var deleteChildReminderTask = _childReminderRepository.Delete(child.Id);
+            var deleteChildReminderTask = _childReminderRepository.DeleteForChild(child.ChildId);
 
             await Task.WhenAll(createChildTask, dailyChildEventsTask, deleteChildReminderTask).ConfigureAwait(false);
 
