@@ -1,6 +1,3 @@
-using ProjectHermes.Common.Infrastructure;
-using ProjectHermes.Features.MainNavigation;
-using VelriVik.Mobile.Common.Shared.Infrastructure.Extensions;
 using VelriVik.Mobile.Common.Shared.Infrastructure.MVVM;
 using Xamarin.Forms.Xaml;
 
