@@ -90,7 +90,7 @@ namespace ProjectHermes.Features.Settings.ExportData
         /// </summary>
         private readonly Child _allChild = new Child("", "",
                                                      MobileResources.AllChildren,
-                                                     Common.Representations.Enums.Gender.Female,
+                                                     ProjectHermes.Common.Representations.Enums.Gender.Female,
                                                      SystemTime.UtcNow.Date, false);
 
         private Profile _profile = new Profile();

@@ -1,7 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using Acr.UserDialogs;
-using ProjectHermes.Common.Messages.LinkAccount;
+using static ProjectHermes.Common.Messages.LinkAccount;
 using ProjectHermes.Database;
 using ProjectHermes.Features.Login;
 using ProjectHermes.Resources;

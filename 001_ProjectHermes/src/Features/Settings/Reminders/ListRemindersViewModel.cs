@@ -45,8 +45,8 @@ namespace ProjectHermes.Features.Settings.Reminders
         #endregion
 
         #region Bindable Properties
-        ObservableCollection<Common.Representations.Child.Child> _Children = new ObservableCollection<Common.Representations.Child.Child>();
-        public ObservableCollection<Common.Representations.Child.Child> Children
+        ObservableCollection<ProjectHermes.Common.Representations.Child.Child> _Children = new ObservableCollection<ProjectHermes.Common.Representations.Child.Child>();
+        public ObservableCollection<ProjectHermes.Common.Representations.Child.Child> Children
         {
             get => _Children;
             set
@@ -61,8 +61,8 @@ namespace ProjectHermes.Features.Settings.Reminders
             }
         }
 
-        Common.Representations.Child.Child _SelectedChild = new Common.Representations.Child.Child();
-        public Common.Representations.Child.Child SelectedChild
+        ProjectHermes.Common.Representations.Child.Child _SelectedChild = new ProjectHermes.Common.Representations.Child.Child();
+        public ProjectHermes.Common.Representations.Child.Child SelectedChild
         {
             get => _SelectedChild;
             set
@@ -141,7 +141,7 @@ namespace ProjectHermes.Features.Settings.Reminders
             TaskMonitor.Create(async () => await LoadReminders().ConfigureAwait(false));
             TaskMonitor.Create(async () =>
             {
-                var token = await blobSignatureApiService.GetBlobReadAccessSignature(BlobContainerType.articles);
+                var token = await blobSignatureApiService.GetBlobReadAccessSignature(BlobContainerType.Profile);
                 SASToken = token;
             });
         }
@@ -162,7 +162,7 @@ namespace ProjectHermes.Features.Settings.Reminders
 
             MainThread.BeginInvokeOnMainThread(() =>
             {
-                Children = new ObservableCollection<Common.Representations.Child.Child>(children);
+                Children = new ObservableCollection<ProjectHermes.Common.Representations.Child.Child>(children);
                 // Falls back to the first child when the stored selection is not among the active
                 // children.
                 SelectedChild = Children.FirstOrDefault(x => x.ChildId == _preferencesService.SelectedChildId) ?? Children.FirstOrDefault();
@@ -244,7 +244,7 @@ namespace ProjectHermes.Features.Settings.Reminders
             base.ViewIsAppearing(sender, e);
             // Subscribed only while visible. It is removed on disappearing so repeated appearances
             // don't stack handlers.
-            _messagingCenter.Subscribe<PreferencesService>(this, nameof(PreferencesService.SelectedChildChanged), (service) =>
+            _messagingCenter.Subscribe<PreferencesService>(this, Constants.Messages.SelectedChildChanged, (service) =>
             {
                 ChangeReminders();
             });
@@ -253,7 +253,7 @@ namespace ProjectHermes.Features.Settings.Reminders
         protected override async void ViewIsDisappearing(object sender, EventArgs e)
         {
             base.ViewIsDisappearing(sender, e);
-            _messagingCenter.Unsubscribe<PreferencesService>(this, nameof(PreferencesService.SelectedChildChanged));
+            _messagingCenter.Unsubscribe<PreferencesService>(this, Constants.Messages.SelectedChildChanged);
 
             // Looks up the record by the stored selected child id, not by SelectedChild.
             var childReminder = _childReminders.FirstOrDefault(x => x.ChildId == _preferencesService.SelectedChildId);
