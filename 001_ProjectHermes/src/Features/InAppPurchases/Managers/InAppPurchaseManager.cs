@@ -21,6 +21,7 @@ using ProjectHermes.Services.InAppPurchase;
 using ProjectHermes.Infrastructure.ExtensionMethods;
 using Serilog;
 using ProjectHermes.Services.Platform;
+using PurchaseState = Plugin.InAppBilling.PurchaseState;
 
 namespace ProjectHermes.Features.InAppPurchases.Managers
 {
@@ -89,7 +90,7 @@ namespace ProjectHermes.Features.InAppPurchases.Managers
                 var inAppPurchaseVerificationResponse = await _inAppPurchaseApiService.Value.VerifyInAppPurchase(inAppPurchaseValidationRequest).ConfigureAwait(false);
                 if (inAppPurchaseVerificationResponse?.Response?.IsValid == true)
                 {
-                    activeProfile.AccountType = AccountType.PaidUser;
+                    activeProfile.AccountType = AccountType.Paid;
                     var profileUpdateTask = _profileRepository.Update(activeProfile);
                     var notificationTask = SaveiOSPurchaseTokens(currentPurchase.ProductId, currentPurchase.Id, currentPurchase.PurchaseToken);
                     await Task.WhenAll(notificationTask, profileUpdateTask).ConfigureAwait(false);
@@ -126,7 +127,7 @@ namespace ProjectHermes.Features.InAppPurchases.Managers
 
             if (_inAppProductIds.Contains(currentPurchase.ProductId) && _validPurchaseStates.Contains(currentPurchase.State))
             {
-                activeProfile.AccountType = AccountType.PaidUser;
+                activeProfile.AccountType = AccountType.Paid;
                 await _profileRepository.Update(activeProfile).ConfigureAwait(false);
                 _messagingCenter.Send(this, "AccountUpgraded");
                 Log.Information("In App Purchase - Successful - ProductId : {ProductId} ProductType : {ProductType}", productId, productId.ToInAppProduct().DetermineType().Humanize());
@@ -166,7 +167,7 @@ namespace ProjectHermes.Features.InAppPurchases.Managers
                         return;
                     }
 
-                    activeProfile.AccountType = AccountType.PaidUser;
+                    activeProfile.AccountType = AccountType.Paid;
                     await _profileRepository.Update(activeProfile).ConfigureAwait(false);
                     await _inAppPurchaseService.Value.AcknowledgePurchase(pendingPurchase.PurchaseToken).ConfigureAwait(false);
                     existingPendingPayments.Remove(pendingPurchase.ProductId);
