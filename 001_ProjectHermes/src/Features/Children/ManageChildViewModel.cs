@@ -348,7 +348,7 @@ namespace ProjectHermes.Features.Children
             if (shouldDelete)
             {
                 await _childManager.DeleteChild(_existingChild);
-                await NavigationService.NavigateBack(true);
+                await NavigationService.NavigateBack(result: true);
             }
 
             MainThread.BeginInvokeOnMainThread(() => IsBusy = false);
@@ -366,7 +366,7 @@ namespace ProjectHermes.Features.Children
                 await NavigationService.NavigateTo<OnboardingSettingsViewModel>();
             }
             else
-                await NavigationService.NavigateBack(true);
+                await NavigationService.NavigateBack(result: true);
         }
     }
 }

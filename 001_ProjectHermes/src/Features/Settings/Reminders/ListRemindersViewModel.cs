@@ -1,5 +1,6 @@
 using ProjectHermes.Database;
 using ProjectHermes.Database.Entities.Notifications;
+using ProjectHermes.Infrastructure.Notifications;
 using ProjectHermes.Rest.Services;
 using ProjectHermes.Services.Platform;
 using VelriVik.Common.TaskMonitor;
@@ -35,6 +36,7 @@ namespace ProjectHermes.Features.Settings.Reminders
         private readonly IPreferencesService _preferencesService;
         private readonly IDailyChildEventRepository _dailyChildEventRepository;
         private readonly IDailyGeneralEventRepository _dailyGeneralEventRepository;
+        private readonly ILocalNotificationScheduler _localNotificationScheduler;
         #endregion
 
         #region Properties
@@ -127,7 +129,8 @@ namespace ProjectHermes.Features.Settings.Reminders
             IMessagingCenter messagingCenter,
             IPreferencesService preferencesService,
             IDailyChildEventRepository dailyChildEventRepository,
-            IDailyGeneralEventRepository dailyGeneralEventRepository) : base(navigationService)
+            IDailyGeneralEventRepository dailyGeneralEventRepository,
+            ILocalNotificationScheduler localNotificationScheduler) : base(navigationService)
         {
             _childReminderRepository = childReminderRepository;
             _childRepository = childRepository;
@@ -135,6 +138,7 @@ namespace ProjectHermes.Features.Settings.Reminders
             _preferencesService = preferencesService;
             _dailyChildEventRepository = dailyChildEventRepository;
             _dailyGeneralEventRepository = dailyGeneralEventRepository;
+            _localNotificationScheduler = localNotificationScheduler;
 
             // Both loads start here without being awaited, so the lists and the token fill in
             // after construction.
@@ -263,6 +267,15 @@ namespace ProjectHermes.Features.Settings.Reminders
                 // before it is saved.
                 childReminder.LocalReminders = LocalReminders;
                 await _childReminderRepository.CreateOrUpdate(childReminder).ConfigureAwait(false);
+
+                // A reminder switched on schedules its notification; one switched off cancels it.
+                foreach (var localReminder in childReminder.LocalReminders)
+                {
+                    if (localReminder.IsEnabled)
+                        await _localNotificationScheduler.ScheduleForNewSubEvent(localReminder.SubEventType, childReminder.ChildId).ConfigureAwait(false);
+                    else
+                        _localNotificationScheduler.CancelNotification(localReminder.SubEventType, childReminder.ChildId);
+                }
             }
         }
         #endregion
