@@ -1,6 +1,7 @@
-// Stand-in for Xamarin.Forms.Platform.Android: FormsAppCompatActivity, which hosts a Forms Application and passes the activity's lifecycle and back button to it.
+// Stand-in for Xamarin.Forms.Platform.Android: FormsAppCompatActivity, which hosts a Forms Application and passes the activity's lifecycle, app links and back button to it.
 using System;
 using System.Linq;
+using Android.Content;
 using AndroidX.AppCompat.App;
 
 namespace Xamarin.Forms.Platform.Android
@@ -45,6 +46,19 @@ namespace Xamarin.Forms.Platform.Android
             base.OnStop();
             _stopped = true;
             _application?.SendSleep();
+        }
+
+        /// <summary>
+        /// A link the activity is opened with (a view intent with data) reaches the app as an app
+        /// link request.
+        /// </summary>
+        protected internal override void OnNewIntent(Intent intent)
+        {
+            base.OnNewIntent(intent);
+            if (intent?.Action == Intent.ActionView && intent.Data != null)
+            {
+                _application?.SendOnAppLinkRequestReceived(new Uri(intent.Data.ToString()));
+            }
         }
 
         /// <summary>
