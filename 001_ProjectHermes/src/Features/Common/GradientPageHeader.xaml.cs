@@ -1,5 +1,4 @@
 using Humanizer;
-using VelriVik.Mobile.Common.Shared.Extension;
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -7,7 +7,6 @@ using System.Threading.Tasks.Sources;
 using System.Windows.Input;
 using Acr.UserDialogs;
 using DryIoc;
-using ProjectHermes.Common.Extensions;
 using ProjectHermes.Common.Messages.Enums;
 using ProjectHermes.Common.Representations.Child;
 using ProjectHermes.Common.Representations.DailyChildEvent.SubEvents;
@@ -24,13 +23,11 @@ using ProjectHermes.Rest.Services;
 using ProjectHermes.Services.Platform;
 using ProjectHermes.Services.Reviews;
 using ProjectHermes.Services.Sync;
-using ProjectHermes.Styles.Animations;
 using Serilog;
 using VelriVik.Common.ExtensionMethods;
 using VelriVik.Common.TaskMonitor;
 using VelriVik.Mobile.Auth.Common.Shared.Services.Authentication;
 using VelriVik.Mobile.Common.Shared.Infrastructure.MVVM;
-using VelriVik.Mobile.InAppPurchase.Common.Shared.Models;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Child = ProjectHermes.Common.Representations.Child.Child;
@@ -272,7 +269,7 @@ namespace ProjectHermes.Features.Home
             TaskMonitor.Create(async () =>
             {
                 // Load the sas token
-                var sasToken = await blobSignatureApiService.GetBlobReadAccessSignature(BlobContainerType.ChildImages);
+                var sasToken = await blobSignatureApiService.GetBlobReadAccessSignature(BlobContainerType.Profile);
                 
                 // Store the result
                 SASToken = sasToken;

@@ -100,7 +100,7 @@ namespace ProjectHermes.Features.Common.Images
             {
                 var service = App.Container.Resolve<IBlobSignatureApiService>();
                 SASToken = await service.GetBlobReadAccessSignature(
-                    ProjectHermes.Common.Messages.Enums.BlobContainerType.Structured);
+                    ProjectHermes.Common.Messages.Enums.BlobContainerType.Profile);
             });
 
             _photoUploadService = App.Container.Resolve<IPhotoUploadService>();

@@ -43,7 +43,7 @@ namespace ProjectHermes.Features.Common.Images
             // page must cope until it arrives.
             VelriVik.Common.TaskMonitor.TaskMonitor.Create(async () =>
             {
-                var result = await blobSignatureApiService.GetBlobReadAccessSignature(BlobContainerType.ProfileImages);
+                var result = await blobSignatureApiService.GetBlobReadAccessSignature(BlobContainerType.Profile);
                 // Setting this re-raises Images and CloseCommand so bindings that build image
                 // addresses from the token refresh once it is known.
                 this.SASToken = result;

@@ -99,7 +99,7 @@ namespace ProjectHermes.Features.Home.Managers
             
             TaskMonitor.Create(() =>
             {
-                return _blobSignatureApiService.Value.RefreshBlobReadAccessToken(BlobContainerType.PhotoTag);
+                return _blobSignatureApiService.Value.RefreshBlobReadAccessToken(BlobContainerType.Profile);
             });
         }
 

@@ -22,6 +22,7 @@ using VelriVik.Mobile.Common.Shared.Infrastructure.MVVM;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using ProjectHermes.Resources;
+using MessengerKeys = ProjectHermes.Constants.Messages;
 
 namespace ProjectHermes.Features.Home.Summary
 {

@@ -30,7 +30,7 @@ namespace ProjectHermes.Features.Home.Timeline
             base.OnAppearing();
             // Subscribes only while the page is visible, so a scroll message never reaches a page
             // that is off screen.
-            App.Container.Resolve<IMessagingCenter>().Subscribe<TimelineViewModel, ScrollToTimelineDateMessage>(this, "ScrollToTimelineDate", (model, message) => { this.ScrollToDate(message.Date); });
+            App.Container.Resolve<IMessagingCenter>().Subscribe<FilteredTimelineViewModel, ScrollToTimelineDateMessage>(this, "ScrollToTimelineDate", (model, message) => { this.ScrollToDate(message.Date); });
         }
 
         protected override void OnDisappearing()
@@ -38,16 +38,16 @@ namespace ProjectHermes.Features.Home.Timeline
             base.OnDisappearing();
             // Pairs with the subscription in OnAppearing, so repeated appearances never stack
             // duplicate handlers.
-            App.Container.Resolve<IMessagingCenter>().Unsubscribe<TimelineViewModel, ScrollToTimelineDateMessage>(this, "ScrollToTimelineDate");
+            App.Container.Resolve<IMessagingCenter>().Unsubscribe<FilteredTimelineViewModel, ScrollToTimelineDateMessage>(this, "ScrollToTimelineDate");
         }
 
         void ScrollToDate(DateTime date)
         {
-            if (this.BindingContext is TimelineViewModel model)
+            if (this.BindingContext is FilteredTimelineViewModel model)
             {
                 // The time part of the requested date is dropped, so any moment of that day
                 // matches its summary. If no summary for that day is loaded, nothing scrolls.
-                TimelineDailySummary summary = model.DailySummaries.FirstOrDefault(x => x.Date == date.Date);
+                FilteredTimelineDailySummary summary = model.FilteredSummaries.FirstOrDefault(x => x.Date == date.Date);
                 if (summary != null)
                     this.FilteredEventsCollectionView.ScrollTo(summary, -1, ScrollToPosition.Start, false);
             }

@@ -13,7 +13,6 @@ using VelriVik.Common;
 using VelriVik.Common.Collections;
 using VelriVik.Common.ExtensionMethods;
 using VelriVik.Common.TaskMonitor;
-using VelriVik.Mobile.Common.Shared.Infrastructure.ExtensionMethods;
 using VelriVik.Mobile.Common.Shared.Infrastructure.MVVM;
 using System;
 using System.Collections.Generic;
@@ -197,7 +196,7 @@ namespace ProjectHermes.Features.Home.Timeline
 
             // Runs without being awaited, so SASToken stays empty until the signature call
             // completes. The property change notification refreshes the bindings when it arrives.
-            TaskMonitor.Create(async () => SASToken = await blobSignatureApiService.GetBlobReadAccessSignature(BlobContainerType.PublicImages));
+            TaskMonitor.Create(async () => SASToken = await blobSignatureApiService.GetBlobReadAccessSignature(BlobContainerType.Profile));
             TaskMonitor.Create(async () =>
             {
                 Children = new ObservableCollection<Child>(await childRepository.RetrieveActiveChildrenForAccount(_preferencesService.ActiveAccountId));

@@ -22,7 +22,7 @@ namespace ProjectHermes.Features.Home.Timeline
             // Subscribed on every appearance and removed again in OnViewDisappeared, so only a
             // visible view reacts to scroll requests and repeated appearances do not stack
             // handlers.
-            App.Container.Resolve<IMessagingCenter>(IfUnresolved.Throw).Subscribe<TimelineViewModel, ScrollToTimelineDateMessage>(this, nameof(TimelineViewModel.ScrollToTimelineDate), (model, message) =>
+            App.Container.Resolve<IMessagingCenter>(IfUnresolved.Throw).Subscribe<TimelineViewModel, ScrollToTimelineDateMessage>(this, Constants.Messages.ScrollToTimelineDate, (model, message) =>
             {
                 ScrollToDate(message.Date);
             }, null);
@@ -32,7 +32,7 @@ namespace ProjectHermes.Features.Home.Timeline
 
         protected override void OnViewDisappeared()
         {
-            App.Container.Resolve<IMessagingCenter>(IfUnresolved.Throw).Unsubscribe<TimelineViewModel, ScrollToTimelineDateMessage>(this, nameof(TimelineViewModel.ScrollToTimelineDate));
+            App.Container.Resolve<IMessagingCenter>(IfUnresolved.Throw).Unsubscribe<TimelineViewModel, ScrollToTimelineDateMessage>(this, Constants.Messages.ScrollToTimelineDate);
 
             (BindingContext as TimelineViewModel)?.UnregisterMessageSubscriptions();
         }

@@ -45,41 +45,41 @@ namespace ProjectHermes.Features.Home.Summary.Models
 
 			// Only entries in the Active state count toward any total; wet and covered are flags,
 			// so a nappy that is both counts in each sub-total.
-			int diaperCount = childEventTask.Result.Diapers.Count(x => x.State == Common.Representations.Enums.RepresentationState.Active);
-			int wetDiaperCount = childEventTask.Result.Diapers.Count(x => x.State == Common.Representations.Enums.RepresentationState.Active && x.DiaperState.HasFlag(Common.Representations.Enums.DiaperState.Wet));
-			int coveredDiaperCount = childEventTask.Result.Diapers.Count(x => x.State == Common.Representations.Enums.RepresentationState.Active && x.DiaperState.HasFlag(Common.Representations.Enums.DiaperState.Covered));
+			int diaperCount = childEventTask.Result.Diapers.Count(x => x.State == ProjectHermes.Common.Representations.Enums.RepresentationState.Active);
+			int wetDiaperCount = childEventTask.Result.Diapers.Count(x => x.State == ProjectHermes.Common.Representations.Enums.RepresentationState.Active && x.DiaperState.HasFlag(ProjectHermes.Common.Representations.Enums.DiaperState.Wet));
+			int coveredDiaperCount = childEventTask.Result.Diapers.Count(x => x.State == ProjectHermes.Common.Representations.Enums.RepresentationState.Active && x.DiaperState.HasFlag(ProjectHermes.Common.Representations.Enums.DiaperState.Dirty));
 
-			int bottleCount = childEventTask.Result.Bottles.Count(x => x.State == Common.Representations.Enums.RepresentationState.Active);
+			int bottleCount = childEventTask.Result.Bottles.Count(x => x.State == ProjectHermes.Common.Representations.Enums.RepresentationState.Active);
 			// Volumes are summed in stored units first and converted to the user's unit once.
 			string bottleVolume = childEventTask.Result.Bottles
-				.Where(x => x.State == Common.Representations.Enums.RepresentationState.Active).Sum(x => x.AmountDrunk)
+				.Where(x => x.State == ProjectHermes.Common.Representations.Enums.RepresentationState.Active).Sum(x => x.AmountDrunk)
 				.ToPreferredFormattedVolume(_preferencesService.UnitOfMeasureVolume);
 
-			int feedingCount = childEventTask.Result.Feedings.Count(x => x.State == Common.Representations.Enums.RepresentationState.Active);
-			int medicineCount = childEventTask.Result.Medicines.Count(x => x.State == Common.Representations.Enums.RepresentationState.Active);
-			int bathCount = childEventTask.Result.Baths.Count(x => x.State == Common.Representations.Enums.RepresentationState.Active);
-			int temperatureCount = childEventTask.Result.Temperatures.Count(x => x.State == Common.Representations.Enums.RepresentationState.Active);
+			int feedingCount = childEventTask.Result.Feedings.Count(x => x.State == ProjectHermes.Common.Representations.Enums.RepresentationState.Active);
+			int medicineCount = childEventTask.Result.Medicines.Count(x => x.State == ProjectHermes.Common.Representations.Enums.RepresentationState.Active);
+			int bathCount = childEventTask.Result.Baths.Count(x => x.State == ProjectHermes.Common.Representations.Enums.RepresentationState.Active);
+			int temperatureCount = childEventTask.Result.Temperatures.Count(x => x.State == ProjectHermes.Common.Representations.Enums.RepresentationState.Active);
 			// DefaultIfEmpty keeps Average from throwing when there are no active temperatures;
 			// the single null entry is averaged as 0.
 			string averageTemperature = string.Format(MobileResources.EventSummaryTemperatureAverage,
-				childEventTask.Result.Temperatures.Where(x => x.State == Common.Representations.Enums.RepresentationState.Active)
+				childEventTask.Result.Temperatures.Where(x => x.State == ProjectHermes.Common.Representations.Enums.RepresentationState.Active)
 					.DefaultIfEmpty().Average(x => x?.Temperature ?? 0).ToPreferredFormattedTemperature(_preferencesService.UnitOfMeasureTemperature));
 			// Feeds still in progress are left out of both the count and the total, so only
 			// finished durations are summed.
-			int breastFeedCount = childEventTask.Result.BreastFeedings.Count(x => x.State == Common.Representations.Enums.RepresentationState.Active && x.IsInProgress == false);
+			int breastFeedCount = childEventTask.Result.BreastFeedings.Count(x => x.State == ProjectHermes.Common.Representations.Enums.RepresentationState.Active && x.IsInProgress == false);
 			// The custom "hh" format shows only the hours part, so a total of a day or more loses
 			// its days: 90000 seconds (1 day 1 hour) displays as 01:00:00.
 			string breastFeedDuration = TimeSpan.FromSeconds(childEventTask.Result.BreastFeedings
-				.Where(x => x.State == Common.Representations.Enums.RepresentationState.Active && x.IsInProgress == false)
+				.Where(x => x.State == ProjectHermes.Common.Representations.Enums.RepresentationState.Active && x.IsInProgress == false)
 				.Sum(x => x.LeftBreastDuration + x.RightBreastDuration)).ToString(@"hh\:mm\:ss");
 			// Sleeps still in progress are excluded here as they are for breastfeeds.
-			int sleepCount = childEventTask.Result.Sleeps.Count(x => x.State == Common.Representations.Enums.RepresentationState.Active && x.IsInProgress == false);
+			int sleepCount = childEventTask.Result.Sleeps.Count(x => x.State == ProjectHermes.Common.Representations.Enums.RepresentationState.Active && x.IsInProgress == false);
 			string sleepDuration = TimeSpan.FromSeconds(childEventTask.Result.Sleeps
-				.Where(x => x.State == Common.Representations.Enums.RepresentationState.Active && x.IsInProgress == false).Sum(x => x.Duration)).ToString(@"hh\:mm\:ss");
+				.Where(x => x.State == ProjectHermes.Common.Representations.Enums.RepresentationState.Active && x.IsInProgress == false).Sum(x => x.Duration)).ToString(@"hh\:mm\:ss");
 
 			// Pump totals come from the account's general event, not the child's event.
-			int pumpCount = generalEventTask.Result.Pumps.Count(x => x.State == Common.Representations.Enums.RepresentationState.Active);
-			string pumpVolume = generalEventTask.Result.Pumps.Where(x => x.State == Common.Representations.Enums.RepresentationState.Active)
+			int pumpCount = generalEventTask.Result.Pumps.Count(x => x.State == ProjectHermes.Common.Representations.Enums.RepresentationState.Active);
+			string pumpVolume = generalEventTask.Result.Pumps.Where(x => x.State == ProjectHermes.Common.Representations.Enums.RepresentationState.Active)
 				.Sum(x => x.LeftBreastAmount + x.RightBreastAmount).ToPreferredFormattedVolume(_preferencesService.UnitOfMeasureVolume);
 
 			return new DailySummary(diaperCount, wetDiaperCount, coveredDiaperCount, bottleCount, bottleVolume, feedingCount, medicineCount, temperatureCount, averageTemperature, pumpCount, pumpVolume, breastFeedCount, breastFeedDuration, sleepCount, sleepDuration, bathCount);
@@ -151,15 +151,15 @@ namespace ProjectHermes.Features.Home.Summary.Models
 				// Both flags are tested before either single flag, because the else-if chain stops
 				// at the first match and a single-flag test would otherwise catch the combined
 				// state.
-				if (lastDiaperEvent.DiaperState.HasFlag(Common.Representations.Enums.DiaperState.Covered) && lastDiaperEvent.DiaperState.HasFlag(Common.Representations.Enums.DiaperState.Wet))
+				if (lastDiaperEvent.DiaperState.HasFlag(ProjectHermes.Common.Representations.Enums.DiaperState.Dirty) && lastDiaperEvent.DiaperState.HasFlag(ProjectHermes.Common.Representations.Enums.DiaperState.Wet))
 				{
 					data = "\ue907 \ue906";
 				}
-				else if (lastDiaperEvent.DiaperState.HasFlag(Common.Representations.Enums.DiaperState.Covered))
+				else if (lastDiaperEvent.DiaperState.HasFlag(ProjectHermes.Common.Representations.Enums.DiaperState.Dirty))
 				{
 					data = "\ue906";
 				}
-				else if (lastDiaperEvent.DiaperState.HasFlag(Common.Representations.Enums.DiaperState.Wet))
+				else if (lastDiaperEvent.DiaperState.HasFlag(ProjectHermes.Common.Representations.Enums.DiaperState.Wet))
 				{
 					data = "\ue907";
 				}

@@ -41,7 +41,7 @@ namespace ProjectHermes.Features.Home.Timeline.Common
             // Any state other than the three listed, including dry, falls through to the dry text.
             var diaperState = diaperEvent.DiaperState switch
             {
-                DiaperState.WetAndDirty => MobileResources.DiaperWetAndDirty,
+                DiaperState.Wet | DiaperState.Dirty => MobileResources.DiaperWetAndDirty,
                 DiaperState.Dirty => MobileResources.DiaperDirty,
                 DiaperState.Wet => MobileResources.DiaperWet,
                 _ => MobileResources.DiaperDry

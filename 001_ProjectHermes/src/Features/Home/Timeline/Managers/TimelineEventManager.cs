@@ -77,17 +77,17 @@ namespace ProjectHermes.Features.Home.Timeline.Managers
             {
                 var currentDate = e.LoggedDate.Date;
 
-                // A day key is added even when none of its entries pass the Pending filter, so a
-                // date with only non-pending entries still appears, with an empty list.
+                // A day key is added even when none of its entries pass the Active filter, so a
+                // date with only deleted entries still appears, with an empty list.
                 if (!dailySummaries.ContainsKey(currentDate))
                 {
                     dailySummaries.Add(currentDate, new List<TimelineEvent>());
                 }
 
-                // Only entries in the Pending state become timeline items. Every category below
+                // Only entries in the Active state become timeline items. Every category below
                 // uses the same filter, so any new category should too.
                 e.Bottles
-                    .Where(x => x.State == RepresentationState.Pending)
+                    .Where(x => x.State == RepresentationState.Active)
                     .ToList()
                     .ForEach(x =>
                     {
@@ -95,7 +95,7 @@ namespace ProjectHermes.Features.Home.Timeline.Managers
                     });
 
                 e.Diapers
-                    .Where(x => x.State == RepresentationState.Pending)
+                    .Where(x => x.State == RepresentationState.Active)
                     .ToList()
                     .ForEach(x =>
                     {
@@ -103,7 +103,7 @@ namespace ProjectHermes.Features.Home.Timeline.Managers
                     });
 
                 e.Feedings
-                    .Where(x => x.State == RepresentationState.Pending)
+                    .Where(x => x.State == RepresentationState.Active)
                     .ToList()
                     .ForEach(x =>
                     {
@@ -111,7 +111,7 @@ namespace ProjectHermes.Features.Home.Timeline.Managers
                     });
 
                 e.BreastFeedings
-                    .Where(x => x.State == RepresentationState.Pending)
+                    .Where(x => x.State == RepresentationState.Active)
                     .ToList()
                     .ForEach(x =>
                     {
@@ -119,7 +119,7 @@ namespace ProjectHermes.Features.Home.Timeline.Managers
                     });
 
                 e.Sleeps
-                    .Where(x => x.State == RepresentationState.Pending)
+                    .Where(x => x.State == RepresentationState.Active)
                     .ToList()
                     .ForEach(x =>
                     {
@@ -127,7 +127,7 @@ namespace ProjectHermes.Features.Home.Timeline.Managers
                     });
 
                 e.Heights
-                    .Where(x => x.State == RepresentationState.Pending)
+                    .Where(x => x.State == RepresentationState.Active)
                     .ToList()
                     .ForEach(x =>
                     {
@@ -135,7 +135,7 @@ namespace ProjectHermes.Features.Home.Timeline.Managers
                     });
 
                 e.Medicines
-                    .Where(x => x.State == RepresentationState.Pending)
+                    .Where(x => x.State == RepresentationState.Active)
                     .ToList()
                     .ForEach(x =>
                     {
@@ -143,7 +143,7 @@ namespace ProjectHermes.Features.Home.Timeline.Managers
                     });
 
                 e.Temperatures
-                    .Where(x => x.State == RepresentationState.Pending)
+                    .Where(x => x.State == RepresentationState.Active)
                     .ToList()
                     .ForEach(x =>
                     {
@@ -151,7 +151,7 @@ namespace ProjectHermes.Features.Home.Timeline.Managers
                     });
 
                 e.Weights
-                    .Where(x => x.State == RepresentationState.Pending)
+                    .Where(x => x.State == RepresentationState.Active)
                     .ToList()
                     .ForEach(x =>
                     {
@@ -159,7 +159,7 @@ namespace ProjectHermes.Features.Home.Timeline.Managers
                     });
 
                 e.HeadCircumferences
-                    .Where(x => x.State == RepresentationState.Pending)
+                    .Where(x => x.State == RepresentationState.Active)
                     .ToList()
                     .ForEach(x =>
                     {
@@ -167,7 +167,7 @@ namespace ProjectHermes.Features.Home.Timeline.Managers
                     });
 
                 e.Baths
-                    .Where(x => x.State == RepresentationState.Pending)
+                    .Where(x => x.State == RepresentationState.Active)
                     .ToList()
                     .ForEach(x =>
                     {
@@ -187,7 +187,7 @@ namespace ProjectHermes.Features.Home.Timeline.Managers
                 }
 
                 e.Pumps
-                    .Where(x => x.State == RepresentationState.Pending)
+                    .Where(x => x.State == RepresentationState.Active)
                     .ToList()
                     .ForEach(x =>
                     {

@@ -94,7 +94,7 @@ namespace ProjectHermes.Features.Home.Timeline.Models
         /// </summary>
         private const string TimeFormat = "hh:mm tt";
 
-        public TimelineEvent(string eventName, DateTimeOffset eventTime, int eventImageSize, string details, string notes, bool hasImages, bool isInProgress, object eventItem)
+        public TimelineEvent(string eventName, DateTimeOffset eventTime, int eventImageSize, string details, string notes, bool hasImages, bool isInProgress = false, object data = null)
         {
             EventName = eventName;
             EventTime = eventTime;
@@ -103,7 +103,7 @@ namespace ProjectHermes.Features.Home.Timeline.Models
             Notes = notes;
             HasImages = hasImages;
             IsInProgress = isInProgress;
-            Event = eventItem;
+            Event = data;
         }
 
         public string EventName { get; }
