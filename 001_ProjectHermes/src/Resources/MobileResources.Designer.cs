@@ -3605,7 +3605,7 @@ namespace ProjectHermes.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Your {0} measurement {1} percentile {2} {3}.
+        ///   Looks up a localized string similar to {0} falls into the {1} percentile.
         /// </summary>
         public static string StatsFallsIntoPercentile {
             get {
@@ -3911,7 +3911,7 @@ namespace ProjectHermes.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Month.
+        ///   Looks up a localized string similar to {0} Months.
         /// </summary>
         public static string StatsXAxisLabelMonths {
             get {
@@ -3920,7 +3920,7 @@ namespace ProjectHermes.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Age.
+        ///   Looks up a localized string similar to {0} Years.
         /// </summary>
         public static string StatsXAxisLabelYears {
             get {
@@ -3929,7 +3929,7 @@ namespace ProjectHermes.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Age.
+        ///   Looks up a localized string similar to {0} Years {1} Months.
         /// </summary>
         public static string StatsXAxisLabelYearsAndMonths {
             get {

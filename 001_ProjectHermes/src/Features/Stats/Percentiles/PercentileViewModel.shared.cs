@@ -210,14 +210,15 @@ namespace ProjectHermes.Features.Stats.Percentiles
 
                     var selectedChild = retrieveChildrenTask.Result.FirstOrDefault(x => x.ChildId == _preferencesService.SelectedChildId) ?? Children.FirstOrDefault();
                     // Children and SelectedChild are bound to the view, so they are assigned on
-                    // the main thread. The chart data and percentile below are computed right
-                    // after this is queued, without waiting for it to run.
+                    // the main thread; the chart data follows them there, since it reads the
+                    // selected child's sex and age. The percentile below is computed right after
+                    // this is queued, from the child found here.
                     MainThread.BeginInvokeOnMainThread(() =>
                     {
                         Children = new ObservableCollection<Child>(retrieveChildrenTask.Result);
                         SelectedChild = selectedChild;
+                        UpdateChartData(loadChildDataTask.Result.ToList());
                     });
-                    UpdateChartData(loadChildDataTask.Result.ToList());
                     ChildPercentile = _percentileService.DeterminePercentileRange(selectedChild, Category, loadChildDataTask.Result.ToList());
                 });
 
