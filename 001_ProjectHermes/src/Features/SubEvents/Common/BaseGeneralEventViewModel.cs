@@ -349,7 +349,7 @@ namespace ProjectHermes.Features.SubEvents.Common
         /// </summary>
         public override Task OnNavigatedBackTo(object result)
         {
-            var images = result as ObservableCollection<string>;
+            var images = result as IEnumerable<string>;
             if (images != null)
             {
                 Images = new ObservableCollection<string>(images);
