@@ -75,7 +75,7 @@ namespace ProjectHermes.Features.Settings.LinkAccount
             var base64Id = _linkAccountManager.EncodeAccountId(_profile.AccountId);
 
             // Port -1 leaves the port out of the link text, so the scheme default is implied.
-            var uriBuilder = new UriBuilder($"https://www.vendor.example/tracker/linkUser.html?inviteId={base64Id}"){Port = -1};
+            var uriBuilder = new UriBuilder(string.Format(Constants.Url.InviteUserUrl, base64Id)){Port = -1};
 
             var request = new ShareTextRequest
             {
