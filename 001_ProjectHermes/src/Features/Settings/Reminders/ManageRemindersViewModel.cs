@@ -74,7 +74,7 @@ namespace ProjectHermes.Features.Settings.Reminders
         }
 
         [DoNotNotify]
-        public ICommand CloseCommand => AwaitCommand.Create(() => NavigationService.NavigateBack(animated: true));
+        public ICommand CloseCommand => AwaitCommand.Create(() => NavigationService.NavigateBack(_originalLocalReminder, animated: true));
 
         [DoNotNotify]
         public ICommand SaveReminderCommand => AwaitCommand.Create(async () => await SaveReminder());
