@@ -81,6 +81,8 @@ namespace ProjectHermes.Droid
             // the App is loaded.
             LoadApplication(new App());
 
+            SetupSyncBackgroundWorker();
+
             // Runs after LoadApplication because DependencyService registrations are in place only
             // once Forms has started; on failure the process exits at once.
             CheckAppIntegrity();
@@ -122,7 +124,7 @@ namespace ProjectHermes.Droid
             }
         }
 
-        // Nothing in this class calls this method.
+        // Called from OnCreate once the app is loaded.
         private static void SetupSyncBackgroundWorker()
         {
             // Runs every 45 minutes, with the first run 10 minutes after enqueueing; Replace

@@ -4,9 +4,9 @@ using Android.Widget;
 using ProjectHermes.Droid.Effects;
 using Serilog;
 using VelriVik.Common.Attributes;
-using Syncfusion.XForms.Android.Platform;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ResolutionGroupName("ProjectHermes")]
 [assembly: Xamarin.Forms.ExportEffect(typeof(BorderlessNumericUpDownEffect), nameof(BorderlessNumericUpDownEffect))]
 
 namespace ProjectHermes.Droid.Effects
