@@ -54,12 +54,12 @@ namespace ProjectHermes
 		{
 			#region Fields
 			
-			public const string AzureFunctionBaseAddress = "https://tracker-api.example/";
 			/// <summary>
-			/// This repeats the host in AzureFunctionBaseAddress, so a change of host has to be
-			/// made in both places.
+			/// The server's base address, for the app and its background worker; HERMES_API_URL,
+			/// when set, names another server.
 			/// </summary>
-			public const string AzureFunctionAppleAuthUrl = "https://tracker-api.example/api/auth/apple/generateUrl";
+			public static string AzureFunctionBaseAddress => System.Environment.GetEnvironmentVariable("HERMES_API_URL") ?? "https://tracker-api.example/";
+			public static string AzureFunctionAppleAuthUrl => AzureFunctionBaseAddress + "api/auth/apple/generateUrl";
 		
 			#endregion
 		}

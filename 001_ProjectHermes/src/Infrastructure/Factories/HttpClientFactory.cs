@@ -12,7 +12,7 @@ namespace ProjectHermes.Infrastructure.Factories
         {
             var httpClient = new HttpClient
             {
-                BaseAddress = new System.Uri("https://api.example/")
+                BaseAddress = new System.Uri(AppSettings.Connectivity.AzureFunctionBaseAddress)
             };
 
             // The default headers are cleared first so only the header added below remains.

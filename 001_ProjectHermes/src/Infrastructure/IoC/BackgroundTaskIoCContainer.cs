@@ -114,7 +114,7 @@ namespace ProjectHermes.Infrastructure.IoC
                     })
                 };
 
-                return RestService.For<IHermesApi>("https://api.example/",
+                return RestService.For<IHermesApi>(AppSettings.Connectivity.AzureFunctionBaseAddress,
                     refitSettings);
             }, Reuse.Singleton);
 
@@ -130,7 +130,7 @@ namespace ProjectHermes.Infrastructure.IoC
                     })
                 };
 
-                return RestService.For<IEasyAuthApi>("https://api.example/",
+                return RestService.For<IEasyAuthApi>(AppSettings.Connectivity.AzureFunctionBaseAddress,
                      refitSettings);
             }, Reuse.Singleton);
         }
@@ -199,7 +199,7 @@ namespace ProjectHermes.Infrastructure.IoC
             Container.Register<IAzureBlobTransferService, AzureBlobTransferService>(Reuse.Singleton);
 
             Container.RegisterDelegate<IAppleWebAuthService>(
-                ctx => new AppleWebAuthService("https://api.example/api/auth/apple/generateUrl"),
+                ctx => new AppleWebAuthService(AppSettings.Connectivity.AzureFunctionAppleAuthUrl),
                 Reuse.Singleton);
 
             Container.Register<IEasyAuthService, EasyAuthService>(Reuse.Singleton);

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using DryIoc;
-using ProjectHermes.Common.Messages.AppleAuthTokenExchange;
+using static ProjectHermes.Common.Messages.AppleAuthTokenExchange;
 using ProjectHermes.Common.Messages.Enums;
 using ProjectHermes.Database;
 using ProjectHermes.Database.Services;
@@ -289,7 +289,7 @@ namespace ProjectHermes.Infrastructure.IoC
                     appleAuthService.ExchangeAuthCodeTokenFunc = async (authCode) =>
                     {
                         var result = await ctx.Resolve<IAuthApiService>()
-                            .ExchangeAppleToken(AuthenticationFlow.Mobile, authCode);
+                            .ExchangeAppleToken(AuthenticationFlow.ClientDirected, authCode);
                         // If the response is missing, both tokens come back as null rather than
                         // throwing.
                         return (result.Response?.RefreshToken, result.Response?.AccessToken);
@@ -340,7 +340,7 @@ namespace ProjectHermes.Infrastructure.IoC
             Container.Register<IAzureBlobTransferService, AzureBlobTransferService>(Reuse.Singleton);
             Container.Register<IEasyAuthService, EasyAuthService>(Reuse.Singleton);
             Container.RegisterDelegate<IAppleWebAuthService>(ctx => 
-                new AppleWebAuthService("https://tracker.example/api/auth/apple/generateUrl"), Reuse.Singleton);
+                new AppleWebAuthService(AppSettings.Connectivity.AzureFunctionAppleAuthUrl), Reuse.Singleton);
             Container.Register<IClientApiService, ClientApiService>(Reuse.Singleton);
             Container.Register<IBlobSignatureApiService, BlobSignatureApiService>(Reuse.Singleton);
             Container.Register<IIdentifyProviderSyncService, IdentityProviderSyncService>(Reuse.Singleton);

@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using VelriVik.Mobile.Common.Shared.Services.IO;
 
@@ -10,12 +9,12 @@ namespace VelriVik.Mobile.Common.Platforms.Android.Services.IO
     public class FileService : IFileService
     {
         /// <summary>
-        /// Both paths point to the same personal folder, so the database and documents share one
-        /// directory.
+        /// Both paths point to the app's own files folder (the device's, not the process's personal
+        /// folder), so the database and documents share one directory.
         /// </summary>
-        public string DatabasePath => Environment.GetFolderPath(Environment.SpecialFolder.Personal);
+        public string DatabasePath => Xamarin.Essentials.FileSystem.AppDataDirectory;
 
-        public string DocumentsPath => Environment.GetFolderPath(Environment.SpecialFolder.Personal);
+        public string DocumentsPath => Xamarin.Essentials.FileSystem.AppDataDirectory;
 
         /// <summary>
         /// Creates an empty file only when none exists, so existing content is never truncated.
