@@ -10,6 +10,7 @@ using Xunit;
 // The namespace is not ...Tests.Android, which would hide the global Android namespace from the other tests.
 namespace ProjectHermes.Tests.Droid
 {
+    [Collection(DeviceFolderCollection.Name)]
     public class AndroidServicesTests
     {
         [Theory]
@@ -51,6 +52,8 @@ namespace ProjectHermes.Tests.Droid
         [Fact]
         public void FileService_CreatesAFileInTheAppFolderAndNeverEmptiesIt()
         {
+            var deviceFolder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            Environment.SetEnvironmentVariable("HERMES_DEVICE_DIR", deviceFolder);
             var service = new FileService();
             var path = Path.Combine(service.DocumentsPath, Guid.NewGuid().ToString("N") + ".txt");
             try
@@ -66,6 +69,10 @@ namespace ProjectHermes.Tests.Droid
             finally
             {
                 File.Delete(path);
+                if (Directory.Exists(deviceFolder))
+                {
+                    Directory.Delete(deviceFolder, true);
+                }
             }
         }
     }
