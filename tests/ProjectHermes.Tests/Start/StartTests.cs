@@ -1,0 +1,332 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.ExceptionServices;
+using System.Runtime.Loader;
+using System.Text.Json;
+using System.Threading;
+using System.Threading.Tasks;
+using Android.App;
+using Android.Content;
+using Android.OS;
+using DryIoc;
+using Plugin.LocalNotification;
+using Plugin.StoreReview;
+using ProjectHermes.Common.Representations.DailyChildEvent;
+using ProjectHermes.Common.Representations.DailyChildEvent.SubEvents;
+using ProjectHermes.Common.Representations.Enums;
+using ProjectHermes.Database;
+using ProjectHermes.Features.Children.Managers;
+using ProjectHermes.Features.Home;
+using ProjectHermes.Features.Onboarding;
+using ProjectHermes.Features.Settings.LinkAccount;
+using ProjectHermes.Features.SubEvents.Bath;
+using ProjectHermes.Features.SubEvents.Bottle;
+using ProjectHermes.Infrastructure.Notifications.Messages;
+using ProjectHermes.Rest.Services;
+using ProjectHermes.Services.Platform;
+using ProjectHermes.Services.Sync;
+using VelriVik.Mobile.Ads.Common.Shared.Renderers;
+using VelriVik.Mobile.Auth.Common.Platforms.Android.Services.Authentication.Providers;
+using VelriVik.Mobile.Auth.Common.Shared.Services.Authentication;
+using VelriVik.Mobile.Auth.Common.Shared.Services.Authentication.Providers;
+using VelriVik.Mobile.Common.Shared.Infrastructure.MVVM;
+using VelriVik.Mobile.Common.Shared.Infrastructure.REST;
+using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
+using Xunit;
+using static ProjectHermes.Common.Messages.ClientSync;
+using Link = ProjectHermes.Common.Messages.LinkAccount;
+
+namespace ProjectHermes.Tests.Start
+{
+    /// <summary>
+    /// The app started as the example starts it, each launch in a process of its own (a load context
+    /// and main thread of its own, as Android starts a process per launch) on the test's device.
+    /// </summary>
+    [Collection(DeviceFolderCollection.Name)]
+    public class StartTests : IDisposable
+    {
+        private readonly string _folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
+
+        public StartTests() => Environment.SetEnvironmentVariable("HERMES_DEVICE_DIR", _folder);
+
+        public void Dispose() => Directory.Delete(_folder, true);
+
+        [Fact]
+        public void FirstLaunch_ShowsOnboarding_ALaterLaunchHome()
+        {
+            Assert.Equal(nameof(OnboardingView), InNewProcess(nameof(Launch.TopPage)));
+            Assert.Equal(nameof(HomeView), InNewProcess(nameof(Launch.TopPage)));
+        }
+
+        [Fact]
+        public void Sleep_SendsItsMessage_ResumeSendsItsAndSyncs() =>
+            Assert.Equal("AppSleeping, AppResumed, synced", InNewProcess(nameof(Launch.SleepAndResume)));
+
+        [Fact]
+        public void Banner_ShownToAFreeUser_NotOnceTheAccountIsPaid()
+        {
+            InNewProcess(nameof(Launch.TopPage));
+            Assert.Equal("1", InNewProcess(nameof(Launch.CountBannersThenPay)));
+            Assert.Equal("0", InNewProcess(nameof(Launch.CountBannersThenPay)));
+        }
+
+        [Theory]
+        [InlineData(19, 0)]
+        [InlineData(20, 1)]
+        public void ReviewPrompt_OnReturningHome_After20EventsAnd5Days(int events, int prompts)
+        {
+            InNewProcess(nameof(Launch.TopPage));
+            Assert.Equal(prompts.ToString(), InNewProcess(nameof(Launch.ReturnHomeAfterEvents), events.ToString()));
+        }
+
+        [Fact]
+        public void TappedReminder_OpensTheScreenItsPayloadNames() =>
+            Assert.Equal(nameof(ManageBottleView), InNewProcess(nameof(Launch.TapBottleReminder)));
+
+        [Fact]
+        public void InviteLink_ReachesTheLinkAccountManager_WhichAsksToLinkTheInvitersAccount()
+        {
+            var inviter = Guid.NewGuid().ToString();
+            Assert.Equal(inviter, InNewProcess(nameof(Launch.OpenInviteLink), inviter));
+        }
+
+        [Fact]
+        public void Sync_ADayBothDevicesHave_IsKeptOnceWithBothDevicesEntries() =>
+            Assert.Equal("1: Dad, Mum", InNewProcess(nameof(Launch.SyncSharedDay)));
+
+        private static string InNewProcess(string scenario, string argument = null)
+        {
+            var process = new Process();
+            string result = null;
+            Exception error = null;
+            var mainThread = new Thread(() =>
+            {
+                using (process.EnterContextualReflection())
+                {
+                    try
+                    {
+                        var launch = process.LoadFromAssemblyPath(typeof(Launch).Assembly.Location).GetType(typeof(Launch).FullName);
+                        result = (string)launch.GetMethod(scenario).Invoke(null, new object[] { argument });
+                    }
+                    catch (TargetInvocationException e)
+                    {
+                        error = e.InnerException;
+                    }
+                }
+            });
+            mainThread.Start();
+            mainThread.Join();
+            if (error != null)
+            {
+                ExceptionDispatchInfo.Throw(error);
+            }
+
+            return result;
+        }
+
+        private sealed class Process : AssemblyLoadContext
+        {
+            private readonly AssemblyDependencyResolver _resolver = new AssemblyDependencyResolver(typeof(Process).Assembly.Location);
+
+            protected override Assembly Load(AssemblyName assemblyName)
+            {
+                var path = _resolver.ResolveAssemblyToPath(assemblyName);
+                return path == null ? null : LoadFromAssemblyPath(path);
+            }
+        }
+    }
+
+    /// <summary>
+    /// Android's part, as the example plays it (the activity forwards sign-in results as MainActivity
+    /// does), and what the user or the device does; runs inside the new process.
+    /// </summary>
+    public class Launch : FormsAppCompatActivity
+    {
+        private static readonly Instrumentation Phone = new Instrumentation();
+
+        private static IContainer Container => ProjectHermes.App.Container;
+
+        protected override void OnCreate(Bundle savedInstanceState)
+        {
+            base.OnCreate(savedInstanceState);
+            Xamarin.Essentials.Platform.Init(this, savedInstanceState);
+            Forms.Init(this, savedInstanceState);
+            LoadApplication(new ProjectHermes.App());
+        }
+
+        protected override void OnActivityResult(int requestCode, Result resultCode, Intent data) =>
+            GoogleAuthService.HandleActivityResult(requestCode, resultCode, data);
+
+        public static string TopPage(string _)
+        {
+            Start();
+            return Top;
+        }
+
+        public static string TapBottleReminder(string _)
+        {
+            Start();
+            var child = Run(Container.Resolve<IChildManager>().CreateChild("Ada", Gender.Female, DateTime.Today, false, ""));
+            var payload = new LocalNotificationPayload { ChildId = child.ChildId, FullyQualifiedEventType = typeof(BottleEvent).AssemblyQualifiedName };
+            var notifications = (NotificationServiceImpl)NotificationCenter.Current;
+            notifications.Show(new NotificationRequest { NotificationId = 1, ReturningData = JsonSerializer.Serialize(payload) });
+
+            notifications.Tap(1);
+            Until(() => Top == nameof(ManageBottleView));
+            return Top;
+        }
+
+        public static string OpenInviteLink(string inviter)
+        {
+            var activity = Start();
+            var server = SignedInWith(new Server());
+            var invite = string.Format(Constants.Url.InviteUserUrl, Container.Resolve<ILinkAccountManager>().EncodeAccountId(inviter));
+
+            Phone.CallActivityOnNewIntent(activity, new Intent().SetAction(Intent.ActionView).SetData(Android.Net.Uri.Parse(invite)));
+            Until(() => server.LinkedAccountId != null);
+            return server.LinkedAccountId;
+        }
+
+        public static string SyncSharedDay(string _)
+        {
+            Start();
+            var child = Run(Container.Resolve<IChildManager>().CreateChild("Ada", Gender.Female, DateTime.Today, false, ""));
+            // The server merges the other phone's entries of a day into this phone's copy of that day.
+            SignedInWith(new Server
+            {
+                Answer = request => request.ChildEvents.Where(x => x.Baths.Any()).Select(x =>
+                {
+                    x.AddBath(new BathEvent(false, DateTimeOffset.Now, "", new string[0], "Dad"));
+                    return x;
+                }).ToList()
+            });
+            var profiles = Container.Resolve<IProfileRepository>();
+            var profile = Run(profiles.RetrieveActiveProfile());
+            profile.AccountType = AccountType.Paid;
+            Run(profiles.Update(profile));
+            var days = Container.Resolve<IDailyChildEventRepository>();
+            var today = Run(days.Retrieve(x => x.ChildId == child.ChildId)).Single(x => x.LoggedDate.Date == DateTime.Today);
+            today.AddBath(new BathEvent(true, DateTimeOffset.Now, "", new string[0], "Mum"));
+            Run(days.CreateOrUpdate(today));
+
+            Run(Container.Resolve<IClientSyncService>().SyncClient("Test"));
+
+            var kept = Run(days.Retrieve(x => x.ChildId == child.ChildId)).Where(x => x.LoggedDate.Date == DateTime.Today).ToList();
+            return kept.Count + ": " + string.Join(", ", kept.SelectMany(x => x.Baths).Select(x => x.CreatedBy).OrderBy(x => x));
+        }
+
+        public static string SleepAndResume(string _)
+        {
+            var activity = Start();
+            var seen = new List<string>();
+            foreach (var message in new[] { Constants.Messages.AppSleeping, Constants.Messages.AppResumed })
+            {
+                MessagingCenter.Subscribe<ProjectHermes.App>(Phone, message, app => seen.Add(message));
+            }
+
+            MessagingCenter.Subscribe<ClientSyncService, bool>(Phone, "ClientSyncStatusChanged", (_, syncing) => seen.Add(syncing ? "" : "synced"));
+
+            Phone.CallActivityOnStop(activity);
+            Phone.CallActivityOnStart(activity);
+            Until(() => seen.Contains("synced"));
+            return string.Join(", ", seen);
+        }
+
+        public static string CountBannersThenPay(string _)
+        {
+            var loaded = false;
+            MessagingCenter.Subscribe<HomeViewModel>(Phone, Constants.Messages.LoadAdvertControl, _ => loaded = true);
+            Start();
+            Until(() => loaded);
+            Phone.RunMainLoopFor(TimeSpan.FromMilliseconds(100));
+            var banners = Descendants(Xamarin.Forms.Application.Current.MainPage).OfType<AdMobView>().Count();
+            var profiles = Container.Resolve<IProfileRepository>();
+            var profile = Run(profiles.RetrieveActiveProfile());
+            profile.AccountType = AccountType.Paid;
+            Run(profiles.Update(profile));
+            return banners.ToString();
+        }
+
+        public static string ReturnHomeAfterEvents(string events)
+        {
+            Start();
+            var preferences = Container.Resolve<IPreferencesService>();
+            preferences.EventsSavedSinceLastReviewPrompt = int.Parse(events);
+            preferences.LastReviewPromptDate = DateTimeOffset.UtcNow.AddDays(-5);
+            var navigation = Container.Resolve<INavigationService>();
+
+            Run(navigation.NavigateTo<ManageBathViewModel>());
+            Run(navigation.NavigateBack());
+            return ((StoreReviewImplementation)CrossStoreReview.Current).Requests.Count.ToString();
+        }
+
+        private static IEnumerable<Element> Descendants(Element element) =>
+            element.LogicalChildren.SelectMany(Descendants).Prepend(element);
+
+        private static string Top => ((NavigationPage)Xamarin.Forms.Application.Current.MainPage).CurrentPage.GetType().Name;
+
+        /// <summary>
+        /// Launches the app and waits for its start-up maintenance to end with its sync.
+        /// </summary>
+        private static Launch Start()
+        {
+            var synced = false;
+            MessagingCenter.Subscribe<ClientSyncService, bool>(Phone, "ClientSyncStatusChanged", (_, syncing) => synced |= !syncing);
+            var activity = new Launch();
+            Phone.CallActivityOnCreate(activity, null);
+            Phone.CallActivityOnStart(activity);
+            Until(() => synced);
+            return activity;
+        }
+
+        /// <summary>
+        /// Signs in with Google on the device's account; the test's server answers the app's calls.
+        /// </summary>
+        private static Server SignedInWith(Server server)
+        {
+            Container.UseInstance<IClientApiService>(server);
+            Run(Container.Resolve<IAuthenticationManager>().Login(AuthProvider.Google));
+            return server;
+        }
+
+        private static void Run(Task task)
+        {
+            Until(() => task.IsCompleted);
+            task.GetAwaiter().GetResult();
+        }
+
+        private static T Run<T>(Task<T> task)
+        {
+            Run((Task)task);
+            return task.Result;
+        }
+
+        private static void Until(Func<bool> condition)
+        {
+            for (var i = 0; i < 500 && !condition(); i++)
+            {
+                Phone.RunMainLoopFor(TimeSpan.FromMilliseconds(20));
+            }
+        }
+
+        private sealed class Server : IClientApiService
+        {
+            public Func<Request, List<DailyChildEvent>> Answer { get; set; }
+
+            public string LinkedAccountId { get; private set; }
+
+            public Task<ApiResponse<Response>> SyncClient(Request request) =>
+                Task.FromResult(new ApiResponse<Response>(true, new Response { ChildEvents = Answer?.Invoke(request) ?? new List<DailyChildEvent>(), Children = request.Children }));
+
+            public Task<ApiResponse<Link.Response>> LinkAccount(Link.Request request)
+            {
+                LinkedAccountId = request.AccountId;
+                return Task.FromResult(new ApiResponse<Link.Response>(false));
+            }
+        }
+    }
+}
