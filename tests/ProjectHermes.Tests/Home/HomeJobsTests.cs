@@ -1,0 +1,144 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using Acr.UserDialogs;
+using ProjectHermes.Common.Representations.Child;
+using ProjectHermes.Common.Representations.DailyChildEvent;
+using ProjectHermes.Common.Representations.DailyChildEvent.SubEvents;
+using ProjectHermes.Common.Representations.DailyGeneralEvent;
+using ProjectHermes.Common.Representations.Enums;
+using ProjectHermes.Database;
+using ProjectHermes.Database.Services;
+using ProjectHermes.Features.Home;
+using ProjectHermes.Features.Home.Summary;
+using ProjectHermes.Features.Home.Summary.Models;
+using ProjectHermes.Features.Home.Timeline;
+using ProjectHermes.Features.Home.Timeline.Common;
+using ProjectHermes.Features.Home.Timeline.Managers;
+using ProjectHermes.Infrastructure.IoC.Fakes;
+using ProjectHermes.Services.Platform;
+using ProjectHermes.Services.Reviews;
+using VelriVik.Database.LiteDB;
+using Xamarin.Forms;
+using Xunit;
+
+namespace ProjectHermes.Tests.Home
+{
+    /// <summary>
+    /// The Home tabs (J40, J41, J33) through their view models, on events stored in a temporary
+    /// database.
+    /// </summary>
+    [Collection(DeviceFolderCollection.Name)]
+    public class HomeJobsTests : IDisposable
+    {
+        private static readonly DateTimeOffset Today = new DateTimeOffset(DateTime.Today.AddHours(12));
+
+        private readonly string _folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
+        private readonly LiteDbFactory _factory;
+        private readonly PreferencesService _preferences = new PreferencesService(MessagingCenter.Instance);
+
+        public HomeJobsTests()
+        {
+            Environment.SetEnvironmentVariable("HERMES_DEVICE_DIR", _folder);
+            _factory = new LiteDbFactory(Path.Combine(_folder, "Hermes.db"));
+            new DatabaseConfigurationService(_factory, _preferences).Initialise();
+            _preferences.ActiveAccountId = "account";
+            _preferences.SelectedChildId = "ann";
+        }
+
+        public void Dispose()
+        {
+            _factory.Dispose();
+            Directory.Delete(_folder, true);
+        }
+
+        [Fact]
+        public async Task Summary_CountsTodaysFinishedEventsAndListsThoseInProgress()
+        {
+            await Store("ann", Today, day => day.AddSleep(new SleepEvent(Today.AddHours(-3), false, 3600, "", new List<string>(), "Mum")));
+            await Store("ann", Today, day => day.AddBreastFeed(new BreastFeedEvent(Today, Today, Breast.Left, 0, 0, "", new List<string>(), "Mum")));
+
+            var summary = OpenSummary();
+            summary.UnregisterMessageSubscriptions();
+            summary.Initialize(null);
+            await Until(() => summary.InProgressEvents.Count > 0);
+
+            Assert.Equal(1, summary.DailySummary.TotalSleepEvents);
+            Assert.Equal(0, summary.DailySummary.TotalBreastFeedEvents);
+            Assert.Equal(typeof(BreastFeedEvent), Assert.Single(summary.InProgressEvents).Type);
+            Assert.Equal(typeof(SleepEvent), summary.EventSummaries.First().EventType);
+        }
+
+        [Fact]
+        public async Task Timeline_GroupsEventsByDayFromTheFirstLoggedDay()
+        {
+            await new DailyGeneralEventRepository(_factory).CreateOrUpdate(new DailyGeneralEvent("account", Today.Date.AddDays(-2), Today, "Mum"));
+            await Store("ann", Today.AddDays(-2), day => day.AddDiaper(new DiaperEvent(DiaperState.Wet, Today.AddDays(-2), "", new List<string>(), "Mum")));
+            await Store("ann", Today, day => day.AddDiaper(new DiaperEvent(DiaperState.Dirty, Today.AddHours(-1), "", new List<string>(), "Mum")));
+            await Store("ann", Today, day => day.AddBath(new BathEvent(true, Today, "", new List<string>(), "Mum")));
+
+            var timeline = new TimelineViewModel(null, UserDialogs.Instance,
+                new TimelineEventManager(new DailyGeneralEventRepository(_factory), new DailyChildEventRepository(_factory), _preferences, new TimelineEventFactory(_preferences)),
+                MessagingCenter.Instance, _preferences, new DailyGeneralEventRepository(_factory));
+            await Until(() => timeline.DailySummaries.Count == 3 && timeline.DailySummaries[2].HasTimelineEvents);
+
+            Assert.Equal(new[] { Today.Date.AddDays(-2), Today.Date.AddDays(-1), Today.Date }, timeline.DailySummaries.Select(x => x.Date));
+            Assert.Equal(new[] { 1, 0, 2 }, timeline.DailySummaries.Select(x => x.TimelineEvents.Count));
+            Assert.IsType<BathEvent>(timeline.DailySummaries[2].TimelineEvents[0].Event);
+            Assert.Equal(2, timeline.CurrentDayIndex);
+        }
+
+        [Fact]
+        public async Task SwitchingTheChild_SelectsItOnHomeAndShowsItsDay()
+        {
+            var children = new ChildRepository(_factory);
+            await children.CreateOrUpdate(new Child("account", "ann", "Ann", Gender.Female, DateTime.Today.AddMonths(-3), false));
+            await children.CreateOrUpdate(new Child("account", "bob", "Bob", Gender.Male, DateTime.Today.AddMonths(-1), false));
+            await Store("bob", Today, day => day.AddBath(new BathEvent(false, Today, "", new List<string>(), "Dad")));
+
+            var home = new HomeViewModel(null, UserDialogs.Instance, new FakeBlobSignatureApiService(), children, _preferences,
+                new Lazy<IReviewService>(() => null), MessagingCenter.Instance, new ProfileRepository(_factory, _preferences, MessagingCenter.Instance), null);
+            var summary = OpenSummary();
+            try
+            {
+                await Until(() => home.SelectedChild.ChildId == "ann");
+
+                _preferences.SelectedChildId = "bob";
+
+                await Until(() => home.SelectedChild.ChildId == "bob" && summary.DailySummary.TotalBathEvents == 1);
+            }
+            finally
+            {
+                await home.OnNavigatedBack();
+                summary.UnregisterMessageSubscriptions();
+            }
+        }
+
+        private SummaryViewModel OpenSummary()
+        {
+            return new SummaryViewModel(null,
+                new EventSummaryFactory(new DailyChildEventRepository(_factory), new DailyGeneralEventRepository(_factory), _preferences),
+                _preferences, MessagingCenter.Instance);
+        }
+
+        private async Task Store(string childId, DateTimeOffset date, Action<DailyChildEvent> add)
+        {
+            var days = new DailyChildEventRepository(_factory);
+            var day = await days.Retrieve($"{childId}_{date.Date:yyyyMMdd}") ?? new DailyChildEvent(childId, date.Date, "Mum");
+            add(day);
+            await days.CreateOrUpdate(day);
+        }
+
+        private static async Task Until(Func<bool> condition)
+        {
+            for (var i = 0; i < 200 && !condition(); i++)
+            {
+                await Task.Delay(25);
+            }
+
+            Assert.True(condition());
+        }
+    }
+}
