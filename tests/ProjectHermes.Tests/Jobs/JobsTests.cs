@@ -1,0 +1,241 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.ExceptionServices;
+using System.Runtime.Loader;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows.Input;
+using Acr.UserDialogs;
+using DryIoc;
+using Plugin.LocalNotification;
+using ProjectHermes.Common.Representations.Child;
+using ProjectHermes.Common.Representations.DailyChildEvent.SubEvents;
+using ProjectHermes.Common.Representations.Enums;
+using ProjectHermes.Database;
+using ProjectHermes.Features.Children;
+using ProjectHermes.Features.Children.Managers;
+using ProjectHermes.Features.Settings;
+using ProjectHermes.Resources;
+using ProjectHermes.Services.Sync;
+using ProjectHermes.Tests.Start;
+using VelriVik.Mobile.Common.Shared.Infrastructure.MVVM;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+using Xunit;
+
+namespace ProjectHermes.Tests.Jobs
+{
+    /// <summary>
+    /// Jobs of jobs.md no other test covers, each on the app launched as Start/StartTests launches it.
+    /// </summary>
+    [Collection(DeviceFolderCollection.Name)]
+    public class JobsTests : IDisposable
+    {
+        private readonly string _folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
+
+        public JobsTests() => Environment.SetEnvironmentVariable("HERMES_DEVICE_DIR", _folder);
+
+        public void Dispose() => Directory.Delete(_folder, true);
+
+        [Fact]
+        public void Maintenance_RestoresAChildsMissingFutureDaysAndReminders()
+        {
+            var days = InNewProcess(nameof(JobScenarios.AddChildThenDropItsLaterDaysAndReminders));
+            Assert.Equal(days + ",1", InNewProcess(nameof(JobScenarios.CountDaysAndReminders)));
+        }
+
+        [Fact]
+        public void SleepInProgress_ShowsItsInProgressNotification_WithdrawnOnceItEnds() =>
+            Assert.Equal("1,0", InNewProcess(nameof(JobScenarios.SleepInProgressThenEnded)));
+
+        [Fact]
+        public void ChildList_SortedByNameDescending_ShowsAChildRenamedFromIt() =>
+            Assert.Equal("Bea, Ada | Cy, Bea", InNewProcess(nameof(JobScenarios.RenameFromTheList)));
+
+        [Fact]
+        public void Theme_ChosenInSettings_SwapsTheThemeDictionaries() =>
+            Assert.Equal("DarkTheme | LightTheme", InNewProcess(nameof(JobScenarios.ChooseDarkThenLight)));
+
+        [Fact]
+        public void ContactUs_ComposesAMailToSupportWithTheAppVersion() =>
+            Assert.Equal("support@contact.example: True", InNewProcess(nameof(JobScenarios.ContactSupport)));
+
+        private static string InNewProcess(string scenario)
+        {
+            var process = (AssemblyLoadContext)Activator.CreateInstance(typeof(StartTests).GetNestedType("Process", BindingFlags.NonPublic), true);
+            string result = null;
+            Exception error = null;
+            var mainThread = new Thread(() =>
+            {
+                using (process.EnterContextualReflection())
+                {
+                    try
+                    {
+                        var scenarios = process.LoadFromAssemblyPath(typeof(JobScenarios).Assembly.Location).GetType(typeof(JobScenarios).FullName);
+                        result = (string)scenarios.GetMethod(scenario).Invoke(null, null);
+                    }
+                    catch (TargetInvocationException e)
+                    {
+                        error = e.InnerException;
+                    }
+                }
+            });
+            mainThread.Start();
+            mainThread.Join();
+            if (error != null)
+            {
+                ExceptionDispatchInfo.Throw(error);
+            }
+
+            return result;
+        }
+    }
+
+    /// <summary>
+    /// What the user or the device does, inside the new process; the launch and the main loop are
+    /// Start/StartTests' own.
+    /// </summary>
+    public static class JobScenarios
+    {
+        private static readonly object Phone = new object();
+        private static readonly Func<Launch> Start = Helper<Func<Launch>>("Start");
+        private static readonly Action<Func<bool>> Until = Helper<Action<Func<bool>>>("Until");
+
+        private static IContainer Container => ProjectHermes.App.Container;
+
+        private static Page TopPage => ((NavigationPage)Xamarin.Forms.Application.Current.MainPage).CurrentPage;
+
+        private static string Top => TopPage.GetType().Name;
+
+        public static string AddChildThenDropItsLaterDaysAndReminders()
+        {
+            Start();
+            var child = NewChild("Ada");
+            var days = Container.Resolve<IDailyChildEventRepository>();
+            var all = Run(days.Retrieve(x => x.ChildId == child.ChildId)).OrderBy(x => x.LoggedDate).ToList();
+            foreach (var day in all.Skip(3))
+            {
+                Run(days.Delete(day.Id));
+            }
+
+            var reminders = Container.Resolve<IChildReminderRepository>();
+            foreach (var reminder in Run(reminders.RetrieveAll()))
+            {
+                Run(reminders.Delete(reminder.Id));
+            }
+
+            return all.Count.ToString();
+        }
+
+        public static string CountDaysAndReminders()
+        {
+            Start();
+            var reminders = Container.Resolve<IChildReminderRepository>();
+            var days = Container.Resolve<IDailyChildEventRepository>();
+            Until(() => Run(reminders.RetrieveAll()).Any() && Run(days.RetrieveAll()).Count > 3);
+            return Run(days.RetrieveAll()).Count + "," + Run(reminders.RetrieveAll()).Count;
+        }
+
+        public static string SleepInProgressThenEnded()
+        {
+            Start();
+            var child = NewChild("Ada");
+            var days = Container.Resolve<IDailyChildEventRepository>();
+            var today = Run(days.Retrieve(x => x.ChildId == child.ChildId)).Single(x => x.LoggedDate.Date == DateTime.Today);
+            var sleep = new SleepEvent(DateTimeOffset.Now, true, 0, "", new string[0], "Mum");
+            today.AddSleep(sleep);
+            Run(days.CreateOrUpdate(today));
+            var sync = Container.Resolve<IClientSyncService>();
+            var notifications = (NotificationServiceImpl)NotificationCenter.Current;
+            Func<int> ongoing = () => notifications.ShownNotifications.Count(x => x.Android.ChannelId == "InProgressActivities");
+
+            Run(sync.SyncClient("Test"));
+            var shown = ongoing();
+            today.UpdateSleep(sleep.Id, false, 30, sleep.LoggedDate, "", new string[0], "Mum");
+            Run(days.CreateOrUpdate(today));
+            Run(sync.SyncClient("Test"));
+            return shown + "," + ongoing();
+        }
+
+        public static string RenameFromTheList()
+        {
+            Start();
+            NewChild("Ada");
+            NewChild("Bea");
+            Run(Container.Resolve<INavigationService>().NavigateTo<ListChildrenViewModel>());
+            var list = (ListChildrenViewModel)TopPage.BindingContext;
+            Until(() => list.Children.Count == 2);
+            var before = string.Join(", ", list.Children.Select(x => x.Name));
+
+            list.ViewChildCommand.Execute(list.Children.Last());
+            Until(() => Top == nameof(ManageChildView));
+            var child = (ManageChildViewModel)TopPage.BindingContext;
+            child.Name.Value = "Cy";
+            var shown = list.Children;
+            Execute(child.SaveChildCommand);
+            Until(() => Top == nameof(ListChildrenView) && list.Children != shown);
+            return before + " | " + string.Join(", ", list.Children.Select(x => x.Name));
+        }
+
+        public static string ChooseDarkThenLight()
+        {
+            Start();
+            var settings = Container.Resolve<SettingsViewModel>();
+            return ChooseTheme(settings, MobileResources.ThemeDark) + " | " + ChooseTheme(settings, MobileResources.ThemeLight);
+        }
+
+        public static string ContactSupport()
+        {
+            Start();
+            Execute(Container.Resolve<SettingsViewModel>().ContactUsCommand);
+            Until(() => DeviceRequests.All.OfType<EmailMessage>().Any());
+            var mail = DeviceRequests.All.OfType<EmailMessage>().Single();
+            return string.Join(", ", mail.To) + ": " + mail.Body.Contains(AppInfo.VersionString);
+        }
+
+        private static string ChooseTheme(SettingsViewModel settings, string theme)
+        {
+            var changed = false;
+            MessagingCenter.Subscribe<SettingsViewModel>(Phone, "ThemeChanged", _ => changed = true);
+            var dialogs = (UserDialogsImpl)UserDialogs.Instance;
+            Execute(settings.ChangeThemeCommand);
+            Until(() => dialogs.OpenDialogs.Any());
+            dialogs.OpenDialogs.Last().Answer(theme);
+            Until(() => changed);
+            MessagingCenter.Unsubscribe<SettingsViewModel>(Phone, "ThemeChanged");
+            return string.Join(", ", Xamarin.Forms.Application.Current.Resources.MergedDictionaries.Select(x => x.GetType().Name).Where(x => x.EndsWith("Theme")));
+        }
+
+        /// <summary>
+        /// Adds a child as Settings does and waits for the sync that follows.
+        /// </summary>
+        private static Child NewChild(string name)
+        {
+            var synced = false;
+            MessagingCenter.Subscribe<ClientSyncService, bool>(Phone, "ClientSyncStatusChanged", (_, syncing) => synced |= !syncing);
+            var child = Run(Container.Resolve<IChildManager>().CreateChild(name, Gender.Female, DateTime.Today.AddDays(-2), false, ""));
+            Until(() => synced);
+            MessagingCenter.Unsubscribe<ClientSyncService, bool>(Phone, "ClientSyncStatusChanged");
+            return child;
+        }
+
+        private static void Execute(ICommand command) => command.Execute(null);
+
+        private static T Run<T>(Task<T> task)
+        {
+            Run((Task)task);
+            return task.Result;
+        }
+
+        private static void Run(Task task)
+        {
+            Until(() => task.IsCompleted);
+            task.GetAwaiter().GetResult();
+        }
+
+        private static T Helper<T>(string name) where T : Delegate =>
+            (T)typeof(Launch).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Static).CreateDelegate(typeof(T));
+    }
+}
