@@ -86,7 +86,8 @@ namespace Android.Gms.Auth.Api.SignIn
 
         /// <summary>
         /// Signs the device's account in: an ID token (an unsigned JWT, for the client id asked
-        /// for) valid for an hour, and a one-off server auth code, each only when asked for.
+        /// for) valid for an hour, and a one-off server auth code, each only when asked for. The code is an
+        /// unsigned JWT naming the user, as the server stand-in cannot exchange it with Google.
         /// </summary>
         internal static GoogleSignInAccount SignIn(GoogleSignInOptions options)
         {
@@ -99,7 +100,7 @@ namespace Android.Gms.Auth.Api.SignIn
                 ["FamilyName"] = "",
                 ["DisplayName"] = DeviceAccount.Name,
                 ["Email"] = options.Email ? DeviceAccount.Email : null,
-                ["ServerAuthCode"] = options.AuthCodeClientId == null ? null : "4/" + DeviceAccount.NewSecret(),
+                ["ServerAuthCode"] = options.AuthCodeClientId == null ? null : Base64Url("{\"alg\":\"none\",\"typ\":\"JWT\"}") + "." + Base64Url(JsonSerializer.Serialize(new { aud = options.AuthCodeClientId, sub = id, jti = DeviceAccount.NewSecret() })) + ".",
                 ["Expires"] = expires.ToUnixTimeSeconds().ToString(),
             };
             if (options.ServerClientId != null)
