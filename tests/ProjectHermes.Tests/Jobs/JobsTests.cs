@@ -24,6 +24,7 @@ using VelriVik.Mobile.Common.Shared.Infrastructure.MVVM;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xunit;
+using static ProjectHermes.Tests.Start.Launch;
 
 namespace ProjectHermes.Tests.Jobs
 {
@@ -64,7 +65,7 @@ namespace ProjectHermes.Tests.Jobs
 
         private static string InNewProcess(string scenario)
         {
-            var process = (AssemblyLoadContext)Activator.CreateInstance(typeof(StartTests).GetNestedType("Process", BindingFlags.NonPublic), true);
+            var process = new StartTests.Process();
             string result = null;
             Exception error = null;
             var mainThread = new Thread(() =>
@@ -100,8 +101,6 @@ namespace ProjectHermes.Tests.Jobs
     public static class JobScenarios
     {
         private static readonly object Phone = new object();
-        private static readonly Func<Launch> Start = Helper<Func<Launch>>("Start");
-        private static readonly Action<Func<bool>> Until = Helper<Action<Func<bool>>>("Until");
 
         private static IContainer Container => ProjectHermes.App.Container;
 
@@ -111,7 +110,7 @@ namespace ProjectHermes.Tests.Jobs
 
         public static string AddChildThenDropItsLaterDaysAndReminders()
         {
-            Start();
+            Launch.Start();
             var child = NewChild("Ada");
             var days = Container.Resolve<IDailyChildEventRepository>();
             var all = Run(days.Retrieve(x => x.ChildId == child.ChildId)).OrderBy(x => x.LoggedDate).ToList();
@@ -131,7 +130,7 @@ namespace ProjectHermes.Tests.Jobs
 
         public static string CountDaysAndReminders()
         {
-            Start();
+            Launch.Start();
             var reminders = Container.Resolve<IChildReminderRepository>();
             var days = Container.Resolve<IDailyChildEventRepository>();
             Until(() => Run(reminders.RetrieveAll()).Any() && Run(days.RetrieveAll()).Count > 3);
@@ -140,7 +139,7 @@ namespace ProjectHermes.Tests.Jobs
 
         public static string SleepInProgressThenEnded()
         {
-            Start();
+            Launch.Start();
             var child = NewChild("Ada");
             var days = Container.Resolve<IDailyChildEventRepository>();
             var today = Run(days.Retrieve(x => x.ChildId == child.ChildId)).Single(x => x.LoggedDate.Date == DateTime.Today);
@@ -161,7 +160,7 @@ namespace ProjectHermes.Tests.Jobs
 
         public static string RenameFromTheList()
         {
-            Start();
+            Launch.Start();
             NewChild("Ada");
             NewChild("Bea");
             Run(Container.Resolve<INavigationService>().NavigateTo<ListChildrenViewModel>());
@@ -181,14 +180,14 @@ namespace ProjectHermes.Tests.Jobs
 
         public static string ChooseDarkThenLight()
         {
-            Start();
+            Launch.Start();
             var settings = Container.Resolve<SettingsViewModel>();
             return ChooseTheme(settings, MobileResources.ThemeDark) + " | " + ChooseTheme(settings, MobileResources.ThemeLight);
         }
 
         public static string ContactSupport()
         {
-            Start();
+            Launch.Start();
             Execute(Container.Resolve<SettingsViewModel>().ContactUsCommand);
             Until(() => DeviceRequests.All.OfType<EmailMessage>().Any());
             var mail = DeviceRequests.All.OfType<EmailMessage>().Single();
@@ -234,8 +233,5 @@ namespace ProjectHermes.Tests.Jobs
             Until(() => task.IsCompleted);
             task.GetAwaiter().GetResult();
         }
-
-        private static T Helper<T>(string name) where T : Delegate =>
-            (T)typeof(Launch).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Static).CreateDelegate(typeof(T));
     }
 }

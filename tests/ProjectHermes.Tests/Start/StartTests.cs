@@ -128,7 +128,7 @@ namespace ProjectHermes.Tests.Start
             return result;
         }
 
-        private sealed class Process : AssemblyLoadContext
+        internal sealed class Process : AssemblyLoadContext
         {
             private readonly AssemblyDependencyResolver _resolver = new AssemblyDependencyResolver(typeof(Process).Assembly.Location);
 
@@ -272,7 +272,7 @@ namespace ProjectHermes.Tests.Start
         /// <summary>
         /// Launches the app and waits for its start-up maintenance to end with its sync.
         /// </summary>
-        private static Launch Start()
+        internal static Launch Start()
         {
             var synced = false;
             MessagingCenter.Subscribe<ClientSyncService, bool>(Phone, "ClientSyncStatusChanged", (_, syncing) => synced |= !syncing);
@@ -305,7 +305,7 @@ namespace ProjectHermes.Tests.Start
             return task.Result;
         }
 
-        private static void Until(Func<bool> condition)
+        internal static void Until(Func<bool> condition)
         {
             for (var i = 0; i < 500 && !condition(); i++)
             {
