@@ -21,6 +21,7 @@ namespace Xamarin.Forms.Platform.Android
 
             _application = application ?? throw new ArgumentNullException(nameof(application));
             Application.SetCurrentApplication(application);
+            Platform.Track(application);
         }
 
         /// <summary>

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
@@ -13,11 +14,13 @@ using ProjectHermes.Common.Representations.DailyChildEvent.SubEvents;
 using ProjectHermes.Common.Representations.Enums;
 using ProjectHermes.Database;
 using ProjectHermes.Features.Children.Managers;
+using ProjectHermes.Features.Login;
 using ProjectHermes.Features.Settings.LinkAccount;
 using ProjectHermes.Resources;
 using ProjectHermes.Rest.Services;
 using ProjectHermes.Services.Media;
 using ProjectHermes.Services.Sync;
+using ProjectHermes.Tests.Start;
 using SkiaSharp;
 using VelriVik.Mobile.Auth.Common.Shared.Services.Authentication;
 using VelriVik.Mobile.Auth.Common.Shared.Services.Authentication.Providers;
@@ -52,6 +55,7 @@ namespace ProjectHermes.Tests.Server
             first.Run(() => first.Resolve<IClientSyncService>().SyncClient("Test"));
 
             using var second = PremiumPhone();
+            second.Run(() => second.Resolve<IClientSyncService>().SyncClient("Test"));
             Assert.Single(Today(second, child.ChildId).Diapers);
             Log(second, child.ChildId, day => day.AddBath(new BathEvent(true, DateTimeOffset.Now, "", new List<string>(), "Dad")));
             second.Run(() => second.Resolve<IClientSyncService>().SyncClient("Test"));
@@ -133,6 +137,48 @@ namespace ProjectHermes.Tests.Server
                 return await call;
             });
             Assert.False(refused.IsSuccess);
+        }
+
+        [Fact]
+        public void AccountScreen_ShowsWhoIsSignedIn_AndLogOutEndsTheSession()
+        {
+            using var phone = PremiumPhone();
+            var account = phone.Resolve<LoginViewModel>();
+            var session = phone.Run(phone.Resolve<IEasyAuthService>().RetrieveToken);
+            var dialogs = (UserDialogsImpl)UserDialogs.Instance;
+            var shown = phone.Run(async () =>
+            {
+                await Until(() => account.HasPremiumAccount);
+                var shown = (account.FullName, account.LoggedInAuthProvider, account.HasPremiumAccount);
+                account.LogoutCommand.Execute(null);
+                await Until(() => dialogs.OpenDialogs.Any(x => x.Message == MobileResources.LogoutDetails));
+                dialogs.OpenDialogs.First(x => x.Message == MobileResources.LogoutDetails).Answer("ok");
+                await Until(() => !account.IsBusy);
+                return shown;
+            });
+
+            Assert.Equal((Environment.UserName, AuthProvider.Google, true), shown);
+            Assert.False(account.IsLoggedIn);
+            using var http = new HttpClient();
+            http.DefaultRequestHeaders.Add("X-ZUMO-AUTH", session);
+            Assert.Equal(HttpStatusCode.Unauthorized, http.GetAsync(new Uri(new Uri(phone.ApiUrl), "api/profile")).Result.StatusCode);
+        }
+
+        [Fact]
+        public void AppleSignInInTheBrowser_CompletesThroughTheAppLinkItEndsAt()
+        {
+            var folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
+            Environment.SetEnvironmentVariable("HERMES_DEVICE_DIR", folder);
+            Environment.SetEnvironmentVariable("HERMES_API_URL", _servers.Start(null));
+            try
+            {
+                Assert.Equal("Apple True", StartTests.InNewProcess(nameof(Launch.SignInWithAppleInTheBrowser)));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("HERMES_API_URL", null);
+                Directory.Delete(folder, true);
+            }
         }
 
         /// <summary>
