@@ -1,5 +1,5 @@
 // Stand-in for the Hermes server (Azure Functions behind App Service authentication): serves every route of
-// IHermesApi and IEasyAuthApi on 127.0.0.1, keeping what it is sent in HermesStore.
+// IHermesApi and IEasyAuthApi on 127.0.0.1, keeping what it is sent in HermesStore, and Apple's sign-in page.
 // Options: --port N, --store file.json, --blobConnectionString "...;AccountName=..;AccountKey=..;BlobEndpoint=..",
 // --blobContainer photos, --cdnHostName host, --sessionSeconds 3600, --refreshWindowSeconds 259200.
 using System;
@@ -238,6 +238,22 @@ namespace HermesApi
             #endregion
 
             #region Auth
+
+            app.MapPost("/api/auth/apple/generateUrl", (AppleAuthUrlGenerator.Request request, HttpRequest httpRequest) =>
+            {
+                var validation = new AppleAuthUrlGenerator.Validator().Validate(request);
+                if (!validation.IsValid)
+                {
+                    return Invalid(validation);
+                }
+
+                return Results.Ok(new AppleAuthUrlGenerator.Response($"{httpRequest.Scheme}://{httpRequest.Host}/appleid/authorize?state={Uri.EscapeDataString(request.State)}&nonce={Uri.EscapeDataString(request.Nonce)}"));
+            });
+
+            // Stand-in for Apple's sign-in page: it signs in a new Apple user at each visit and sends
+            // the browser back with an authorisation code to the token exchange, server directed.
+            app.MapGet("/appleid/authorize", (string state) =>
+                Results.Redirect($"/api/auth/apple/tokenExchange?authenticationFlow={AuthenticationFlow.ServerDirected}&code={Guid.NewGuid():N}&state={Uri.EscapeDataString(state)}"));
 
             app.MapGet("/api/auth/apple/tokenExchange", (HttpRequest httpRequest) =>
             {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net.Http;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Runtime.Loader;
@@ -20,6 +21,7 @@ using ProjectHermes.Common.Representations.Enums;
 using ProjectHermes.Database;
 using ProjectHermes.Features.Children.Managers;
 using ProjectHermes.Features.Home;
+using ProjectHermes.Features.Login;
 using ProjectHermes.Features.Onboarding;
 using ProjectHermes.Features.Settings.LinkAccount;
 using ProjectHermes.Features.SubEvents.Bath;
@@ -34,6 +36,7 @@ using VelriVik.Mobile.Auth.Common.Shared.Services.Authentication;
 using VelriVik.Mobile.Auth.Common.Shared.Services.Authentication.Providers;
 using VelriVik.Mobile.Common.Shared.Infrastructure.MVVM;
 using VelriVik.Mobile.Common.Shared.Infrastructure.REST;
+using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Xunit;
@@ -98,7 +101,7 @@ namespace ProjectHermes.Tests.Start
         public void Sync_ADayBothDevicesHave_IsKeptOnceWithBothDevicesEntries() =>
             Assert.Equal("1: Dad, Mum", InNewProcess(nameof(Launch.SyncSharedDay)));
 
-        private static string InNewProcess(string scenario, string argument = null)
+        internal static string InNewProcess(string scenario, string argument = null)
         {
             var process = new Process();
             string result = null;
@@ -189,6 +192,30 @@ namespace ProjectHermes.Tests.Start
             Phone.CallActivityOnNewIntent(activity, new Intent().SetAction(Intent.ActionView).SetData(Android.Net.Uri.Parse(invite)));
             Until(() => server.LinkedAccountId != null);
             return server.LinkedAccountId;
+        }
+
+        /// <summary>
+        /// Signs in with Apple in the browser, which follows Apple's page and the server's redirects
+        /// to the app's link; Android opens the activity with it.
+        /// </summary>
+        public static string SignInWithAppleInTheBrowser(string _)
+        {
+            var activity = Start();
+            var login = Container.Resolve<LoginViewModel>();
+            login.LoginCommand.Execute(AuthProvider.Apple);
+            Until(() => DeviceRequests.All.OfType<Uri>().Any());
+            var link = DeviceRequests.All.OfType<Uri>().Single();
+            using (var browser = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }))
+            {
+                while (link.Scheme == Uri.UriSchemeHttp)
+                {
+                    link = new Uri(link, browser.GetAsync(link).Result.Headers.Location);
+                }
+            }
+
+            Phone.CallActivityOnNewIntent(activity, new Intent().SetAction(Intent.ActionView).SetData(Android.Net.Uri.Parse(link.ToString())));
+            Until(() => !login.IsBusy);
+            return login.LoggedInAuthProvider + " " + login.IsLoggedIn;
         }
 
         public static string SyncSharedDay(string _)
