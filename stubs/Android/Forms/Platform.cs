@@ -1,5 +1,7 @@
-// Stand-in for Xamarin.Forms.Platform.Android: Platform's attached Renderer property, which the platform sets on each element of the shown pages when it makes the element's renderer and clears when it disposes of it.
+// Stand-in for Xamarin.Forms.Platform.Android: Platform's attached Renderer property, which the platform sets on each element of the shown pages when it makes the element's renderer and clears when it disposes of it, and the Appearing and Disappearing it sends to pages as they are shown and hidden.
+using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.CompilerServices;
 
 namespace Xamarin.Forms.Platform.Android
 {
@@ -11,12 +13,15 @@ namespace Xamarin.Forms.Platform.Android
     {
         internal static readonly BindableProperty RendererProperty = BindableProperty.CreateAttached("Renderer", typeof(object), typeof(Platform), null);
 
+        private static readonly ConditionalWeakTable<NavigationPage, object> _trackedNavigationPages = new ConditionalWeakTable<NavigationPage, object>();
         private static bool _refreshPosted;
+        private static List<Page> _shownPages = new List<Page>();
 
         /// <summary>
-        /// A new main page, a pushed modal and an element added to the app's pages get renderers
-        /// on the next pass of the main thread, on the elements then shown; an element removed from
-        /// them and a popped modal's elements lose theirs.
+        /// A new main page, a pushed or popped modal and a page pushed or popped on a shown
+        /// navigation page are shown at once, before the navigation's task ends; an element added
+        /// to the app's pages gets its renderer on the next pass of the main thread. An element
+        /// removed from them and a popped modal's elements lose theirs.
         /// </summary>
         internal static void Track(Application application)
         {
@@ -24,7 +29,7 @@ namespace Xamarin.Forms.Platform.Android
             {
                 if (e.PropertyName == nameof(Application.MainPage))
                 {
-                    PostRefresh();
+                    Refresh();
                 }
             };
             application.DescendantAdded += (sender, e) => PostRefresh();
@@ -33,8 +38,12 @@ namespace Xamarin.Forms.Platform.Android
                 Clear(e.Element);
                 PostRefresh();
             };
-            application.ModalPushed += (sender, e) => PostRefresh();
-            application.ModalPopped += (sender, e) => Clear(e.Modal);
+            application.ModalPushed += (sender, e) => Refresh();
+            application.ModalPopped += (sender, e) =>
+            {
+                Clear(e.Modal);
+                Refresh();
+            };
             PostRefresh();
         }
 
@@ -43,14 +52,22 @@ namespace Xamarin.Forms.Platform.Android
             if (!_refreshPosted)
             {
                 _refreshPosted = true;
-                Device.BeginInvokeOnMainThread(Refresh);
+                Device.BeginInvokeOnMainThread(() =>
+                {
+                    _refreshPosted = false;
+                    Refresh();
+                });
             }
         }
 
+        /// <summary>
+        /// The top modal, else the main page, is shown with the current page of each container in
+        /// it: pages no longer shown disappear, then the newly shown ones appear.
+        /// </summary>
         private static void Refresh()
         {
-            _refreshPosted = false;
             var mainPage = Application.Current?.MainPage;
+            var shownPages = new List<Page>();
             if (mainPage != null)
             {
                 SetRenderers(mainPage);
@@ -58,6 +75,33 @@ namespace Xamarin.Forms.Platform.Android
                 {
                     SetRenderers(modal);
                 }
+
+                for (var page = mainPage.Navigation.ModalStack.LastOrDefault() ?? mainPage; page != null; page = (page as IPageContainer<Page>)?.CurrentPage)
+                {
+                    shownPages.Add(page);
+                    if (page is NavigationPage navigationPage && !_trackedNavigationPages.TryGetValue(navigationPage, out _))
+                    {
+                        _trackedNavigationPages.Add(navigationPage, null);
+                        navigationPage.Pushed += (sender, e) => Refresh();
+                        navigationPage.Popped += (sender, e) => Refresh();
+                        navigationPage.PoppedToRoot += (sender, e) => Refresh();
+                    }
+                }
+            }
+
+            // Set before the pages hear of it, so that a page navigating as it appears is shown in
+            // its turn.
+            var hiddenPages = _shownPages.Except(shownPages).Reverse().ToList();
+            var newPages = shownPages.Except(_shownPages).ToList();
+            _shownPages = shownPages;
+            foreach (var page in hiddenPages)
+            {
+                page.SendDisappearing();
+            }
+
+            foreach (var page in newPages)
+            {
+                page.SendAppearing();
             }
         }
 
