@@ -57,13 +57,19 @@ namespace Syncfusion.SfChart.XForms
         }
 
         /// <summary>
-        /// Writes the chart's points as an image into the user's Pictures folder, where the
-        /// Android control saves it; the file name's extension picks PNG or JPEG.
+        /// Writes the chart's points as an image into the device's Pictures folder, where the
+        /// Android control saves it; the file name's extension picks PNG or JPEG. HERMES_DEVICE_DIR
+        /// names the device's folder, as for the Android and Xamarin.Essentials stand-ins.
         /// </summary>
         public void SaveAsImage(string fileName)
         {
-            var folder = Environment.GetFolderPath(Environment.SpecialFolder.MyPictures, Environment.SpecialFolderOption.Create);
-            ChartImage.Save(this, Path.Combine(folder, fileName));
+            var device = Environment.GetEnvironmentVariable("HERMES_DEVICE_DIR");
+            if (string.IsNullOrEmpty(device))
+            {
+                device = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "hermes-device");
+            }
+
+            ChartImage.Save(this, Path.Combine(Directory.CreateDirectory(Path.Combine(device, "Pictures")).FullName, fileName));
         }
 
         /// <summary>

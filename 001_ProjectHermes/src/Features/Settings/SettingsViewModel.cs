@@ -119,8 +119,8 @@ namespace ProjectHermes.Features.Settings
                     // The store page is keyed by package name on Android and by app id everywhere
                     // else.
                     var appPackageName = DeviceInfo.Platform == DevicePlatform.Android
-                        ? "<ANDROID_PACKAGE_NAME>"
-                        : "<APPLE_APP_ID>";
+                        ? AppSettings.Application.AndroidAppId
+                        : AppSettings.Application.AppleAppId;
 
                     Plugin.StoreReview.CrossStoreReview.Current.OpenStoreReviewPage(appPackageName);
                 });
