@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -9,17 +10,30 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using Acr.UserDialogs;
 using DryIoc;
+using Lottie.Forms;
 using Plugin.LocalNotification;
+using Plugin.StoreReview;
 using ProjectHermes.Common.Representations.Child;
 using ProjectHermes.Common.Representations.DailyChildEvent.SubEvents;
 using ProjectHermes.Common.Representations.Enums;
 using ProjectHermes.Database;
 using ProjectHermes.Features.Children;
 using ProjectHermes.Features.Children.Managers;
+using ProjectHermes.Features.Common.Profile;
+using ProjectHermes.Features.Home;
+using ProjectHermes.Features.Home.Timeline;
+using ProjectHermes.Features.Login;
+using ProjectHermes.Features.Onboarding;
 using ProjectHermes.Features.Settings;
+using ProjectHermes.Features.Settings.Language;
+using ProjectHermes.Features.Settings.Reminders;
+using ProjectHermes.Features.Settings.WhatsNew;
+using ProjectHermes.Features.Stats.SubEvents.Diaper;
 using ProjectHermes.Resources;
+using ProjectHermes.Services.Platform;
 using ProjectHermes.Services.Sync;
 using ProjectHermes.Tests.Start;
+using VelriVik.Common.ExtensionMethods;
 using VelriVik.Mobile.Common.Shared.Infrastructure.MVVM;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -62,6 +76,47 @@ namespace ProjectHermes.Tests.Jobs
         [Fact]
         public void ContactUs_ComposesAMailToSupportWithTheAppVersion() =>
             Assert.Equal("support@contact.example: True", InNewProcess(nameof(JobScenarios.ContactSupport)));
+
+        [Fact]
+        public void Onboarding_WalksFromAddingAChildThroughSettingsAndSignInToHome() =>
+            Assert.Equal("OnboardingView > Ada > True > HomeView", InNewProcess(nameof(JobScenarios.WalkThroughOnboarding)));
+
+        [Fact]
+        public void SaveGraph_DrawsTheChartIntoTheDevicesPictures_AndSaysSo() =>
+            Assert.Equal(MobileResources.StatsImageSave + ": AdaDiaper", InNewProcess(nameof(JobScenarios.SaveDiaperChart)));
+
+        [Fact]
+        public void Language_TheOneInUseChosen_ClosesTheList() =>
+            Assert.Equal("LanguagesView | English, 0", InNewProcess(nameof(JobScenarios.ChooseTheLanguageInUse)));
+
+        [Fact]
+        public void Reminder_SwitchedOnInTheList_IsStoredOnLeaving()
+        {
+            InNewProcess(nameof(JobScenarios.AddAChild));
+            Assert.Equal("False > True", InNewProcess(nameof(JobScenarios.SwitchOnAReminder)));
+        }
+
+        [Fact]
+        public void WhatsNew_PlaysItsAnimationAndCloses() =>
+            Assert.Equal("True, 0", InNewProcess(nameof(JobScenarios.OpenAndCloseWhatsNew)));
+
+        [Fact]
+        public void RateUs_OpensTheAppsStorePage() =>
+            Assert.Equal("https://play.google.com/store/apps/details?id=" + AppSettings.Application.AndroidAppId, InNewProcess(nameof(JobScenarios.RateTheApp)));
+
+        [Fact]
+        public void Premium_ShownOnHomeAndSettings_OnceTheProfileIsPaid()
+        {
+            InNewProcess(nameof(JobScenarios.AddAChild));
+            Assert.Equal("False, False | True, True", InNewProcess(nameof(JobScenarios.PayWithHomeShown)));
+        }
+
+        [Fact]
+        public void Timeline_ShowsAnEventLoggedOnItsDay()
+        {
+            InNewProcess(nameof(JobScenarios.AddAChild));
+            Assert.Equal("0 > 1", InNewProcess(nameof(JobScenarios.LogABathWithTheTimelineShown)));
+        }
 
         private static string InNewProcess(string scenario)
         {
@@ -107,6 +162,8 @@ namespace ProjectHermes.Tests.Jobs
         private static Page TopPage => ((NavigationPage)Xamarin.Forms.Application.Current.MainPage).CurrentPage;
 
         private static string Top => TopPage.GetType().Name;
+
+        private static IReadOnlyList<Page> Modals => Xamarin.Forms.Application.Current.MainPage.Navigation.ModalStack;
 
         public static string AddChildThenDropItsLaterDaysAndReminders()
         {
@@ -178,6 +235,132 @@ namespace ProjectHermes.Tests.Jobs
             return before + " | " + string.Join(", ", list.Children.Select(x => x.Name));
         }
 
+        public static string AddAChild()
+        {
+            Launch.Start();
+            return NewChild("Ada").Name;
+        }
+
+        public static string WalkThroughOnboarding()
+        {
+            Launch.Start();
+            var steps = Top;
+            Execute(((OnboardingViewModel)TopPage.BindingContext).LetsGoCommand);
+            Until(() => Top == nameof(ManageChildView));
+            var child = (ManageChildViewModel)TopPage.BindingContext;
+            child.Name.Value = "Ada";
+            Execute(child.SaveChildCommand);
+            Until(() => Top == nameof(OnboardingSettingsView));
+            var preferences = Container.Resolve<IPreferencesService>();
+            steps += " > " + Run(Container.Resolve<IChildRepository>().RetrieveActiveChildrenForAccount(preferences.ActiveAccountId)).Single().Name;
+            Execute(((OnboardingSettingsViewModel)TopPage.BindingContext).NextCommand);
+            Until(() => Top == nameof(LoginView));
+            var login = (LoginViewModel)TopPage.BindingContext;
+            steps += " > " + login.IsOnboarding;
+            Execute(login.OnboardingDoneCommand);
+            Until(() => Top == nameof(HomeView));
+            return steps + " > " + Top;
+        }
+
+        public static string SaveDiaperChart()
+        {
+            Launch.Start();
+            NewChild("Ada");
+            Run(Container.Resolve<INavigationService>().NavigateTo<DiaperStatsViewModel>());
+            Until(() => ((DiaperStatsViewModel)TopPage.BindingContext).SelectedChild?.Name == "Ada");
+            TopPage.Resources.TryGetValue("SaveGraphLabel", out var saveGraphStyle);
+            var saveGraph = Descendants(TopPage).OfType<Label>().Single(x => x.Style == saveGraphStyle);
+            var dialogs = (UserDialogsImpl)UserDialogs.Instance;
+
+            ((TapGestureRecognizer)saveGraph.GestureRecognizers.Single()).SendTapped(saveGraph);
+            Until(() => dialogs.Toasts.Any());
+            var picture = Directory.GetFiles(Path.Combine(Environment.GetEnvironmentVariable("HERMES_DEVICE_DIR"), "Pictures")).Single();
+            return dialogs.Toasts.Single() + ": " + Path.GetFileName(picture).Split('_')[0];
+        }
+
+        public static string ChooseTheLanguageInUse()
+        {
+            Launch.Start();
+            Execute(Container.Resolve<SettingsViewModel>().ChangeLanguageCommand);
+            Until(() => Modals.Any());
+            var shown = Modals.Last().GetType().Name;
+            var languages = (LanguagesViewModel)Modals.Last().BindingContext;
+            languages.ChangeLanguageCommand.Execute(languages.SupportedLanguages.Single(x => (string)x.Value == SupportedLanguages.English.GetDescription()));
+            Until(() => !Modals.Any());
+            return shown + " | " + Container.Resolve<IPreferencesService>().Language + ", " + Modals.Count;
+        }
+
+        public static string SwitchOnAReminder()
+        {
+            Launch.Start();
+            var settings = ShownTab<SettingsView, SettingsViewModel>(3);
+            // The user looks at Settings for a second (it loads the children) before tapping.
+            var shownAt = DateTime.UtcNow;
+            Until(() => DateTime.UtcNow > shownAt.AddSeconds(1));
+            Execute(settings.ManageRemindersCommand);
+            Until(() => Top == nameof(ListRemindersView));
+            var list = (ListRemindersViewModel)TopPage.BindingContext;
+            Until(() => list.LocalReminders.Any());
+            var reminder = list.LocalReminders.First();
+            var reminders = Container.Resolve<IChildReminderRepository>();
+            var childIds = new List<string> { Container.Resolve<IPreferencesService>().SelectedChildId };
+            Func<bool> stored = () => Run(reminders.RetrieveForChildren(childIds)).Single().LocalReminders.Single(x => x.SubEventType == reminder.SubEventType).IsEnabled;
+            var before = stored();
+
+            reminder.IsEnabled = true;
+            Run(Container.Resolve<INavigationService>().NavigateBack());
+            Until(stored);
+            return before + " > " + stored();
+        }
+
+        public static string OpenAndCloseWhatsNew()
+        {
+            Launch.Start();
+            Execute(Container.Resolve<SettingsViewModel>().WhatsNewCommand);
+            Until(() => Modals.Any());
+            var animation = Descendants(Modals.Last()).OfType<AnimationView>().Single();
+            Until(() => !animation.IsVisible);
+            Execute(((WhatsNewViewModel)Modals.Last().BindingContext).CloseCommand);
+            Until(() => !Modals.Any());
+            return !animation.IsVisible + ", " + Modals.Count;
+        }
+
+        public static string RateTheApp()
+        {
+            Launch.Start();
+            Execute(Container.Resolve<SettingsViewModel>().RateUsCommand);
+            return ((StoreReviewImplementation)CrossStoreReview.Current).Requests.Single().StorePage.ToString();
+        }
+
+        public static string PayWithHomeShown()
+        {
+            Launch.Start();
+            var home = (HomeViewModel)TopPage.BindingContext;
+            var settings = ShownTab<SettingsView, SettingsViewModel>(3);
+            var before = home.HasPremiumAccess + ", " + settings.HasPremiumAccess;
+            var profiles = Container.Resolve<IProfileRepository>();
+            var profile = Run(profiles.RetrieveActiveProfile());
+            profile.AccountType = AccountType.Paid;
+            Run(profiles.CreateOrUpdate(profile));
+            Until(() => home.HasPremiumAccess && settings.HasPremiumAccess);
+            return before + " | " + home.HasPremiumAccess + ", " + settings.HasPremiumAccess;
+        }
+
+        public static string LogABathWithTheTimelineShown()
+        {
+            Launch.Start();
+            var timeline = ShownTab<TimelineView, TimelineViewModel>(1);
+            Until(() => timeline.DailySummaries.Any(x => x.IsToday));
+            Func<int> baths = () => timeline.DailySummaries.Single(x => x.IsToday).TimelineEvents.Count(x => x.Event is BathEvent);
+            var before = baths();
+            var days = Container.Resolve<IDailyChildEventRepository>();
+            var today = Run(days.RetrieveDailyEvent(DateTime.Today, Container.Resolve<IPreferencesService>().SelectedChildId));
+            today.AddBath(new BathEvent(true, DateTimeOffset.Now, "", new string[0], "Mum"));
+            Run(days.CreateOrUpdate(today));
+            Until(() => baths() > before);
+            return before + " > " + baths();
+        }
+
         public static string ChooseDarkThenLight()
         {
             Launch.Start();
@@ -205,6 +388,16 @@ namespace ProjectHermes.Tests.Jobs
             Until(() => changed);
             MessagingCenter.Unsubscribe<SettingsViewModel>(Phone, "ThemeChanged");
             return string.Join(", ", Xamarin.Forms.Application.Current.Resources.MergedDictionaries.Select(x => x.GetType().Name).Where(x => x.EndsWith("Theme")));
+        }
+
+        /// <summary>
+        /// Home's tab, selected as its tab bar selects it.
+        /// </summary>
+        private static TViewModel ShownTab<TView, TViewModel>(int index)
+        {
+            ((HomeViewModel)TopPage.BindingContext).SelectedViewModelIndex = index;
+            Until(() => Descendants(TopPage).OfType<TView>().Any());
+            return (TViewModel)Descendants(TopPage).OfType<TView>().Cast<BindableObject>().Single().BindingContext;
         }
 
         /// <summary>

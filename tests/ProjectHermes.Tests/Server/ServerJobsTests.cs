@@ -165,20 +165,14 @@ namespace ProjectHermes.Tests.Server
         }
 
         [Fact]
-        public void AppleSignInInTheBrowser_CompletesThroughTheAppLinkItEndsAt()
+        public void AppleSignInInTheBrowser_CompletesThroughTheAppLinkItEndsAt() =>
+            Assert.Equal("Apple True", Launched(_servers.Start(null), nameof(Launch.SignInWithAppleInTheBrowser)));
+
+        [Fact]
+        public void SyncIcon_OnHomesToolbar_AnimatesWhileAPremiumUserSyncs()
         {
-            var folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
-            Environment.SetEnvironmentVariable("HERMES_DEVICE_DIR", folder);
-            Environment.SetEnvironmentVariable("HERMES_API_URL", _servers.Start(null));
-            try
-            {
-                Assert.Equal("Apple True", StartTests.InNewProcess(nameof(Launch.SignInWithAppleInTheBrowser)));
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("HERMES_API_URL", null);
-                Directory.Delete(folder, true);
-            }
+            using var phone = PremiumPhone();
+            Assert.Equal("True, False", Launched(phone.ApiUrl, nameof(Launch.TopPage), nameof(Launch.SignInThenSyncWithHomeShown)));
         }
 
         /// <summary>
@@ -192,6 +186,32 @@ namespace ProjectHermes.Tests.Server
             phone.ApiUrl = _servers.Start(phone.Run(authentication.RetrieveUserProfile).Id);
             phone.Login(AuthProvider.Google);
             return phone;
+        }
+
+        /// <summary>
+        /// The app launched as Start/StartTests launches it, once for each scenario, on a fresh
+        /// device talking to the server at apiUrl; the last scenario's result.
+        /// </summary>
+        private static string Launched(string apiUrl, params string[] scenarios)
+        {
+            var folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
+            Environment.SetEnvironmentVariable("HERMES_DEVICE_DIR", folder);
+            Environment.SetEnvironmentVariable("HERMES_API_URL", apiUrl);
+            try
+            {
+                string result = null;
+                foreach (var scenario in scenarios)
+                {
+                    result = StartTests.InNewProcess(scenario);
+                }
+
+                return result;
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("HERMES_API_URL", null);
+                Directory.Delete(folder, true);
+            }
         }
 
         private static DailyChildEvent Today(Phone phone, string childId) =>

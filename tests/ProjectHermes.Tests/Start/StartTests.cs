@@ -13,6 +13,7 @@ using Android.App;
 using Android.Content;
 using Android.OS;
 using DryIoc;
+using Lottie.Forms;
 using Plugin.LocalNotification;
 using Plugin.StoreReview;
 using ProjectHermes.Common.Representations.DailyChildEvent;
@@ -20,6 +21,7 @@ using ProjectHermes.Common.Representations.DailyChildEvent.SubEvents;
 using ProjectHermes.Common.Representations.Enums;
 using ProjectHermes.Database;
 using ProjectHermes.Features.Children.Managers;
+using ProjectHermes.Features.Common.Profile;
 using ProjectHermes.Features.Home;
 using ProjectHermes.Features.Login;
 using ProjectHermes.Features.Onboarding;
@@ -218,6 +220,30 @@ namespace ProjectHermes.Tests.Start
             return login.LoggedInAuthProvider + " " + login.IsLoggedIn;
         }
 
+        /// <summary>
+        /// Signs in with Google on Home, then syncs: Home's toolbar shows the sync running.
+        /// </summary>
+        public static string SignInThenSyncWithHomeShown(string _)
+        {
+            Start();
+            var login = Container.Resolve<LoginViewModel>();
+            login.LoginCommand.Execute(AuthProvider.Google);
+            Until(() => !login.IsBusy);
+            var syncIcon = ((ProfileToolbar)NavigationPage.GetTitleView(((NavigationPage)Xamarin.Forms.Application.Current.MainPage).CurrentPage)).FindByName<AnimationView>("SyncButton");
+            var seen = new List<bool>();
+            syncIcon.PropertyChanged += (_, e) =>
+            {
+                if (e.PropertyName == nameof(AnimationView.IsAnimating))
+                {
+                    seen.Add(syncIcon.IsAnimating);
+                }
+            };
+
+            Run(Container.Resolve<IClientSyncService>().SyncClient("Test"));
+            Until(() => seen.Count == 2);
+            return string.Join(", ", seen);
+        }
+
         public static string SyncSharedDay(string _)
         {
             Start();
@@ -291,7 +317,7 @@ namespace ProjectHermes.Tests.Start
             return ((StoreReviewImplementation)CrossStoreReview.Current).Requests.Count.ToString();
         }
 
-        private static IEnumerable<Element> Descendants(Element element) =>
+        internal static IEnumerable<Element> Descendants(Element element) =>
             element.LogicalChildren.SelectMany(Descendants).Prepend(element);
 
         private static string Top => ((NavigationPage)Xamarin.Forms.Application.Current.MainPage).CurrentPage.GetType().Name;
