@@ -54,6 +54,7 @@ namespace Android.App
         {
             MainQueue.SetMainThread();
             activity.OnCreate(icicle);
+            Firebase.Messaging.FirebaseAutoInit.OnProcessStart();
         }
 
         public void CallActivityOnStart(Activity activity) => activity.OnStart();
