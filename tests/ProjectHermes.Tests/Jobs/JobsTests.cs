@@ -22,6 +22,7 @@ using ProjectHermes.Features.Children.Managers;
 using ProjectHermes.Features.Common.Profile;
 using ProjectHermes.Features.Home;
 using ProjectHermes.Features.Home.Timeline;
+using ProjectHermes.Features.InAppPurchases;
 using ProjectHermes.Features.Login;
 using ProjectHermes.Features.Onboarding;
 using ProjectHermes.Features.Settings;
@@ -109,6 +110,13 @@ namespace ProjectHermes.Tests.Jobs
         {
             InNewProcess(nameof(JobScenarios.AddAChild));
             Assert.Equal("False, False | True, True", InNewProcess(nameof(JobScenarios.PayWithHomeShown)));
+        }
+
+        [Fact]
+        public void SyncIcon_TappedByAFreeUser_OpensThePaywall()
+        {
+            InNewProcess(nameof(JobScenarios.AddAChild));
+            Assert.Equal(nameof(PurchaseView), InNewProcess(nameof(JobScenarios.TapSync)));
         }
 
         [Fact]
@@ -344,6 +352,15 @@ namespace ProjectHermes.Tests.Jobs
             Run(profiles.CreateOrUpdate(profile));
             Until(() => home.HasPremiumAccess && settings.HasPremiumAccess);
             return before + " | " + home.HasPremiumAccess + ", " + settings.HasPremiumAccess;
+        }
+
+        public static string TapSync()
+        {
+            Launch.Start();
+            var syncFrame = (View)((ProfileToolbar)NavigationPage.GetTitleView(TopPage)).FindByName<AnimationView>("SyncButton").Parent;
+            syncFrame.GestureRecognizers.OfType<TapGestureRecognizer>().Single().SendTapped(syncFrame);
+            Until(() => Modals.Any());
+            return Modals.Last().GetType().Name;
         }
 
         public static string LogABathWithTheTimelineShown()

@@ -18,6 +18,7 @@ namespace ProjectHermes.Tests.Server
         private static readonly string ServerFolder = FindServerFolder();
 
         private readonly Dictionary<string, string> _apiUrls = new Dictionary<string, string>();
+        private readonly Dictionary<string, string> _storeFiles = new Dictionary<string, string>();
         private readonly List<string> _runFolders = new List<string>();
 
         /// <summary>
@@ -47,7 +48,23 @@ namespace ProjectHermes.Tests.Server
                 var apiUrl = File.ReadAllLines(Path.Combine(runFolder, "env")).Select(x => x.Split('=', 2)).FirstOrDefault(x => x[0] == "HERMES_API_URL")?[1]
                              ?? throw new InvalidOperationException("start.sh gave no HERMES_API_URL: " + output);
                 _apiUrls[key] = apiUrl;
+                if (premiumUserId != null)
+                {
+                    _storeFiles[apiUrl] = Path.Combine(runFolder, "premium.json");
+                }
+
                 return apiUrl;
+            }
+        }
+
+        /// <summary>
+        /// What the server at apiUrl keeps (started for a Premium user), as it saved it last.
+        /// </summary>
+        public JsonElement Store(string apiUrl)
+        {
+            lock (_apiUrls)
+            {
+                return JsonDocument.Parse(File.ReadAllText(_storeFiles[apiUrl])).RootElement;
             }
         }
 

@@ -166,13 +166,33 @@ namespace ProjectHermes.Tests.Server
 
         [Fact]
         public void AppleSignInInTheBrowser_CompletesThroughTheAppLinkItEndsAt() =>
-            Assert.Equal("Apple True", Launched(_servers.Start(null), nameof(Launch.SignInWithAppleInTheBrowser)));
+            Assert.Equal("Apple True", OnAFreshDevice(_servers.Start(null), () => StartTests.InNewProcess(nameof(Launch.SignInWithAppleInTheBrowser))));
 
         [Fact]
-        public void SyncIcon_OnHomesToolbar_AnimatesWhileAPremiumUserSyncs()
+        public void SyncIcon_TappedByAPremiumUser_SyncsAndAnimatesMeanwhile()
         {
             using var phone = PremiumPhone();
-            Assert.Equal("True, False", Launched(phone.ApiUrl, nameof(Launch.TopPage), nameof(Launch.SignInThenSyncWithHomeShown)));
+            Assert.Equal("True, False", OnAFreshDevice(phone.ApiUrl, () =>
+            {
+                StartTests.InNewProcess(nameof(Launch.TopPage));
+                return StartTests.InNewProcess(nameof(Launch.SignInThenTapSync));
+            }));
+        }
+
+        [Fact]
+        public void PushToken_OfADeviceLinkedToAPremiumAccount_IsRegisteredUntilLogOut()
+        {
+            using var inviter = PremiumPhone();
+            var account = inviter.Run(() => inviter.Resolve<IProfileRepository>().RetrieveActiveProfile()).AccountId;
+            Func<int> installations = () => _servers.Store(inviter.ApiUrl).GetProperty("installations").GetArrayLength();
+
+            var seen = OnAFreshDevice(inviter.ApiUrl, () =>
+            {
+                var linked = StartTests.InNewProcess(nameof(Launch.AcceptInviteWithFacebook), account) + " " + installations();
+                return linked + " | " + StartTests.InNewProcess(nameof(Launch.LogOut)) + " " + installations();
+            });
+
+            Assert.Equal("Linked 1 | False 0", seen);
         }
 
         /// <summary>
@@ -189,23 +209,17 @@ namespace ProjectHermes.Tests.Server
         }
 
         /// <summary>
-        /// The app launched as Start/StartTests launches it, once for each scenario, on a fresh
-        /// device talking to the server at apiUrl; the last scenario's result.
+        /// Launches of the app as Start/StartTests launches it, on a fresh device talking to the
+        /// server at apiUrl.
         /// </summary>
-        private static string Launched(string apiUrl, params string[] scenarios)
+        private static T OnAFreshDevice<T>(string apiUrl, Func<T> launches)
         {
             var folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
             Environment.SetEnvironmentVariable("HERMES_DEVICE_DIR", folder);
             Environment.SetEnvironmentVariable("HERMES_API_URL", apiUrl);
             try
             {
-                string result = null;
-                foreach (var scenario in scenarios)
-                {
-                    result = StartTests.InNewProcess(scenario);
-                }
-
-                return result;
+                return launches();
             }
             finally
             {

@@ -9,10 +9,12 @@ using System.Runtime.Loader;
 using System.Text.Json;
 using System.Threading;
 using System.Threading.Tasks;
+using Acr.UserDialogs;
 using Android.App;
 using Android.Content;
 using Android.OS;
 using DryIoc;
+using Firebase.Messaging;
 using Lottie.Forms;
 using Plugin.LocalNotification;
 using Plugin.StoreReview;
@@ -20,6 +22,7 @@ using ProjectHermes.Common.Representations.DailyChildEvent;
 using ProjectHermes.Common.Representations.DailyChildEvent.SubEvents;
 using ProjectHermes.Common.Representations.Enums;
 using ProjectHermes.Database;
+using ProjectHermes.Droid.Service;
 using ProjectHermes.Features.Children.Managers;
 using ProjectHermes.Features.Common.Profile;
 using ProjectHermes.Features.Home;
@@ -100,6 +103,10 @@ namespace ProjectHermes.Tests.Start
         }
 
         [Fact]
+        public void PushAskingForASync_SyncsInTheBackground_PuttingBackTheChildsDeletedDays() =>
+            Assert.Matches(@"^([1-9]\d*) > 0 > \1$", InNewProcess(nameof(Launch.PushAskingForASync)));
+
+        [Fact]
         public void Sync_ADayBothDevicesHave_IsKeptOnceWithBothDevicesEntries() =>
             Assert.Equal("1: Dad, Mum", InNewProcess(nameof(Launch.SyncSharedDay)));
 
@@ -163,8 +170,11 @@ namespace ProjectHermes.Tests.Start
             LoadApplication(new ProjectHermes.App());
         }
 
-        protected override void OnActivityResult(int requestCode, Result resultCode, Intent data) =>
+        protected override void OnActivityResult(int requestCode, Result resultCode, Intent data)
+        {
             GoogleAuthService.HandleActivityResult(requestCode, resultCode, data);
+            FacebookAuthService.HandleActivityResult(requestCode, resultCode, data);
+        }
 
         public static string TopPage(string _)
         {
@@ -221,9 +231,10 @@ namespace ProjectHermes.Tests.Start
         }
 
         /// <summary>
-        /// Signs in with Google on Home, then syncs: Home's toolbar shows the sync running.
+        /// Signs in with Google on Home, then taps the sync icon of Home's toolbar, which shows the
+        /// sync running.
         /// </summary>
-        public static string SignInThenSyncWithHomeShown(string _)
+        public static string SignInThenTapSync(string _)
         {
             Start();
             var login = Container.Resolve<LoginViewModel>();
@@ -239,9 +250,60 @@ namespace ProjectHermes.Tests.Start
                 }
             };
 
-            Run(Container.Resolve<IClientSyncService>().SyncClient("Test"));
+            var syncFrame = (View)syncIcon.Parent;
+            syncFrame.GestureRecognizers.OfType<TapGestureRecognizer>().Single().SendTapped(syncFrame);
             Until(() => seen.Count == 2);
             return string.Join(", ", seen);
+        }
+
+        /// <summary>
+        /// A data message asking for a sync reaches the app's messaging service, on a background
+        /// thread as Android hands it; the sync its work runs puts back the child's later days
+        /// deleted from the device.
+        /// </summary>
+        public static string PushAskingForASync(string _)
+        {
+            Start();
+            var synced = false;
+            MessagingCenter.Subscribe<ClientSyncService, bool>(Phone, "ClientSyncStatusChanged", (_, syncing) => synced = !syncing);
+            var child = Run(Container.Resolve<IChildManager>().CreateChild("Ada", Gender.Female, DateTime.Today, false, ""));
+            Until(() => synced);
+            var days = Container.Resolve<IDailyChildEventRepository>();
+            Func<List<DailyChildEvent>> laterDays = () => Run(days.Retrieve(x => x.ChildId == child.ChildId)).Where(x => x.LoggedDate.Date > DateTime.Today).ToList();
+            var before = laterDays();
+            before.ForEach(x => Run(days.Delete(x.Id)));
+            var deleted = laterDays().Count;
+
+            var message = new RemoteMessage.Builder("app").AddData("Sync", "true").Build();
+            Run(Task.Run(() => new PushNotificationHandlerService().OnMessageReceived(message)));
+            Until(() => laterDays().Count == before.Count);
+            return before.Count + " > " + deleted + " > " + laterDays().Count;
+        }
+
+        /// <summary>
+        /// Signs in with Facebook and accepts the invite to the account given, as a link would.
+        /// </summary>
+        public static string AcceptInviteWithFacebook(string accountId)
+        {
+            Start();
+            var login = Container.Resolve<LoginViewModel>();
+            login.LoginCommand.Execute(AuthProvider.Facebook);
+            Until(() => !login.IsBusy);
+            var links = Container.Resolve<ILinkAccountManager>();
+            Run(links.LinkAccount(links.EncodeAccountId(accountId)));
+            return Run(Container.Resolve<IProfileRepository>().RetrieveActiveProfile()).AccountType.ToString();
+        }
+
+        public static string LogOut(string _)
+        {
+            Start();
+            var login = Container.Resolve<LoginViewModel>();
+            var dialogs = (UserDialogsImpl)UserDialogs.Instance;
+            login.LogoutCommand.Execute(null);
+            Until(() => dialogs.OpenDialogs.Any());
+            dialogs.OpenDialogs.Single().Answer("ok");
+            Until(() => !login.IsLoggedIn && !login.IsBusy);
+            return login.IsLoggedIn.ToString();
         }
 
         public static string SyncSharedDay(string _)
