@@ -180,6 +180,13 @@ namespace ProjectHermes.Tests.Server
         }
 
         [Fact]
+        public void SignInToAPaidAccount_ShowsTheChangeOfAccountType_UntilClosed()
+        {
+            using var phone = PremiumPhone();
+            Assert.Equal("AccountTypeChangedView Paid | 0", OnAFreshDevice(phone.ApiUrl, () => StartTests.InNewProcess(nameof(Launch.SignInToAPremiumAccount))));
+        }
+
+        [Fact]
         public void PushToken_OfADeviceLinkedToAPremiumAccount_IsRegisteredUntilLogOut()
         {
             using var inviter = PremiumPhone();

@@ -26,6 +26,7 @@ using ProjectHermes.Droid.Service;
 using ProjectHermes.Features.Children.Managers;
 using ProjectHermes.Features.Common.Profile;
 using ProjectHermes.Features.Home;
+using ProjectHermes.Features.InAppPurchases;
 using ProjectHermes.Features.Login;
 using ProjectHermes.Features.Onboarding;
 using ProjectHermes.Features.Settings.LinkAccount;
@@ -278,6 +279,24 @@ namespace ProjectHermes.Tests.Start
             Run(Task.Run(() => new PushNotificationHandlerService().OnMessageReceived(message)));
             Until(() => laterDays().Count == before.Count);
             return before.Count + " > " + deleted + " > " + laterDays().Count;
+        }
+
+        /// <summary>
+        /// Signs in with Google to an account the server keeps as Paid, then closes the notice of
+        /// the change.
+        /// </summary>
+        public static string SignInToAPremiumAccount(string _)
+        {
+            Start();
+            var login = Container.Resolve<LoginViewModel>();
+            login.LoginCommand.Execute(AuthProvider.Google);
+            Func<IReadOnlyList<Page>> modals = () => Xamarin.Forms.Application.Current.MainPage.Navigation.ModalStack;
+            Until(() => modals().Any());
+            var notice = (AccountTypeChangedViewModel)modals().Single().BindingContext;
+            var shown = modals().Single().GetType().Name + " " + notice.AccountType;
+            notice.CancelCommand.Execute(null);
+            Until(() => !modals().Any());
+            return shown + " | " + modals().Count;
         }
 
         /// <summary>
