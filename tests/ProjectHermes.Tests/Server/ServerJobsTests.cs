@@ -22,6 +22,7 @@ using ProjectHermes.Services.Media;
 using ProjectHermes.Services.Sync;
 using ProjectHermes.Tests.Start;
 using SkiaSharp;
+using VelriVik.Common.ExtensionMethods;
 using VelriVik.Mobile.Auth.Common.Shared.Services.Authentication;
 using VelriVik.Mobile.Auth.Common.Shared.Services.Authentication.Providers;
 using VelriVik.Mobile.Auth.Common.Shared.Services.EasyAuth;
@@ -184,6 +185,16 @@ namespace ProjectHermes.Tests.Server
         {
             using var phone = PremiumPhone();
             Assert.Equal("AccountTypeChangedView Paid | 0", OnAFreshDevice(phone.ApiUrl, () => StartTests.InNewProcess(nameof(Launch.SignInToAPremiumAccount))));
+        }
+
+        [Fact]
+        public void StorePurchase_IsAttachedToTheAccountAtSignIn()
+        {
+            using var phone = PremiumPhone();
+            var product = InAppProduct.LifetimePremium.GetDescription();
+            Assert.Equal("True", OnAFreshDevice(phone.ApiUrl, () => StartTests.InNewProcess(nameof(Launch.SignInWithAStorePurchase), product)));
+            var attached = _servers.Store(phone.ApiUrl).GetProperty("purchases").EnumerateArray().Select(x => x.GetProperty("productId").GetString() + " " + x.GetProperty("purchaseToken").GetString());
+            Assert.Equal(new[] { product + " purchase-token" }, attached);
         }
 
         [Fact]

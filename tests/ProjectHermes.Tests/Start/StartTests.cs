@@ -16,6 +16,7 @@ using Android.OS;
 using DryIoc;
 using Firebase.Messaging;
 using Lottie.Forms;
+using Plugin.InAppBilling;
 using Plugin.LocalNotification;
 using Plugin.StoreReview;
 using ProjectHermes.Common.Representations.DailyChildEvent;
@@ -297,6 +298,21 @@ namespace ProjectHermes.Tests.Start
             notice.CancelCommand.Execute(null);
             Until(() => !modals().Any());
             return shown + " | " + modals().Count;
+        }
+
+        /// <summary>
+        /// The store holds the device user's purchase of the product given (set by the test: the
+        /// store stand-in takes no payment); the user signs in with Facebook.
+        /// </summary>
+        public static string SignInWithAStorePurchase(string productId)
+        {
+            Start();
+            var purchase = new InAppBillingPurchase { Id = "GPA.0001", ProductId = productId, PurchaseToken = "purchase-token", State = PurchaseState.Purchased };
+            ((InAppBillingImplementation)CrossInAppBilling.Current).SetOwnedForTest(ItemType.InAppPurchase, purchase);
+            var login = Container.Resolve<LoginViewModel>();
+            login.LoginCommand.Execute(AuthProvider.Facebook);
+            Until(() => !login.IsBusy);
+            return login.IsLoggedIn.ToString();
         }
 
         /// <summary>
