@@ -11,6 +11,7 @@ using System.Windows.Input;
 using Acr.UserDialogs;
 using DryIoc;
 using Lottie.Forms;
+using Plugin.InAppBilling;
 using Plugin.LocalNotification;
 using Plugin.StoreReview;
 using ProjectHermes.Common.Representations.Child;
@@ -117,6 +118,13 @@ namespace ProjectHermes.Tests.Jobs
         {
             InNewProcess(nameof(JobScenarios.AddAChild));
             Assert.Equal(nameof(PurchaseView), InNewProcess(nameof(JobScenarios.TapSync)));
+        }
+
+        [Fact]
+        public void PendingPayment_CompletedByTheStore_MakesTheAccountPaidAtStart()
+        {
+            InNewProcess(nameof(JobScenarios.AddAChild));
+            Assert.Equal("AccountTypeChangedView Paid, acknowledged, no payment pending", InNewProcess(nameof(JobScenarios.StartWithACompletedPendingPayment)));
         }
 
         [Fact]
@@ -361,6 +369,23 @@ namespace ProjectHermes.Tests.Jobs
             syncFrame.GestureRecognizers.OfType<TapGestureRecognizer>().Single().SendTapped(syncFrame);
             Until(() => Modals.Any());
             return Modals.Last().GetType().Name;
+        }
+
+        public static string StartWithACompletedPendingPayment()
+        {
+            // Left by a purchase the store took as pending and has since completed (set by the test:
+            // the store stand-in takes no payment).
+            var product = InAppProduct.MonthlyPremium.GetDescription();
+            Preferences.Set("PendingPayments", product);
+            var store = (InAppBillingImplementation)CrossInAppBilling.Current;
+            var purchase = new InAppBillingPurchase { Id = "GPA.0002", ProductId = product, PurchaseToken = "pending-token", State = PurchaseState.Purchased };
+            store.SetOwnedForTest(ItemType.Subscription, purchase);
+
+            Launch.Start();
+            Until(() => Modals.Any());
+            var profile = Run(Container.Resolve<IProfileRepository>().RetrieveActiveProfile());
+            var pending = Container.Resolve<IPreferencesService>().PendingPayments;
+            return Modals.Last().GetType().Name + " " + profile.AccountType + (purchase.IsAcknowledged ? ", acknowledged" : "") + (pending == "" ? ", no payment pending" : ", pending " + pending);
         }
 
         public static string LogABathWithTheTimelineShown()
