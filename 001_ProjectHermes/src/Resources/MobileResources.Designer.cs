@@ -1484,7 +1484,7 @@ namespace ProjectHermes.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Share sent to the provided email address..
+        ///   Looks up a localized string similar to {0} has invited you to share their Project Hermes account: {1}.
         /// </summary>
         public static string InviteUserShareDetails {
             get {

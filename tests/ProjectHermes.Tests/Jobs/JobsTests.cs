@@ -310,9 +310,7 @@ namespace ProjectHermes.Tests.Jobs
         {
             Launch.Start();
             var settings = ShownTab<SettingsView, SettingsViewModel>(3);
-            // The user looks at Settings for a second (it loads the children) before tapping.
-            var shownAt = DateTime.UtcNow;
-            Until(() => DateTime.UtcNow > shownAt.AddSeconds(1));
+            UserLooks();
             Execute(settings.ManageRemindersCommand);
             Until(() => Top == nameof(ListRemindersView));
             var list = (ListRemindersViewModel)TopPage.BindingContext;

@@ -188,6 +188,14 @@ namespace ProjectHermes.Tests.Server
         }
 
         [Fact]
+        public void Invite_SharedFromAPremiumAccount_LinksToTheAccount()
+        {
+            using var phone = PremiumPhone();
+            var page = Constants.Url.InviteUserUrl.Split('?')[0];
+            Assert.Equal(page + " True", OnAFreshDevice(phone.ApiUrl, () => StartTests.InNewProcess(nameof(Launch.ShareAnInvite))));
+        }
+
+        [Fact]
         public void StorePurchase_IsAttachedToTheAccountAtSignIn()
         {
             using var phone = PremiumPhone();

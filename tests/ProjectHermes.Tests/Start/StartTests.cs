@@ -7,8 +7,10 @@ using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Runtime.Loader;
 using System.Text.Json;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
+using System.Web;
 using Acr.UserDialogs;
 using Android.App;
 using Android.Content;
@@ -316,6 +318,26 @@ namespace ProjectHermes.Tests.Start
         }
 
         /// <summary>
+        /// Signs in with Google to a Premium account and invites a partner from Settings: the link
+        /// shared names the account.
+        /// </summary>
+        public static string ShareAnInvite(string _)
+        {
+            Start();
+            var login = Container.Resolve<LoginViewModel>();
+            login.LoginCommand.Execute(AuthProvider.Google);
+            Until(() => !login.IsBusy);
+            var invite = Container.Resolve<LinkAccountViewModel>();
+            UserLooks();
+            invite.InviteUserCommand.Execute(null);
+            Until(() => DeviceRequests.All.OfType<ShareTextRequest>().Any());
+            var link = new Uri(Regex.Match(DeviceRequests.All.OfType<ShareTextRequest>().Single().Text, @"https://\S+").Value);
+            var inviteId = HttpUtility.ParseQueryString(link.Query)["inviteId"];
+            var account = Run(Container.Resolve<IProfileRepository>().RetrieveActiveProfile()).AccountId;
+            return link.GetLeftPart(UriPartial.Path) + " " + (Container.Resolve<ILinkAccountManager>().DecodeAccountId(inviteId) == account);
+        }
+
+        /// <summary>
         /// Signs in with Facebook and accepts the invite to the account given, as a link would.
         /// </summary>
         public static string AcceptInviteWithFacebook(string accountId)
@@ -454,6 +476,11 @@ namespace ProjectHermes.Tests.Start
             Run((Task)task);
             return task.Result;
         }
+
+        /// <summary>
+        /// The user looks at the screen for a second before tapping, while it loads.
+        /// </summary>
+        internal static void UserLooks() => Phone.RunMainLoopFor(TimeSpan.FromSeconds(1));
 
         internal static void Until(Func<bool> condition)
         {
