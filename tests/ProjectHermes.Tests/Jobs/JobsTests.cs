@@ -30,6 +30,7 @@ using ProjectHermes.Features.Settings;
 using ProjectHermes.Features.Settings.Language;
 using ProjectHermes.Features.Settings.Reminders;
 using ProjectHermes.Features.Settings.WhatsNew;
+using ProjectHermes.Features.Stats;
 using ProjectHermes.Features.Stats.SubEvents.Diaper;
 using ProjectHermes.Resources;
 using ProjectHermes.Services.Platform;
@@ -125,6 +126,13 @@ namespace ProjectHermes.Tests.Jobs
         {
             InNewProcess(nameof(JobScenarios.AddAChild));
             Assert.Equal("AccountTypeChangedView Paid, acknowledged, no payment pending", InNewProcess(nameof(JobScenarios.StartWithACompletedPendingPayment)));
+        }
+
+        [Fact]
+        public void StatsHome_CountsADiaperLoggedWhileShown_AndOpensItsStatistics()
+        {
+            InNewProcess(nameof(JobScenarios.AddAChild));
+            Assert.Equal("0 > 1 > DiaperStatsView", InNewProcess(nameof(JobScenarios.LogADiaperWithStatsShown)));
         }
 
         [Fact]
@@ -384,6 +392,25 @@ namespace ProjectHermes.Tests.Jobs
             var profile = Run(Container.Resolve<IProfileRepository>().RetrieveActiveProfile());
             var pending = Container.Resolve<IPreferencesService>().PendingPayments;
             return Modals.Last().GetType().Name + " " + profile.AccountType + (purchase.IsAcknowledged ? ", acknowledged" : "") + (pending == "" ? ", no payment pending" : ", pending " + pending);
+        }
+
+        public static string LogADiaperWithStatsShown()
+        {
+            Launch.Start();
+            var stats = ShownTab<StatsHomeView, StatsHomeViewModel>(2);
+            Func<string> diapers = () => stats.StatsSummaries?.SingleOrDefault(x => x.EventType == typeof(DiaperEvent))?.Value;
+            Until(() => diapers() != null);
+            var before = diapers();
+            var days = Container.Resolve<IDailyChildEventRepository>();
+            var today = Run(days.RetrieveDailyEvent(DateTime.Today, Container.Resolve<IPreferencesService>().SelectedChildId));
+            today.AddDiaper(new DiaperEvent(DiaperState.Wet, DateTimeOffset.Now, "", new List<string>(), "Mum"));
+            Run(days.CreateOrUpdate(today));
+            Until(() => diapers() != before);
+            var after = diapers();
+
+            stats.ViewEventStatsCommand.Execute(typeof(DiaperEvent));
+            Until(() => Top == nameof(DiaperStatsView));
+            return before + " > " + after + " > " + Top;
         }
 
         public static string LogABathWithTheTimelineShown()
