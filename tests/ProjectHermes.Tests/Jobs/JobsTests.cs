@@ -22,6 +22,7 @@ using ProjectHermes.Features.Children;
 using ProjectHermes.Features.Children.Managers;
 using ProjectHermes.Features.Common.Profile;
 using ProjectHermes.Features.Home;
+using ProjectHermes.Features.Home.Summary;
 using ProjectHermes.Features.Home.Timeline;
 using ProjectHermes.Features.InAppPurchases;
 using ProjectHermes.Features.Login;
@@ -133,6 +134,13 @@ namespace ProjectHermes.Tests.Jobs
         {
             InNewProcess(nameof(JobScenarios.AddAChild));
             Assert.Equal("0 > 1 > DiaperStatsView", InNewProcess(nameof(JobScenarios.LogADiaperWithStatsShown)));
+        }
+
+        [Fact]
+        public void FilteredTimeline_FromTheSummary_ShowsOnlyThatActivity()
+        {
+            InNewProcess(nameof(JobScenarios.AddAChild));
+            Assert.Equal("FilteredTimelineView: BathEvent", InNewProcess(nameof(JobScenarios.FilterTheTimelineToBaths)));
         }
 
         [Fact]
@@ -411,6 +419,22 @@ namespace ProjectHermes.Tests.Jobs
             stats.ViewEventStatsCommand.Execute(typeof(DiaperEvent));
             Until(() => Top == nameof(DiaperStatsView));
             return before + " > " + after + " > " + Top;
+        }
+
+        public static string FilterTheTimelineToBaths()
+        {
+            Launch.Start();
+            var days = Container.Resolve<IDailyChildEventRepository>();
+            var today = Run(days.RetrieveDailyEvent(DateTime.Today, Container.Resolve<IPreferencesService>().SelectedChildId));
+            today.AddBath(new BathEvent(true, DateTimeOffset.Now, "", new List<string>(), "Mum"));
+            today.AddDiaper(new DiaperEvent(DiaperState.Wet, DateTimeOffset.Now, "", new List<string>(), "Mum"));
+            Run(days.CreateOrUpdate(today));
+
+            ShownTab<SummaryView, SummaryViewModel>(0).ViewFilteredEventsCommand.Execute(typeof(BathEvent));
+            Until(() => Top == nameof(FilteredTimelineView));
+            var filtered = (FilteredTimelineViewModel)TopPage.BindingContext;
+            Until(() => filtered.FilteredSummaries.Any());
+            return Top + ": " + string.Join(", ", filtered.FilteredSummaries.SelectMany(x => x.Events).Select(x => x.Event.GetType().Name));
         }
 
         public static string LogABathWithTheTimelineShown()
