@@ -52,11 +52,13 @@ namespace ProjectHermes.Tests.Server
         {
             using var first = PremiumPhone();
             var child = first.Run(() => first.Resolve<IChildManager>().CreateChild("Ada", Gender.Female, DateTime.Today.AddDays(-3), false, ""));
+            // Waits for the sync the new child started, as a user does not log within its run: an
+            // entry logged between its check for changes and its new sync date is never sent.
+            first.Run(() => first.Resolve<IClientSyncService>().SyncClient("Test"));
             Log(first, child.ChildId, day => day.AddDiaper(new DiaperEvent(DiaperState.Wet, DateTimeOffset.Now, "", new List<string>(), "Mum")));
             first.Run(() => first.Resolve<IClientSyncService>().SyncClient("Test"));
 
             using var second = PremiumPhone();
-            second.Run(() => second.Resolve<IClientSyncService>().SyncClient("Test"));
             Assert.Single(Today(second, child.ChildId).Diapers);
             Log(second, child.ChildId, day => day.AddBath(new BathEvent(true, DateTimeOffset.Now, "", new List<string>(), "Dad")));
             second.Run(() => second.Resolve<IClientSyncService>().SyncClient("Test"));

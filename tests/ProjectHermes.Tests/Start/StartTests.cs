@@ -241,9 +241,7 @@ namespace ProjectHermes.Tests.Start
         public static string SignInThenTapSync(string _)
         {
             Start();
-            var login = Container.Resolve<LoginViewModel>();
-            login.LoginCommand.Execute(AuthProvider.Google);
-            Until(() => !login.IsBusy);
+            SignInOnTheLoginScreen(AuthProvider.Google);
             var syncIcon = ((ProfileToolbar)NavigationPage.GetTitleView(((NavigationPage)Xamarin.Forms.Application.Current.MainPage).CurrentPage)).FindByName<AnimationView>("SyncButton");
             var seen = new List<bool>();
             syncIcon.PropertyChanged += (_, e) =>
@@ -311,10 +309,7 @@ namespace ProjectHermes.Tests.Start
             Start();
             var purchase = new InAppBillingPurchase { Id = "GPA.0001", ProductId = productId, PurchaseToken = "purchase-token", State = PurchaseState.Purchased };
             ((InAppBillingImplementation)CrossInAppBilling.Current).SetOwnedForTest(ItemType.InAppPurchase, purchase);
-            var login = Container.Resolve<LoginViewModel>();
-            login.LoginCommand.Execute(AuthProvider.Facebook);
-            Until(() => !login.IsBusy);
-            return login.IsLoggedIn.ToString();
+            return SignInOnTheLoginScreen(AuthProvider.Facebook).IsLoggedIn.ToString();
         }
 
         /// <summary>
@@ -324,9 +319,7 @@ namespace ProjectHermes.Tests.Start
         public static string ShareAnInvite(string _)
         {
             Start();
-            var login = Container.Resolve<LoginViewModel>();
-            login.LoginCommand.Execute(AuthProvider.Google);
-            Until(() => !login.IsBusy);
+            SignInOnTheLoginScreen(AuthProvider.Google);
             var invite = Container.Resolve<LinkAccountViewModel>();
             UserLooks();
             invite.InviteUserCommand.Execute(null);
@@ -343,9 +336,7 @@ namespace ProjectHermes.Tests.Start
         public static string AcceptInviteWithFacebook(string accountId)
         {
             Start();
-            var login = Container.Resolve<LoginViewModel>();
-            login.LoginCommand.Execute(AuthProvider.Facebook);
-            Until(() => !login.IsBusy);
+            SignInOnTheLoginScreen(AuthProvider.Facebook);
             var links = Container.Resolve<ILinkAccountManager>();
             Run(links.LinkAccount(links.EncodeAccountId(accountId)));
             return Run(Container.Resolve<IProfileRepository>().RetrieveActiveProfile()).AccountType.ToString();
@@ -453,6 +444,18 @@ namespace ProjectHermes.Tests.Start
             Phone.CallActivityOnStart(activity);
             Until(() => synced);
             return activity;
+        }
+
+        /// <summary>
+        /// Signs in through the login screen's command (J17), which also syncs the profile and the
+        /// data with the server.
+        /// </summary>
+        private static LoginViewModel SignInOnTheLoginScreen(AuthProvider provider)
+        {
+            var login = Container.Resolve<LoginViewModel>();
+            login.LoginCommand.Execute(provider);
+            Until(() => !login.IsBusy);
+            return login;
         }
 
         /// <summary>
