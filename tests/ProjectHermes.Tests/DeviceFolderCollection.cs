@@ -1,3 +1,5 @@
+using System.IO;
+using System.Threading;
 using Xunit;
 
 namespace ProjectHermes.Tests
@@ -10,5 +12,25 @@ namespace ProjectHermes.Tests
     public class DeviceFolderCollection
     {
         public const string Name = "Device folder";
+
+        /// <summary>
+        /// Deletes the folder of a device whose app may still be writing to it (a launched app's
+        /// background work goes on after its scenario ends), trying again for up to a second.
+        /// </summary>
+        public static void Delete(string folder)
+        {
+            for (var attempt = 1; ; attempt++)
+            {
+                try
+                {
+                    Directory.Delete(folder, true);
+                    return;
+                }
+                catch (IOException) when (attempt < 10)
+                {
+                    Thread.Sleep(100);
+                }
+            }
+        }
     }
 }

@@ -56,7 +56,7 @@ namespace ProjectHermes.Tests.Jobs
 
         public JobsTests() => Environment.SetEnvironmentVariable("HERMES_DEVICE_DIR", _folder);
 
-        public void Dispose() => Directory.Delete(_folder, true);
+        public void Dispose() => DeviceFolderCollection.Delete(_folder);
 
         [Fact]
         public void Maintenance_RestoresAChildsMissingFutureDaysAndReminders()

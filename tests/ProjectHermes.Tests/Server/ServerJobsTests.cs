@@ -252,7 +252,7 @@ namespace ProjectHermes.Tests.Server
             finally
             {
                 Environment.SetEnvironmentVariable("HERMES_API_URL", null);
-                Directory.Delete(folder, true);
+                DeviceFolderCollection.Delete(folder);
             }
         }
 

@@ -65,7 +65,7 @@ namespace ProjectHermes.Tests.Start
 
         public StartTests() => Environment.SetEnvironmentVariable("HERMES_DEVICE_DIR", _folder);
 
-        public void Dispose() => Directory.Delete(_folder, true);
+        public void Dispose() => DeviceFolderCollection.Delete(_folder);
 
         [Fact]
         public void FirstLaunch_ShowsOnboarding_ALaterLaunchHome()
