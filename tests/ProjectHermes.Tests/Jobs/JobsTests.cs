@@ -38,6 +38,7 @@ using ProjectHermes.Services.Platform;
 using ProjectHermes.Services.Sync;
 using ProjectHermes.Tests.Start;
 using VelriVik.Common.ExtensionMethods;
+using VelriVik.Mobile.Common.Shared.Infrastructure.Caching;
 using VelriVik.Mobile.Common.Shared.Infrastructure.MVVM;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -141,6 +142,13 @@ namespace ProjectHermes.Tests.Jobs
         {
             InNewProcess(nameof(JobScenarios.AddAChild));
             Assert.Equal("FilteredTimelineView: BathEvent", InNewProcess(nameof(JobScenarios.FilterTheTimelineToBaths)));
+        }
+
+        [Fact]
+        public void Start_EmptiesTheExpiredCacheEntries_KeepsTheLiveOnes()
+        {
+            Assert.Equal("True, True", InNewProcess(nameof(JobScenarios.CacheAnExpiredAndALiveEntry)));
+            Assert.Equal("False, True", InNewProcess(nameof(JobScenarios.FindTheCachedEntries)));
         }
 
         [Fact]
@@ -437,6 +445,21 @@ namespace ProjectHermes.Tests.Jobs
             return Top + ": " + string.Join(", ", filtered.FilteredSummaries.SelectMany(x => x.Events).Select(x => x.Event.GetType().Name));
         }
 
+        public static string CacheAnExpiredAndALiveEntry()
+        {
+            Launch.Start();
+            var cache = Container.Resolve<ICacheProvider>();
+            cache.Add("expired", "a", TimeSpan.FromSeconds(-1));
+            cache.Add("live", "b", TimeSpan.FromDays(1));
+            return FindTheCachedEntriesNow();
+        }
+
+        public static string FindTheCachedEntries()
+        {
+            Launch.Start();
+            return FindTheCachedEntriesNow();
+        }
+
         public static string LogABathWithTheTimelineShown()
         {
             Launch.Start();
@@ -479,6 +502,12 @@ namespace ProjectHermes.Tests.Jobs
             Until(() => changed);
             MessagingCenter.Unsubscribe<SettingsViewModel>(Phone, "ThemeChanged");
             return string.Join(", ", Xamarin.Forms.Application.Current.Resources.MergedDictionaries.Select(x => x.GetType().Name).Where(x => x.EndsWith("Theme")));
+        }
+
+        private static string FindTheCachedEntriesNow()
+        {
+            var cache = Container.Resolve<ICacheProvider>();
+            return cache.Exists("expired") + ", " + cache.Exists("live");
         }
 
         /// <summary>
