@@ -176,6 +176,10 @@ namespace ProjectHermes.Tests.Jobs
                     {
                         error = e.InnerException;
                     }
+                    finally
+                    {
+                        process.End();
+                    }
                 }
             });
             mainThread.Start();

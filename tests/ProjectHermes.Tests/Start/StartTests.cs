@@ -39,6 +39,7 @@ using ProjectHermes.Infrastructure.Notifications.Messages;
 using ProjectHermes.Rest.Services;
 using ProjectHermes.Services.Platform;
 using ProjectHermes.Services.Sync;
+using VelriVik.Database.LiteDB;
 using VelriVik.Mobile.Ads.Common.Shared.Renderers;
 using VelriVik.Mobile.Auth.Common.Platforms.Android.Services.Authentication.Providers;
 using VelriVik.Mobile.Auth.Common.Shared.Services.Authentication;
@@ -132,6 +133,10 @@ namespace ProjectHermes.Tests.Start
                     {
                         error = e.InnerException;
                     }
+                    finally
+                    {
+                        process.End();
+                    }
                 }
             });
             mainThread.Start();
@@ -147,6 +152,12 @@ namespace ProjectHermes.Tests.Start
         internal sealed class Process : AssemblyLoadContext
         {
             private readonly AssemblyDependencyResolver _resolver = new AssemblyDependencyResolver(typeof(Process).Assembly.Location);
+
+            /// <summary>
+            /// Ends the app launched in this process (Launch.End), on its main thread.
+            /// </summary>
+            internal void End() =>
+                LoadFromAssemblyPath(typeof(Launch).Assembly.Location).GetType(typeof(Launch).FullName).GetMethod(nameof(Launch.End), BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
 
             protected override Assembly Load(AssemblyName assemblyName)
             {
@@ -478,6 +489,16 @@ namespace ProjectHermes.Tests.Start
         {
             Run((Task)task);
             return task.Result;
+        }
+
+        /// <summary>
+        /// Ends the app as Android ends its process before the next launch: the work it posts back
+        /// settles and its database is closed, so the next launch opens the file alone.
+        /// </summary>
+        internal static void End()
+        {
+            Phone.RunMainLoopFor(TimeSpan.FromMilliseconds(200));
+            ProjectHermes.App.Container?.Resolve<ILiteDbFactory>().CloseDatabase();
         }
 
         /// <summary>
