@@ -2,10 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
-using System.Runtime.ExceptionServices;
-using System.Runtime.Loader;
-using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Acr.UserDialogs;
@@ -160,39 +156,8 @@ namespace ProjectHermes.Tests.Jobs
             Assert.Equal("0 > 1", InNewProcess(nameof(JobScenarios.LogABathWithTheTimelineShown)));
         }
 
-        private static string InNewProcess(string scenario)
-        {
-            var process = new StartTests.Process();
-            string result = null;
-            Exception error = null;
-            var mainThread = new Thread(() =>
-            {
-                using (process.EnterContextualReflection())
-                {
-                    try
-                    {
-                        var scenarios = process.LoadFromAssemblyPath(typeof(JobScenarios).Assembly.Location).GetType(typeof(JobScenarios).FullName);
-                        result = (string)scenarios.GetMethod(scenario).Invoke(null, null);
-                    }
-                    catch (TargetInvocationException e)
-                    {
-                        error = e.InnerException;
-                    }
-                    finally
-                    {
-                        process.End();
-                    }
-                }
-            });
-            mainThread.Start();
-            mainThread.Join();
-            if (error != null)
-            {
-                ExceptionDispatchInfo.Throw(error);
-            }
-
-            return result;
-        }
+        private static string InNewProcess(string scenario) =>
+            StartTests.Process.Run(typeof(JobScenarios), scenario);
     }
 
     /// <summary>

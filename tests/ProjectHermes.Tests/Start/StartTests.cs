@@ -115,43 +115,50 @@ namespace ProjectHermes.Tests.Start
         public void Sync_ADayBothDevicesHave_IsKeptOnceWithBothDevicesEntries() =>
             Assert.Equal("1: Dad, Mum", InNewProcess(nameof(Launch.SyncSharedDay)));
 
-        internal static string InNewProcess(string scenario, string argument = null)
-        {
-            var process = new Process();
-            string result = null;
-            Exception error = null;
-            var mainThread = new Thread(() =>
-            {
-                using (process.EnterContextualReflection())
-                {
-                    try
-                    {
-                        var launch = process.LoadFromAssemblyPath(typeof(Launch).Assembly.Location).GetType(typeof(Launch).FullName);
-                        result = (string)launch.GetMethod(scenario).Invoke(null, new object[] { argument });
-                    }
-                    catch (TargetInvocationException e)
-                    {
-                        error = e.InnerException;
-                    }
-                    finally
-                    {
-                        process.End();
-                    }
-                }
-            });
-            mainThread.Start();
-            mainThread.Join();
-            if (error != null)
-            {
-                ExceptionDispatchInfo.Throw(error);
-            }
-
-            return result;
-        }
+        internal static string InNewProcess(string scenario, string argument = null) =>
+            Process.Run(typeof(Launch), scenario, argument);
 
         internal sealed class Process : AssemblyLoadContext
         {
             private readonly AssemblyDependencyResolver _resolver = new AssemblyDependencyResolver(typeof(Process).Assembly.Location);
+
+            /// <summary>
+            /// Runs a scenario (a static method of the type given) on a main thread of its own in a
+            /// new process, then ends the app it launched; an exception it throws is rethrown here.
+            /// </summary>
+            internal static string Run(Type scenarios, string scenario, params object[] arguments)
+            {
+                var process = new Process();
+                string result = null;
+                Exception error = null;
+                var mainThread = new Thread(() =>
+                {
+                    using (process.EnterContextualReflection())
+                    {
+                        try
+                        {
+                            var type = process.LoadFromAssemblyPath(scenarios.Assembly.Location).GetType(scenarios.FullName);
+                            result = (string)type.GetMethod(scenario).Invoke(null, arguments);
+                        }
+                        catch (TargetInvocationException e)
+                        {
+                            error = e.InnerException;
+                        }
+                        finally
+                        {
+                            process.End();
+                        }
+                    }
+                });
+                mainThread.Start();
+                mainThread.Join();
+                if (error != null)
+                {
+                    ExceptionDispatchInfo.Throw(error);
+                }
+
+                return result;
+            }
 
             /// <summary>
             /// Ends the app launched in this process (Launch.End), on its main thread.
