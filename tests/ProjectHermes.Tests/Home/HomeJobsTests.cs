@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Acr.UserDialogs;
@@ -10,7 +9,6 @@ using ProjectHermes.Common.Representations.DailyChildEvent.SubEvents;
 using ProjectHermes.Common.Representations.DailyGeneralEvent;
 using ProjectHermes.Common.Representations.Enums;
 using ProjectHermes.Database;
-using ProjectHermes.Database.Services;
 using ProjectHermes.Features.Home;
 using ProjectHermes.Features.Home.Summary;
 using ProjectHermes.Features.Home.Summary.Models;
@@ -20,8 +18,8 @@ using ProjectHermes.Features.Home.Timeline.Managers;
 using ProjectHermes.Infrastructure.IoC.Fakes;
 using ProjectHermes.Services.Platform;
 using ProjectHermes.Services.Reviews;
-using VelriVik.Database.LiteDB;
 using Xamarin.Forms;
+using ProjectHermes.Tests.App;
 using Xunit;
 
 namespace ProjectHermes.Tests.Home
@@ -35,24 +33,15 @@ namespace ProjectHermes.Tests.Home
     {
         private static readonly DateTimeOffset Today = new DateTimeOffset(DateTime.Today.AddHours(12));
 
-        private readonly string _folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
-        private readonly LiteDbFactory _factory;
-        private readonly PreferencesService _preferences = new PreferencesService(MessagingCenter.Instance);
+        private readonly AppDatabase _database = new AppDatabase();
 
         public HomeJobsTests()
         {
-            Environment.SetEnvironmentVariable("HERMES_DEVICE_DIR", _folder);
-            _factory = new LiteDbFactory(Path.Combine(_folder, "Hermes.db"));
-            new DatabaseConfigurationService(_factory, _preferences).Initialise();
-            _preferences.ActiveAccountId = "account";
-            _preferences.SelectedChildId = "ann";
+            _database.Preferences.ActiveAccountId = "account";
+            _database.Preferences.SelectedChildId = "ann";
         }
 
-        public void Dispose()
-        {
-            _factory.Dispose();
-            Directory.Delete(_folder, true);
-        }
+        public void Dispose() => _database.Dispose();
 
         [Fact]
         public async Task Summary_CountsTodaysFinishedEventsAndListsThoseInProgress()
@@ -74,14 +63,14 @@ namespace ProjectHermes.Tests.Home
         [Fact]
         public async Task Timeline_GroupsEventsByDayFromTheFirstLoggedDay()
         {
-            await new DailyGeneralEventRepository(_factory).CreateOrUpdate(new DailyGeneralEvent("account", Today.Date.AddDays(-2), Today, "Mum"));
+            await new DailyGeneralEventRepository(_database.Factory).CreateOrUpdate(new DailyGeneralEvent("account", Today.Date.AddDays(-2), Today, "Mum"));
             await Store("ann", Today.AddDays(-2), day => day.AddDiaper(new DiaperEvent(DiaperState.Wet, Today.AddDays(-2), "", new List<string>(), "Mum")));
             await Store("ann", Today, day => day.AddDiaper(new DiaperEvent(DiaperState.Dirty, Today.AddHours(-1), "", new List<string>(), "Mum")));
             await Store("ann", Today, day => day.AddBath(new BathEvent(true, Today, "", new List<string>(), "Mum")));
 
             var timeline = new TimelineViewModel(null, UserDialogs.Instance,
-                new TimelineEventManager(new DailyGeneralEventRepository(_factory), new DailyChildEventRepository(_factory), _preferences, new TimelineEventFactory(_preferences)),
-                MessagingCenter.Instance, _preferences, new DailyGeneralEventRepository(_factory));
+                new TimelineEventManager(new DailyGeneralEventRepository(_database.Factory), new DailyChildEventRepository(_database.Factory), _database.Preferences, new TimelineEventFactory(_database.Preferences)),
+                MessagingCenter.Instance, _database.Preferences, new DailyGeneralEventRepository(_database.Factory));
             await Until(() => timeline.DailySummaries.Count == 3 && timeline.DailySummaries[2].HasTimelineEvents);
 
             Assert.Equal(new[] { Today.Date.AddDays(-2), Today.Date.AddDays(-1), Today.Date }, timeline.DailySummaries.Select(x => x.Date));
@@ -93,19 +82,19 @@ namespace ProjectHermes.Tests.Home
         [Fact]
         public async Task SwitchingTheChild_SelectsItOnHomeAndShowsItsDay()
         {
-            var children = new ChildRepository(_factory);
+            var children = new ChildRepository(_database.Factory);
             await children.CreateOrUpdate(new Child("account", "ann", "Ann", Gender.Female, DateTime.Today.AddMonths(-3), false));
             await children.CreateOrUpdate(new Child("account", "bob", "Bob", Gender.Male, DateTime.Today.AddMonths(-1), false));
             await Store("bob", Today, day => day.AddBath(new BathEvent(false, Today, "", new List<string>(), "Dad")));
 
-            var home = new HomeViewModel(null, UserDialogs.Instance, new FakeBlobSignatureApiService(), children, _preferences,
-                new Lazy<IReviewService>(() => null), MessagingCenter.Instance, new ProfileRepository(_factory, _preferences, MessagingCenter.Instance), null);
+            var home = new HomeViewModel(null, UserDialogs.Instance, new FakeBlobSignatureApiService(), children, _database.Preferences,
+                new Lazy<IReviewService>(() => null), MessagingCenter.Instance, new ProfileRepository(_database.Factory, _database.Preferences, MessagingCenter.Instance), null);
             var summary = OpenSummary();
             try
             {
                 await Until(() => home.SelectedChild.ChildId == "ann");
 
-                _preferences.SelectedChildId = "bob";
+                _database.Preferences.SelectedChildId = "bob";
 
                 await Until(() => home.SelectedChild.ChildId == "bob" && summary.DailySummary.TotalBathEvents == 1);
             }
@@ -119,13 +108,13 @@ namespace ProjectHermes.Tests.Home
         private SummaryViewModel OpenSummary()
         {
             return new SummaryViewModel(null,
-                new EventSummaryFactory(new DailyChildEventRepository(_factory), new DailyGeneralEventRepository(_factory), _preferences),
-                _preferences, MessagingCenter.Instance);
+                new EventSummaryFactory(new DailyChildEventRepository(_database.Factory), new DailyGeneralEventRepository(_database.Factory), _database.Preferences),
+                _database.Preferences, MessagingCenter.Instance);
         }
 
         private async Task Store(string childId, DateTimeOffset date, Action<DailyChildEvent> add)
         {
-            var days = new DailyChildEventRepository(_factory);
+            var days = new DailyChildEventRepository(_database.Factory);
             var day = await days.Retrieve($"{childId}_{date.Date:yyyyMMdd}") ?? new DailyChildEvent(childId, date.Date, "Mum");
             add(day);
             await days.CreateOrUpdate(day);

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Acr.UserDialogs;
@@ -11,7 +10,6 @@ using ProjectHermes.Common.Representations.DailyGeneralEvent;
 using ProjectHermes.Common.Representations.DailyGeneralEvent.SubEvents;
 using ProjectHermes.Common.Representations.Enums;
 using ProjectHermes.Database;
-using ProjectHermes.Database.Services;
 using ProjectHermes.Features.Stats.SubEvents.Bath;
 using ProjectHermes.Features.Stats.SubEvents.Bottle;
 using ProjectHermes.Features.Stats.SubEvents.BreastFeed;
@@ -24,8 +22,8 @@ using ProjectHermes.Features.Stats.SubEvents.Sleep;
 using ProjectHermes.Features.Stats.SubEvents.Temperature;
 using ProjectHermes.Resources;
 using ProjectHermes.Services.Platform;
-using VelriVik.Database.LiteDB;
 using Xamarin.Forms;
+using ProjectHermes.Tests.App;
 using Xunit;
 
 namespace ProjectHermes.Tests.Stats
@@ -39,26 +37,17 @@ namespace ProjectHermes.Tests.Stats
     {
         private static readonly DateTimeOffset Today = new DateTimeOffset(DateTime.Today.AddHours(12));
 
-        private readonly string _folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
-        private readonly LiteDbFactory _factory;
-        private readonly PreferencesService _preferences = new PreferencesService(MessagingCenter.Instance);
+        private readonly AppDatabase _database = new AppDatabase();
 
         public StatsViewModelTests()
         {
-            Environment.SetEnvironmentVariable("HERMES_DEVICE_DIR", _folder);
-            _factory = new LiteDbFactory(Path.Combine(_folder, "Hermes.db"));
-            new DatabaseConfigurationService(_factory, _preferences).Initialise();
-            _preferences.SelectedChildId = "child";
-            _preferences.ActiveAccountId = "account";
-            _preferences.UnitOfMeasureVolume = UnitOfMeasureVolume.Milliliter;
-            _preferences.UnitOfMeasureTemperature = UnitOfMeasureTemperature.Celsius;
+            _database.Preferences.SelectedChildId = "child";
+            _database.Preferences.ActiveAccountId = "account";
+            _database.Preferences.UnitOfMeasureVolume = UnitOfMeasureVolume.Milliliter;
+            _database.Preferences.UnitOfMeasureTemperature = UnitOfMeasureTemperature.Celsius;
         }
 
-        public void Dispose()
-        {
-            _factory.Dispose();
-            Directory.Delete(_folder, true);
-        }
+        public void Dispose() => _database.Dispose();
 
         [Fact]
         public async Task Bath_SplitsBathsByHairWash()
@@ -144,7 +133,7 @@ namespace ProjectHermes.Tests.Stats
             var day = new DailyGeneralEvent("account", Today.Date, Today, "Ann");
             day.AddPump(new PumpEvent(Today, 80, 0, "", new List<string>(), "Ann"));
             day.AddPump(new PumpEvent(Today.AddHours(1), 40, 60, "", new List<string>(), "Ann"));
-            await new DailyGeneralEventRepository(_factory).CreateOrUpdate(day);
+            await new DailyGeneralEventRepository(_database.Factory).CreateOrUpdate(day);
 
             var stats = await Open<PumpStatsViewModel, PumpEvent>();
 
@@ -204,7 +193,7 @@ namespace ProjectHermes.Tests.Stats
 
         private async Task Store(DateTimeOffset date, Action<DailyChildEvent> add)
         {
-            var days = new DailyChildEventRepository(_factory);
+            var days = new DailyChildEventRepository(_database.Factory);
             var day = await days.Retrieve($"child_{date.Date:yyyyMMdd}") ?? new DailyChildEvent("child", date.Date, "Ann");
             add(day);
             await days.CreateOrUpdate(day);
@@ -215,8 +204,8 @@ namespace ProjectHermes.Tests.Stats
         /// </summary>
         private async Task<T> Open<T, TEvent>() where T : BaseStatsViewModel<TEvent> where TEvent : BaseRepresentation
         {
-            var stats = (T)Activator.CreateInstance(typeof(T), null, UserDialogs.Instance, null, new DailyChildEventRepository(_factory), new ChildRepository(_factory),
-                _preferences, MessagingCenter.Instance, new ChartEventsFactory(_preferences), new DailyGeneralEventRepository(_factory));
+            var stats = (T)Activator.CreateInstance(typeof(T), null, UserDialogs.Instance, null, new DailyChildEventRepository(_database.Factory), new ChildRepository(_database.Factory),
+                _database.Preferences, MessagingCenter.Instance, new ChartEventsFactory(_database.Preferences), new DailyGeneralEventRepository(_database.Factory));
             var loaded = new TaskCompletionSource<bool>();
             stats.PropertyChanged += (sender, e) =>
             {
