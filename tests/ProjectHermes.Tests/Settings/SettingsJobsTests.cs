@@ -73,10 +73,11 @@ namespace ProjectHermes.Tests.Settings
         public void Dispose() => _database.Dispose();
 
         [Fact]
-        public async Task AddChild_RefusesAnEmptyNameAndStoresANamedChild()
+        public async Task AddChild_RefusesAnEmptyNameAndStoresANamedChild_EditingRefusesItToo()
         {
-            var manageChild = new ManageChildViewModel(new FakeNavigationService(), new UserDialogsImpl(), new FakeBlobSignatureApiService(), null,
-                                                       new ThemeHelper(new List<ResourceDictionary>(), new List<ResourceDictionary>()), _childManager);
+            ManageChildViewModel NewManageChild() => new ManageChildViewModel(new FakeNavigationService(), new UserDialogsImpl(), new FakeBlobSignatureApiService(), null,
+                                                                              new ThemeHelper(new List<ResourceDictionary>(), new List<ResourceDictionary>()), _childManager);
+            var manageChild = NewManageChild();
             manageChild.Initialize(null);
 
             manageChild.SaveChildCommand.Execute(null);
@@ -87,6 +88,14 @@ namespace ProjectHermes.Tests.Settings
             manageChild.SaveChildCommand.Execute(null);
             await Until(() => !manageChild.IsBusy);
 
+            var stored = Assert.Single(await _children.RetrieveActiveChildrenForAccount(_database.Preferences.ActiveAccountId));
+            Assert.Equal("Ada", stored.Name);
+
+            var editChild = NewManageChild();
+            editChild.Initialize(Tuple.Create(stored, false));
+            editChild.Name.Value = "";
+            editChild.SaveChildCommand.Execute(null);
+            Assert.False(editChild.Name.IsValid);
             Assert.Equal("Ada", Assert.Single(await _children.RetrieveActiveChildrenForAccount(_database.Preferences.ActiveAccountId)).Name);
         }
 
@@ -185,7 +194,7 @@ namespace ProjectHermes.Tests.Settings
             var dialogs = new UserDialogsImpl();
             var manager = new InAppPurchaseManager(new Lazy<IInAppPurchaseService>(() => new InAppPurchaseService(dialogs, null, true)), _profiles, _database.Preferences, new FakeNavigationService(),
                                                    new Lazy<IInAppPurchaseApiService>(() => null), MessagingCenter.Instance, null);
-            var purchase = new PurchaseViewModel(new FakeNavigationService(), manager);
+            var purchase = new PurchaseViewModel(new FakeNavigationService(), manager, dialogs);
             await purchase.OnNavigatedTo();
 
             purchase.PurchaseCommand.Execute(InAppProduct.MonthlyPremium.GetDescription());

@@ -254,10 +254,6 @@ namespace ProjectHermes.Features.Children
         /// </summary>
         public override void Initialize(object data)
         {
-            // Rules are added to whatever Name and DateOfBirth hold at this point. The editing
-            // branch below then replaces both objects with fresh ones that carry no rules.
-            SetupValidations();
-
             if (data is Tuple<Child, bool> childData)
             {
                 if (childData.Item1 != null)
@@ -283,6 +279,9 @@ namespace ProjectHermes.Features.Children
                 IsOnboarding = childData.Item2;
                 IsEditing = childData.Item1 != null && !childData.Item2;
             }
+
+            // Rules are added to the Name and DateOfBirth the page uses, after editing replaced them.
+            SetupValidations();
         }
 
         private void SetupValidations()
