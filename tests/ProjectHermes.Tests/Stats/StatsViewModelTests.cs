@@ -94,6 +94,8 @@ namespace ProjectHermes.Tests.Stats
             Assert.Equal(10, stats.LeftBreastDurations.Last().Amount);
             Assert.Equal(5, stats.RightBreastDurations.Last().Amount);
             Assert.Equal("1", stats.TotalNumberOfBreastFeeds);
+            // From the end of the 12:00 feed (12:15) to the start of the 14:00 one.
+            Assert.Equal("1.8", stats.AverageTimeBetweenBreastFeeds.Replace(',', '.'));
         }
 
         [Fact]
@@ -156,6 +158,8 @@ namespace ProjectHermes.Tests.Stats
             Assert.Equal(new[] { 2d, 2.5d }, stats.SleepDurations.TakeLast(2).Select(x => x.Amount));
             Assert.Equal("3", stats.TotalNumberOfSleeps);
             Assert.Equal("1.5", stats.AverageSleepDuration.Replace(',', '.'));
+            // Each sleep's end to the next one's start: 13:30 to 15:00, 09:00 to 12:00, yesterday's 14:00 to 08:00.
+            Assert.Equal("7.5", stats.AverageTimeBetweenSleeps.Replace(',', '.'));
         }
 
         [Fact]

@@ -201,10 +201,10 @@ public class BreastFeedStatsViewModel : BaseStatsViewModel<BreastFeedEvent>
 
         // The count is stored as text because the view binds it as a string.
         TotalNumberOfBreastFeeds = EventData.Count(x => !x.IsInProgress).ToString();
-        // Measures from the end of x (its LoggedDate plus both breast durations in seconds) to the
-        // start of y. For example, x logged at 10:00 with 600 s left and 300 s right ends at
-        // 10:15, so with y at 12:00 the pair yields 10:15 − 12:00.
-        AverageTimeBetweenBreastFeeds = DetermineAverageDurationBetweenEvents(x => x.LoggedDate, (x,y) => (x.LoggedDate + TimeSpan.FromSeconds(x.LeftBreastDuration + x.RightBreastDuration)) - y.LoggedDate);
+        // Measures from the end of the earlier feed y (its LoggedDate plus both breast durations in
+        // seconds) to the start of the later feed x. For example, y logged at 10:00 with 600 s left
+        // and 300 s right ends at 10:15, so with x at 12:00 the pair yields 12:00 − 10:15.
+        AverageTimeBetweenBreastFeeds = DetermineAverageDurationBetweenEvents(x => x.LoggedDate, (x,y) => x.LoggedDate - (y.LoggedDate + TimeSpan.FromSeconds(y.LeftBreastDuration + y.RightBreastDuration)));
         // This reads LeftBreastDurations, so it must run after that property is assigned above.
         // Math.Max(1, Count) keeps an empty list from dividing by zero, so no entries gives 0. The
         // average is taken per chart entry, not per feed. For example, entries 30, 0 and 45 give

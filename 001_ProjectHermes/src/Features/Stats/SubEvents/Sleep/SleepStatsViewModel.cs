@@ -108,10 +108,10 @@ namespace ProjectHermes.Features.Stats.SubEvents.Sleep
             // 1.5.
             SleepDurations = new List<ChartEvent>(ChartEventsFactory.Create(EventData, x => !x.IsInProgress, events => Math.Round(events.Sum(x => x.Duration) / 3600d, 2), StartDate, EndDate));
             TotalNumberOfSleeps = total.ToString();
-            // The gap is measured from the end of one sleep (its logged start plus Duration in
-            // seconds) to the start of the other, not start to start, so sleep length is excluded
-            // from the gap.
-            AverageTimeBetweenSleeps = DetermineAverageDurationBetweenEvents(x => x.LoggedDate, (x, y) => x.LoggedDate + TimeSpan.FromSeconds(x.Duration) - y.LoggedDate);
+            // The gap is measured from the end of the earlier sleep y (its logged start plus
+            // Duration in seconds) to the start of the later sleep x, not start to start, so sleep
+            // length is excluded from the gap.
+            AverageTimeBetweenSleeps = DetermineAverageDurationBetweenEvents(x => x.LoggedDate, (x, y) => x.LoggedDate - (y.LoggedDate + TimeSpan.FromSeconds(y.Duration)));
             // Average hours per finished sleep: the per-day hour totals summed over all chart
             // points, divided by the finished-sleep count. Each daily total is already rounded to
             // two places, so e.g. 3 sleeps totalling 7.5 hours give 2.5. Math.Max(1, total) keeps
