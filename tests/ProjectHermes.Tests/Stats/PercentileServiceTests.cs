@@ -9,8 +9,11 @@ using ProjectHermes.Common.Representations.DailyChildEvent.SubEvents;
 using ProjectHermes.Common.Representations.Enums;
 using ProjectHermes.Database;
 using ProjectHermes.Database.Services;
+using ProjectHermes.Features.Stats.Percentiles;
 using ProjectHermes.Features.Stats.Percentiles.Models;
 using ProjectHermes.Features.Stats.Percentiles.Services;
+using ProjectHermes.Infrastructure.IoC.Fakes;
+using ProjectHermes.Resources;
 using ProjectHermes.Services.Platform;
 using VelriVik.Database.LiteDB;
 using Xamarin.Forms;
@@ -61,6 +64,10 @@ namespace ProjectHermes.Tests.Stats
             Assert.Equal(61, service.RetrieveDataset(Gender.Female, PercentileCategory.HeadCircumference)["50"].Count);
             Assert.Equal(12, Assert.Single(childData).Month);
             Assert.Equal("50", service.DeterminePercentileRange(child, PercentileCategory.Weight, childData));
+
+            var headCircumference = new PercentileViewModel(null, new FakeBlobSignatureApiService(), new ChildRepository(_factory), preferences, MessagingCenter.Instance, service);
+            headCircumference.Initialize(PercentileCategory.HeadCircumference);
+            Assert.Equal(MobileResources.HeadCircumference, headCircumference.ChartTitle);
         }
     }
 }

@@ -292,6 +292,7 @@ namespace ProjectHermes.Features.Stats.Percentiles
             {
                 PercentileCategory.Weight => MobileResources.Weight,
                 PercentileCategory.Height => MobileResources.Height,
+                PercentileCategory.HeadCircumference => MobileResources.HeadCircumference,
                 _ => ChartTitle
             };
         }
