@@ -1538,7 +1538,7 @@ namespace ProjectHermes.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Last bath changed {0}.
+        ///   Looks up a localized string similar to Last bath just now.
         /// </summary>
         public static string LastBathChangeNow {
             get {
@@ -1556,7 +1556,7 @@ namespace ProjectHermes.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Last bottle feed {0}.
+        ///   Looks up a localized string similar to Last bottle feed just now.
         /// </summary>
         public static string LastBottleFeedNow {
             get {
@@ -1574,7 +1574,7 @@ namespace ProjectHermes.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Last breast feed {0}.
+        ///   Looks up a localized string similar to Last breast feed just now.
         /// </summary>
         public static string LastBreastFeedNow {
             get {
@@ -1592,7 +1592,7 @@ namespace ProjectHermes.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Last diaper change {0}.
+        ///   Looks up a localized string similar to Last diaper change just now.
         /// </summary>
         public static string LastDiaperChangeNow {
             get {
@@ -1610,7 +1610,7 @@ namespace ProjectHermes.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Last feeding {0}.
+        ///   Looks up a localized string similar to Last feeding just now.
         /// </summary>
         public static string LastFeedingNow {
             get {
@@ -1628,7 +1628,7 @@ namespace ProjectHermes.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Last head circumference {0}.
+        ///   Looks up a localized string similar to Last head circumference measured just now.
         /// </summary>
         public static string LastHeadCircumferenceMeasurementNow {
             get {
@@ -1646,7 +1646,7 @@ namespace ProjectHermes.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Last height {0}.
+        ///   Looks up a localized string similar to Last height measured just now.
         /// </summary>
         public static string LastHeightMeasurementNow {
             get {
@@ -1664,7 +1664,7 @@ namespace ProjectHermes.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Last medicine was {0}.
+        ///   Looks up a localized string similar to Last medicine was just now.
         /// </summary>
         public static string LastMedicineNow {
             get {
@@ -1691,7 +1691,7 @@ namespace ProjectHermes.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Last sleep {0}.
+        ///   Looks up a localized string similar to Last sleep just now.
         /// </summary>
         public static string LastSleepNow {
             get {
@@ -1709,7 +1709,7 @@ namespace ProjectHermes.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Last temperature {0}.
+        ///   Looks up a localized string similar to Last temperature measured just now.
         /// </summary>
         public static string LastTemperatureMeasurementNow {
             get {
@@ -1727,7 +1727,7 @@ namespace ProjectHermes.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Last weight {0}.
+        ///   Looks up a localized string similar to Last weight measured just now.
         /// </summary>
         public static string LastWeightMeasurementNow {
             get {

@@ -521,7 +521,7 @@ namespace ProjectHermes.Features.Settings
 
                 var message = new EmailMessage
                 {
-                    Subject = MobileResources.EmailContactUsSubject,
+                    Subject = string.Format(MobileResources.EmailContactUsSubject, AppInfo.VersionString),
                     Body = stringBuilder.ToString(),
                     To = new System.Collections.Generic.List<string> {"support@contact.example"}
                 };
