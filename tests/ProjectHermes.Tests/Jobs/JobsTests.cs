@@ -78,7 +78,7 @@ namespace ProjectHermes.Tests.Jobs
 
         [Fact]
         public void ContactUs_ComposesAMailToSupportWithTheAppVersion() =>
-            Assert.Equal("support@contact.example: True", InNewProcess(nameof(JobScenarios.ContactSupport)));
+            Assert.Equal("support@contact.example: True, Contact Us (v<version>)", InNewProcess(nameof(JobScenarios.ContactSupport)));
 
         [Fact]
         public void Onboarding_WalksFromAddingAChildThroughSettingsAndSignInToHome() =>
@@ -93,10 +93,17 @@ namespace ProjectHermes.Tests.Jobs
             Assert.Equal("LanguagesView | English, 0", InNewProcess(nameof(JobScenarios.ChooseTheLanguageInUse)));
 
         [Fact]
-        public void Reminder_SwitchedOnInTheList_IsStoredOnLeaving()
+        public void Reminder_SwitchedOnInTheList_IsStoredOnLeaving_AnEditBackedOutOfIsNot()
         {
             InNewProcess(nameof(JobScenarios.AddAChild));
-            Assert.Equal("False > True", InNewProcess(nameof(JobScenarios.SwitchOnAReminder)));
+            Assert.Equal("interval kept True | False > True", InNewProcess(nameof(JobScenarios.SwitchOnAReminder)));
+        }
+
+        [Fact]
+        public void RestorePurchases_OnTheUnpaidStore_SaysRestored_AndTheAccountStaysFree()
+        {
+            InNewProcess(nameof(JobScenarios.AddAChild));
+            Assert.Equal(MobileResources.PurchasesRestoredHeader + ": Free", InNewProcess(nameof(JobScenarios.RestorePurchases)));
         }
 
         [Fact]
@@ -309,7 +316,7 @@ namespace ProjectHermes.Tests.Jobs
 
         public static string SwitchOnAReminder()
         {
-            Launch.Start();
+            var phone = Launch.Start();
             var settings = ShownTab<SettingsView, SettingsViewModel>(3);
             UserLooks();
             Execute(settings.ManageRemindersCommand);
@@ -322,10 +329,20 @@ namespace ProjectHermes.Tests.Jobs
             Func<bool> stored = () => Run(reminders.RetrieveForChildren(childIds)).Single().LocalReminders.Single(x => x.SubEventType == reminder.SubEventType).IsEnabled;
             var before = stored();
 
+            // The editor's interval changed, then backed out of with the phone's back button.
+            var interval = reminder.RepeatInterval;
+            Execute(list.ManageReminderCommand, reminder);
+            Until(() => Modals.Any());
+            ((ManageRemindersViewModel)Modals.Last().BindingContext).LocalReminder.RepeatInterval = TimeSpan.FromHours(7);
+            phone.OnBackPressed();
+            Until(() => !Modals.Any());
+            reminder = list.LocalReminders.First();
+            var kept = reminder.RepeatInterval == interval;
+
             reminder.IsEnabled = true;
             Run(Container.Resolve<INavigationService>().NavigateBack());
             Until(stored);
-            return before + " > " + stored();
+            return "interval kept " + kept + " | " + before + " > " + stored();
         }
 
         public static string OpenAndCloseWhatsNew()
@@ -338,6 +355,17 @@ namespace ProjectHermes.Tests.Jobs
             Execute(((WhatsNewViewModel)Modals.Last().BindingContext).CloseCommand);
             Until(() => !Modals.Any());
             return !animation.IsVisible + ", " + Modals.Count;
+        }
+
+        public static string RestorePurchases()
+        {
+            Launch.Start();
+            Run(Container.Resolve<INavigationService>().NavigateToModal<PurchaseViewModel>());
+            var dialogs = (UserDialogsImpl)UserDialogs.Instance;
+
+            Execute(((PurchaseViewModel)Modals.Last().BindingContext).RestorePurchasesCommand);
+            Until(() => dialogs.OpenDialogs.Any());
+            return dialogs.OpenDialogs.Last().Title + ": " + Run(Container.Resolve<IProfileRepository>().RetrieveActiveProfile()).AccountType;
         }
 
         public static string RateTheApp()
@@ -465,7 +493,7 @@ namespace ProjectHermes.Tests.Jobs
             Execute(Container.Resolve<SettingsViewModel>().ContactUsCommand);
             Until(() => DeviceRequests.All.OfType<EmailMessage>().Any());
             var mail = DeviceRequests.All.OfType<EmailMessage>().Single();
-            return string.Join(", ", mail.To) + ": " + mail.Body.Contains(AppInfo.VersionString);
+            return string.Join(", ", mail.To) + ": " + mail.Body.Contains(AppInfo.VersionString) + ", " + mail.Subject.Replace(AppInfo.VersionString, "<version>");
         }
 
         private static string ChooseTheme(SettingsViewModel settings, string theme)
@@ -510,7 +538,7 @@ namespace ProjectHermes.Tests.Jobs
             return child;
         }
 
-        private static void Execute(ICommand command) => command.Execute(null);
+        private static void Execute(ICommand command, object parameter = null) => command.Execute(parameter);
 
         private static T Run<T>(Task<T> task)
         {

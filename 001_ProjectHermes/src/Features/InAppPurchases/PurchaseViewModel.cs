@@ -1,19 +1,24 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Windows.Input;
+using Acr.UserDialogs;
 using Plugin.InAppBilling;
 using ProjectHermes.Features.InAppPurchases.Managers;
+using ProjectHermes.Resources;
 using Serilog;
 using VelriVik.Mobile.Common.Shared.Infrastructure.MVVM;
+using Xamarin.Essentials;
 
 namespace ProjectHermes.Features.InAppPurchases
 {
     /// <summary>
-    /// The Premium offer: the products the purchase manager lists, each bought through it.
+    /// The Premium offer: the products the purchase manager lists, each bought through it, and the
+    /// restore of what the store already holds.
     /// </summary>
     public class PurchaseViewModel : BasePageViewModel
     {
         private readonly IInAppPurchaseManager _inAppPurchaseManager;
+        private readonly IUserDialogs _userDialogs;
 
         private IList<InAppBillingProduct> _products = new List<InAppBillingProduct>();
         public IList<InAppBillingProduct> Products
@@ -33,11 +38,15 @@ namespace ProjectHermes.Features.InAppPurchases
         public ICommand PurchaseCommand => AwaitCommand.Create<string>(Purchase, o => !IsBusy);
 
         [DoNotNotify]
+        public ICommand RestorePurchasesCommand => AwaitCommand.Create(RestorePurchases, o => !IsBusy);
+
+        [DoNotNotify]
         public ICommand CloseCommand => AwaitCommand.Create(() => NavigationService.NavigateBack(true));
 
-        public PurchaseViewModel(INavigationService navigationService, IInAppPurchaseManager inAppPurchaseManager) : base(navigationService)
+        public PurchaseViewModel(INavigationService navigationService, IInAppPurchaseManager inAppPurchaseManager, IUserDialogs userDialogs) : base(navigationService)
         {
             _inAppPurchaseManager = inAppPurchaseManager;
+            _userDialogs = userDialogs;
         }
 
         public override async Task OnNavigatedTo()
@@ -59,6 +68,25 @@ namespace ProjectHermes.Features.InAppPurchases
 
             if (isPurchased)
                 await NavigationService.NavigateBack(true);
+        }
+
+        /// <summary>
+        /// The store is asked only with internet; the manager upgrades the account only for a
+        /// purchase the server verifies, so the page stays open either way.
+        /// </summary>
+        private async Task RestorePurchases()
+        {
+            if (Connectivity.NetworkAccess != NetworkAccess.Internet)
+            {
+                await _userDialogs.AlertAsync(MobileResources.RestorePurchasesInternetRequired, MobileResources.NoInternetHeader, MobileResources.Okay);
+                return;
+            }
+
+            IsBusy = true;
+            await _inAppPurchaseManager.RestoreAllPurchases();
+            IsBusy = false;
+
+            await _userDialogs.AlertAsync(MobileResources.PurchasesRestoredDetails, MobileResources.PurchasesRestoredHeader, MobileResources.Okay);
         }
     }
 }

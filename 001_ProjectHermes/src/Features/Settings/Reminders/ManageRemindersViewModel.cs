@@ -113,6 +113,15 @@ namespace ProjectHermes.Features.Settings.Reminders
         }
 
         /// <summary>
+        /// The back button backs out as the close icon does, handing the kept clone back to the list.
+        /// </summary>
+        protected override bool OnAndroidBackButtonPressed()
+        {
+            CloseCommand.Execute(null);
+            return true;
+        }
+
+        /// <summary>
         /// Combines the picked date and time as local wall-clock time before validation, so the
         /// check runs against the value that would be saved.
         /// </summary>
