@@ -72,7 +72,8 @@ namespace ProjectHermes.Tests.Server
         [Fact]
         public void InviteAccepted_JoinsTheInviteeToTheAccountAndItsChildren()
         {
-            using var inviter = PremiumPhone();
+            using var servers = new HermesServers();
+            using var inviter = PremiumPhone(servers);
             var child = inviter.Run(() => inviter.Resolve<IChildManager>().CreateChild("Bea", Gender.Female, DateTime.Today, false, ""));
             inviter.Run(() => inviter.Resolve<IClientSyncService>().SyncClient("Test"));
             var account = inviter.Run(() => inviter.Resolve<IProfileRepository>().RetrieveActiveProfile()).AccountId;
@@ -200,19 +201,21 @@ namespace ProjectHermes.Tests.Server
         [Fact]
         public void StorePurchase_IsAttachedToTheAccountAtSignIn()
         {
-            using var phone = PremiumPhone();
+            using var servers = new HermesServers();
+            using var phone = PremiumPhone(servers);
             var product = InAppProduct.LifetimePremium.GetDescription();
             Assert.Equal("True", OnAFreshDevice(phone.ApiUrl, () => StartTests.InNewProcess(nameof(Launch.SignInWithAStorePurchase), product)));
-            var attached = _servers.Store(phone.ApiUrl).GetProperty("purchases").EnumerateArray().Select(x => x.GetProperty("productId").GetString() + " " + x.GetProperty("purchaseToken").GetString());
+            var attached = servers.Store(phone.ApiUrl).GetProperty("purchases").EnumerateArray().Select(x => x.GetProperty("productId").GetString() + " " + x.GetProperty("purchaseToken").GetString());
             Assert.Equal(new[] { product + " purchase-token" }, attached);
         }
 
         [Fact]
         public void PushToken_OfADeviceLinkedToAPremiumAccount_IsRegisteredUntilLogOut()
         {
-            using var inviter = PremiumPhone();
+            using var servers = new HermesServers();
+            using var inviter = PremiumPhone(servers);
             var account = inviter.Run(() => inviter.Resolve<IProfileRepository>().RetrieveActiveProfile()).AccountId;
-            Func<int> installations = () => _servers.Store(inviter.ApiUrl).GetProperty("installations").GetArrayLength();
+            Func<int> installations = () => servers.Store(inviter.ApiUrl).GetProperty("installations").GetArrayLength();
 
             var seen = OnAFreshDevice(inviter.ApiUrl, () =>
             {
@@ -224,14 +227,15 @@ namespace ProjectHermes.Tests.Server
         }
 
         /// <summary>
-        /// A phone signed in with Google, whose user the server keeps as Paid.
+        /// A phone signed in with Google, whose user the server keeps as Paid. A test that signs the
+        /// device's Facebook user in gives servers of its own, as that user is one account on a server.
         /// </summary>
-        private Phone PremiumPhone()
+        private Phone PremiumPhone(HermesServers servers = null)
         {
             var phone = new Phone();
             var authentication = phone.Resolve<IAuthenticationManager>();
             phone.Run(() => authentication.Login(AuthProvider.Google));
-            phone.ApiUrl = _servers.Start(phone.Run(authentication.RetrieveUserProfile).Id);
+            phone.ApiUrl = (servers ?? _servers).Start(phone.Run(authentication.RetrieveUserProfile).Id);
             phone.Login(AuthProvider.Google);
             return phone;
         }
