@@ -24,6 +24,11 @@ namespace Android
 
         internal static string NewSecret() => Convert.ToHexString(RandomNumberGenerator.GetBytes(24)).ToLowerInvariant();
 
+        /// <summary>
+        /// An unsigned JWT with the given claims, as the server stand-in reads its user from "sub".
+        /// </summary>
+        internal static string UnsignedJwt(object claims) => Base64Url("{\"alg\":\"none\",\"typ\":\"JWT\"}") + "." + Base64Url(JsonSerializer.Serialize(claims)) + ".";
+
         internal static Dictionary<string, string> Load(string name)
         {
             var path = FilePath(name);
@@ -43,5 +48,7 @@ namespace Android
         }
 
         private static string FilePath(string name) => Path.Combine(DeviceFolder.SubFolder("accounts"), name + ".json");
+
+        private static string Base64Url(string text) => Convert.ToBase64String(Encoding.UTF8.GetBytes(text)).TrimEnd('=').Replace('+', '-').Replace('/', '_');
     }
 }

@@ -31,8 +31,9 @@ namespace HermesApi
         }
 
         /// <summary>
-        /// A JWT (Google's and Apple's id tokens are JWTs) names its user in "sub"; any other token is
-        /// the sign-in stand-in's own handle for its user.
+        /// A JWT (Google's id token and server auth code, Facebook's access token and Apple's id
+        /// token are JWTs) names its user in "sub"; any other token is the sign-in stand-in's own
+        /// handle for its user.
         /// </summary>
         public string UserIdFromProviderToken(string providerToken)
         {

@@ -89,11 +89,12 @@ namespace Xamarin.Facebook
         internal IEnumerable<string> Permissions => _values["Permissions"].Split(',');
 
         /// <summary>
-        /// A new token for the device's account with the permissions asked for, valid for 60 days.
+        /// A new token for the device's account with the permissions asked for, valid for 60 days: an
+        /// unsigned JWT naming the user, as the server stand-in cannot ask Facebook whose it is.
         /// </summary>
         internal static AccessToken Issue(IEnumerable<string> permissions) => new AccessToken(new Dictionary<string, string>
         {
-            ["Token"] = "EAA" + DeviceAccount.NewSecret(),
+            ["Token"] = DeviceAccount.UnsignedJwt(new { sub = DeviceAccount.Id("facebook"), jti = DeviceAccount.NewSecret() }),
             ["UserId"] = DeviceAccount.Id("facebook"),
             ["Permissions"] = string.Join(",", permissions),
             ["Expires"] = DateTimeOffset.UtcNow.AddDays(60).ToUnixTimeSeconds().ToString(CultureInfo.InvariantCulture),

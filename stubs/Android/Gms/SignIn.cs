@@ -1,8 +1,6 @@
 // Stand-in for Xamarin.GooglePlayServices.Auth, .Base and .Tasks: Google sign-in with the stand-in device's account.
 using System;
 using System.Collections.Generic;
-using System.Text;
-using System.Text.Json;
 using Android.Content;
 using Android.Gms.Common.Apis;
 
@@ -100,7 +98,7 @@ namespace Android.Gms.Auth.Api.SignIn
                 ["FamilyName"] = "",
                 ["DisplayName"] = DeviceAccount.Name,
                 ["Email"] = options.Email ? DeviceAccount.Email : null,
-                ["ServerAuthCode"] = options.AuthCodeClientId == null ? null : Base64Url("{\"alg\":\"none\",\"typ\":\"JWT\"}") + "." + Base64Url(JsonSerializer.Serialize(new { aud = options.AuthCodeClientId, sub = id, jti = DeviceAccount.NewSecret() })) + ".",
+                ["ServerAuthCode"] = options.AuthCodeClientId == null ? null : DeviceAccount.UnsignedJwt(new { aud = options.AuthCodeClientId, sub = id, jti = DeviceAccount.NewSecret() }),
                 ["Expires"] = expires.ToUnixTimeSeconds().ToString(),
             };
             if (options.ServerClientId != null)
@@ -116,7 +114,7 @@ namespace Android.Gms.Auth.Api.SignIn
                     ["iat"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds(),
                     ["exp"] = expires.ToUnixTimeSeconds(),
                 };
-                values["IdToken"] = Base64Url("{\"alg\":\"none\",\"typ\":\"JWT\"}") + "." + Base64Url(JsonSerializer.Serialize(claims)) + ".";
+                values["IdToken"] = DeviceAccount.UnsignedJwt(claims);
             }
 
             DeviceAccount.Save(AccountFile, values);
@@ -124,8 +122,6 @@ namespace Android.Gms.Auth.Api.SignIn
         }
 
         internal static void SignOut() => DeviceAccount.Save(AccountFile, null);
-
-        private static string Base64Url(string text) => Convert.ToBase64String(Encoding.UTF8.GetBytes(text)).TrimEnd('=').Replace('+', '-').Replace('/', '_');
     }
 
     public sealed class GoogleSignInClient : Java.Lang.Object
