@@ -7,9 +7,11 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Text;
+using Lottie.Forms;
 using Sharpnado.Tabs;
 using Syncfusion.SfChart.XForms;
 using Syncfusion.XForms.PopupLayout;
+using VelriVik.Mobile.Ads.Common.Shared.Renderers;
 using Xamarin.Forms;
 
 namespace Example
@@ -250,6 +252,10 @@ namespace Example
                 case SfChart chart:
                     var series = chart.Series.Select(s => $"{s.Label}: " + string.Join(", ", s.GetDataPoints().Select(p => $"{p.XValue}={p.YValue:0.##}")));
                     return $"[chart {chart.Title?.Text}] " + string.Join("; ", series);
+                case AdMobView ad:
+                    return $"[ad {ad.AdUnitId}]";
+                case AnimationView animation:
+                    return $"[animation {animation.Animation} {(animation.IsAnimating ? "playing" : "stopped")}]";
                 default:
                     return null;
             }
