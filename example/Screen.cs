@@ -168,7 +168,7 @@ namespace Example
             var items = itemsView.ItemsSource?.Cast<object>().ToList() ?? new List<object>();
             if (itemsView is CarouselView carouselView)
             {
-                items = items.Skip(carouselView.Position).Take(1).ToList();
+                items = items.Where(item => Equals(item, carouselView.CurrentItem)).Take(1).ToList();
             }
 
             if (items.Count == 0)
@@ -425,6 +425,45 @@ namespace Example
                 default:
                     return target == null ? $"there is no element {number}" : $"{number} is not a switch or check box";
             }
+        }
+
+        /// <summary>
+        /// A swipe on a carousel's item, or on anything in it, moves the carousel to its next item
+        /// (left) or its previous one (right); a looping carousel goes round.
+        /// </summary>
+        public string Swipe(int number, string direction)
+        {
+            var target = Find(number);
+            var carouselView = (target as Item)?.View as CarouselView;
+            for (var element = target as Element; carouselView == null && element != null; element = element.Parent)
+            {
+                carouselView = element as CarouselView;
+            }
+
+            if (carouselView == null)
+            {
+                return target == null ? $"there is no element {number}" : $"{number} is not in a carousel";
+            }
+
+            if (!carouselView.IsEnabled || !carouselView.IsSwipeEnabled)
+            {
+                return $"{number} takes no swipe";
+            }
+
+            var count = carouselView.ItemsSource?.Cast<object>().Count() ?? 0;
+            var position = carouselView.Position + (direction == "left" ? 1 : -1);
+            if (carouselView.Loop && count > 0)
+            {
+                position = (position + count) % count;
+            }
+
+            if (position < 0 || position >= count)
+            {
+                return $"the carousel has no {(direction == "left" ? "next" : "previous")} item";
+            }
+
+            carouselView.Position = position;
+            return null;
         }
 
         private object Find(int number) => number >= 1 && number <= _elements.Count ? _elements[number - 1] : null;

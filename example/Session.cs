@@ -19,7 +19,7 @@ namespace Example
     {
         private const StringSplitOptions Options = StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries;
 
-        private const string Actions = "tap N | type N text | pick N item | toggle N | back | answer text | sleep | resume | link URI | notification N | push key=value... | wait [seconds] | quit";
+        private const string Actions = "tap N | type N text | pick N item | toggle N | swipe N left|right | back | answer text | sleep | resume | link URI | notification N | push key=value... | wait [seconds] | quit";
 
         // Long enough for a tap's animation and the work it starts on the main thread.
         private static readonly TimeSpan Settle = TimeSpan.FromMilliseconds(300);
@@ -123,6 +123,9 @@ namespace Example
                     break;
                 case "toggle" when number > 0:
                     refusal = _screen.Toggle(number);
+                    break;
+                case "swipe" when number > 0 && (text == "left" || text == "right"):
+                    refusal = _screen.Swipe(number, text);
                     break;
                 case "back":
                     _activity.OnBackPressed();

@@ -7,7 +7,7 @@ namespace Xamarin.Forms.Platform.Android
 {
     /// <summary>
     /// Internal, so that the app's Platform still means Xamarin.Essentials.Platform. The renderer
-    /// is a placeholder object.
+    /// is a placeholder object, or for a carousel one keeping its position and current item in step.
     /// </summary>
     internal static class Platform
     {
@@ -113,7 +113,7 @@ namespace Xamarin.Forms.Platform.Android
         {
             if (element is VisualElement && element.GetValue(RendererProperty) == null)
             {
-                element.SetValue(RendererProperty, new object());
+                element.SetValue(RendererProperty, element is CarouselView carouselView ? new CarouselViewRenderer(carouselView) : new object());
             }
 
             var children = ((IElementController)element).LogicalChildren.ToArray();
@@ -135,6 +135,7 @@ namespace Xamarin.Forms.Platform.Android
 
         private static void Clear(Element element)
         {
+            (element.GetValue(RendererProperty) as CarouselViewRenderer)?.Dispose();
             element.ClearValue(RendererProperty);
             if (element is Page page)
             {
