@@ -6,13 +6,11 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using Acr.UserDialogs;
 using DryIoc;
-using LiteDB;
 using Lottie.Forms;
 using Plugin.InAppBilling;
 using Plugin.LocalNotification;
 using Plugin.StoreReview;
 using ProjectHermes.Common.Representations.Child;
-using ProjectHermes.Common.Representations.DailyChildEvent;
 using ProjectHermes.Common.Representations.DailyChildEvent.SubEvents;
 using ProjectHermes.Common.Representations.Enums;
 using ProjectHermes.Database;
@@ -205,12 +203,6 @@ namespace ProjectHermes.Tests.Jobs
 
         public static string CountDaysAndReminders()
         {
-            // LiteDB 5.0.21 (the version served) can fail a type's first serialisation when two
-            // threads make its mapping at once (LiteDB issue 2565), as start-up maintenance and the
-            // Home screen may do; the mapping is made first here, with the app's mapper settings.
-            BsonMapper.Global.EnumAsInteger = true;
-            BsonMapper.Global.UseCamelCase();
-            BsonMapper.Global.ToDocument(new DailyChildEvent());
             Launch.Start();
             var reminders = Container.Resolve<IChildReminderRepository>();
             var days = Container.Resolve<IDailyChildEventRepository>();

@@ -296,8 +296,9 @@ namespace ProjectHermes.Tests.Start
 
             var message = new RemoteMessage.Builder("app").AddData("Sync", "true").Build();
             Run(Task.Run(() => new PushNotificationHandlerService().OnMessageReceived(message)));
-            Until(() => laterDays().Count == before.Count);
-            return before.Count + " > " + deleted + " > " + laterDays().Count;
+            var restored = 0;
+            Until(() => (restored = laterDays().Count) == before.Count);
+            return before.Count + " > " + deleted + " > " + restored;
         }
 
         /// <summary>
