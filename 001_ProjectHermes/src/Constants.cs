@@ -26,8 +26,8 @@ namespace ProjectHermes
 			/// requires.
 			/// </summary>
 			public const string TimeFormat = @"hh\:mm\:ss";
-			public const string DateTimeFormat = @"dd MMM yyyy hh\:mm\:ss";
-			public const string ExportDateTimeFormat = @"ddMMMyyyy_hhmmss";
+			public const string DateTimeFormat = @"dd MMM yyyy HH\:mm\:ss";
+			public const string ExportDateTimeFormat = @"ddMMMyyyy_HHmmss";
 
 			#endregion
 		}

@@ -17,9 +17,9 @@ namespace ProjectHermes.Features.Stats.SubEvents.Common.ExtensionMethods
             // "Feed".
             var eventType = typeof(T).Name.Replace("Event", "");
 
-            // Spaces are stripped, so 5 March 2024 at 14:07:09 local becomes "202435020709". The
-            // hour is in 12-hour form.
-            var exportTime = SystemTime.UtcNow.LocalDateTime.ToString("yyyy M d hhmmss").Replace(" ", "");
+            // Spaces are stripped, so 5 March 2024 at 14:07:09 local becomes "202435140709". The
+            // hour is in 24-hour form.
+            var exportTime = SystemTime.UtcNow.LocalDateTime.ToString("yyyy M d HHmmss").Replace(" ", "");
             string fileName = $"{childName}{eventType}_{exportTime}.jpg";
 
             var permissionsService = App.Container.Resolve<IPermissionService>();
