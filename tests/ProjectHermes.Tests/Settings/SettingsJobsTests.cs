@@ -100,9 +100,11 @@ namespace ProjectHermes.Tests.Settings
         }
 
         [Fact]
-        public async Task DeleteChild_RemovesItsEventsAndItsReminders()
+        public async Task DeleteChild_RemovesItsEventsAndItsReminders_AndSelectsAnotherChild()
         {
             var child = await _childManager.CreateChild("Ada", Gender.Female, DateTime.Today.AddDays(-2), false, "");
+            var sister = await _childManager.CreateChild("Bo", Gender.Female, DateTime.Today.AddDays(-1), false, "");
+            Assert.Equal(child.ChildId, _database.Preferences.SelectedChildId);
             Assert.NotEmpty(await _childEvents.Retrieve(x => x.ChildId == child.ChildId));
             Assert.Single(await _reminders.Retrieve(x => x.ChildId == child.ChildId));
 
@@ -110,6 +112,7 @@ namespace ProjectHermes.Tests.Settings
 
             Assert.All(await _childEvents.Retrieve(x => x.ChildId == child.ChildId), day => Assert.Equal(RepresentationState.Deleted, day.State));
             Assert.Empty(await _reminders.Retrieve(x => x.ChildId == child.ChildId));
+            Assert.Equal(sister.ChildId, _database.Preferences.SelectedChildId);
         }
 
         [Fact]

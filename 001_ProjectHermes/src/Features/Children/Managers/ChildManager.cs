@@ -127,7 +127,7 @@ namespace ProjectHermes.Features.Children.Managers
                 var children = await _childRepository.RetrieveActiveChildrenForAccount(_preferencesService.ActiveAccountId);
                 // Falls back to an empty string when no active child is left, which lets the next
                 // CreateChild select its child.
-                _preferencesService.SelectedChildId = children?.FirstOrDefault()?.ChildId ?? "";
+                _preferencesService.SelectedChildId = children?.FirstOrDefault(c => c.ChildId != child?.ChildId)?.ChildId ?? "";
             }
         }
     }
