@@ -147,17 +147,26 @@ namespace ProjectHermes.Features.Common.Images
             
             // A null, empty or whitespace blob name is treated as nothing attached, and
             // ImageAddedCommand is not run.
-            var blobName = await imageSelection();
-            if (!string.IsNullOrWhiteSpace(blobName))
+            try
             {
-                // ImageAddedCommand must be bound before a photo is attached; the call is not
-                // null-guarded.
-                ImageAddedCommand.Execute(blobName);
+                var blobName = await imageSelection();
+                if (!string.IsNullOrWhiteSpace(blobName))
+                {
+                    // ImageAddedCommand must be bound before a photo is attached; the call is not
+                    // null-guarded.
+                    ImageAddedCommand.Execute(blobName);
+                }
             }
-
-            // Not in a finally block: if the selection or the command throws, IsUploading stays
-            // true and later taps return early.
-            IsUploading = false;
+            catch (Exception ex)
+            {
+                Serilog.Log.Logger.Error(ex, "Attach Photo Failed");
+            }
+            finally
+            {
+                // Reset in a finally block so a failed selection or command does not block
+                // later taps.
+                IsUploading = false;
+            }
         }
     }
 }
