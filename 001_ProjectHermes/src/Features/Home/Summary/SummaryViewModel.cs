@@ -276,13 +276,14 @@ namespace ProjectHermes.Features.Home.Summary
             var accountId = _preferencesService.ActiveAccountId;
 
             // A blank or whitespace id counts as no child selected.
-            HasChildren = !string.IsNullOrWhiteSpace( childId );
+            var hasChildren = !string.IsNullOrWhiteSpace( childId );
+            MainThread.BeginInvokeOnMainThread( () => HasChildren = hasChildren );
 
-            if ( !HasChildren )
+            if ( !hasChildren )
             {
                 // Clears the event rows but leaves the daily, child and in-progress summaries as
                 // they were.
-                EventSummaries = new ObservableCollection<EventSummary>();
+                MainThread.BeginInvokeOnMainThread( () => EventSummaries = new ObservableCollection<EventSummary>() );
                 return;
             }
 
