@@ -255,6 +255,7 @@ namespace ProjectHermes.Features.Home.Timeline
                     FilteredSummaries = new ObservableRangeCollection<FilteredTimelineDailySummary>();
 
                     await LoadFilteredSummaries().ConfigureAwait(false);
+                    RemainingItemsThreshold = ThresholdAmount;
                 });
             }
 
@@ -393,6 +394,9 @@ namespace ProjectHermes.Features.Home.Timeline
 
                 duplicatedSummaries = duplicatedSummaries.Where(x => x.Events.Count > 0).ToList();
 
+                foreach (var emptySummary in FilteredSummaries.Where(x => x.Events.Count == 0).ToList())
+                    FilteredSummaries.Remove(emptySummary);
+
                 // Every day is now empty, so the bound list is replaced outright and the
                 // placeholder can show.
                 if (duplicatedSummaries.Count == 0)
@@ -401,12 +405,21 @@ namespace ProjectHermes.Features.Home.Timeline
                 //Add the collection of daily summaries to the list causing the UI to update
                 if (addAdditionalItem)
                 {
-                    // On first fill the whole copy becomes the list. After that only days not yet
-                    // present are appended, with a Reset notification so the view redraws in full.
+                    // On first fill the whole copy becomes the list. After that days not yet
+                    // present are inserted at their sorted position, and days after the last
+                    // present one are appended with a Reset notification so the view redraws in full.
                     if (FilteredSummaries.IsNullOrEmpty())
                         FilteredSummaries = new ObservableRangeCollection<FilteredTimelineDailySummary>(duplicatedSummaries);
                     else
-                        FilteredSummaries.AddRange(duplicatedSummaries.Except(FilteredSummaries), NotifyCollectionChangedAction.Reset);
+                    {
+                        var lastExistingIndex = duplicatedSummaries.FindLastIndex(x => FilteredSummaries.Contains(x));
+                        for (var i = 0; i < lastExistingIndex; i++)
+                        {
+                            if (!FilteredSummaries.Contains(duplicatedSummaries[i]))
+                                FilteredSummaries.Insert(i, duplicatedSummaries[i]);
+                        }
+                        FilteredSummaries.AddRange(duplicatedSummaries.Skip(lastExistingIndex + 1).ToList(), NotifyCollectionChangedAction.Reset);
+                    }
                 }
 
                 //Set whether there are any list items so we can show the actual list or a placeholder
