@@ -44,7 +44,8 @@ namespace ProjectHermes.Features.Onboarding
 
                 // The picker holds display descriptions, so the saved enum is found by matching
                 // the description at this index; if none matches, FirstOrDefault saves the enum's
-                // default value. An index of -1 or one past the list end makes the indexer throw.
+                // default value. An index of -1 or one past the list end saves nothing.
+                if (value < 0 || value >= UnitOfMeasureWeights.Count) return;
                 _preferencesService.UnitOfMeasureWeight = EnumExtensions.GetValues<UnitOfMeasureWeight>()
                     .FirstOrDefault(x => EnumExtensions.GetDescription(x) == UnitOfMeasureWeights[value]);
             }
@@ -66,6 +67,7 @@ namespace ProjectHermes.Features.Onboarding
                 _selectedUnitOfMeasureVolumeIndex = value;
                 RaisePropertyChanged();
 
+                if (value < 0 || value >= UnitOfMeasureVolumes.Count) return;
                 _preferencesService.UnitOfMeasureVolume = EnumExtensions.GetValues<UnitOfMeasureVolume>()
                     .FirstOrDefault(x => EnumExtensions.GetDescription(x) == UnitOfMeasureVolumes[value]);
             }
@@ -87,6 +89,7 @@ namespace ProjectHermes.Features.Onboarding
                 _selectedUnitOfMeasureLengthIndex = value;
                 RaisePropertyChanged();
 
+                if (value < 0 || value >= UnitOfMeasureLengths.Count) return;
                 _preferencesService.UnitOfMeasureLength = EnumExtensions.GetValues<UnitOfMeasureLength>()
                     .FirstOrDefault(x => EnumExtensions.GetDescription(x) == UnitOfMeasureLengths[value]);
             }
@@ -108,6 +111,7 @@ namespace ProjectHermes.Features.Onboarding
                 _selectedUnitOfMeasureTemperatureIndex = value;
                 RaisePropertyChanged();
 
+                if (value < 0 || value >= UnitOfMeasureTemperatures.Count) return;
                 _preferencesService.UnitOfMeasureTemperature = EnumExtensions.GetValues<UnitOfMeasureTemperature>()
                     .FirstOrDefault(x => EnumExtensions.GetDescription(x) == UnitOfMeasureTemperatures[value]);
             }
@@ -181,7 +185,7 @@ namespace ProjectHermes.Features.Onboarding
         {
             UnitOfMeasureWeights = new ObservableCollection<string>(EnumExtensions.GetDescriptions<UnitOfMeasureWeight>());
             // IndexOf gives -1 when the saved unit's description is missing from the list; the
-            // setter then throws on the list lookup.
+            // setter then keeps the index but saves nothing.
             SelectedUnitOfMeasureWeightIndex = UnitOfMeasureWeights.IndexOf(_preferencesService.UnitOfMeasureWeight.GetDescription());
 
             UnitOfMeasureLengths = new ObservableCollection<string>(EnumExtensions.GetDescriptions<UnitOfMeasureLength>());

@@ -160,7 +160,8 @@ namespace ProjectHermes.Features.Settings
                 // The chosen description text is mapped back to its enum value, so descriptions
                 // must be unique within each enum. If no description matches, FirstOrDefault
                 // stores the enum's default value. The preference is written only when the index
-                // actually changes.
+                // actually changes, and an index of -1 or one past the list end saves nothing.
+                if (value < 0 || value >= UnitOfMeasureWeights.Count) return;
                 _preferencesService.UnitOfMeasureWeight = VelriVik.Common.ExtensionMethods.EnumExtensions
                     .GetValues<UnitOfMeasureWeight>()
                     .FirstOrDefault(x => x.GetDescription() == UnitOfMeasureWeights[value]);
@@ -187,6 +188,7 @@ namespace ProjectHermes.Features.Settings
                 _selectedUnitOfMeasureVolumeIndex = value;
                 RaisePropertyChanged();
 
+                if (value < 0 || value >= UnitOfMeasureVolumes.Count) return;
                 _preferencesService.UnitOfMeasureVolume = VelriVik.Common.ExtensionMethods.EnumExtensions
                     .GetValues<UnitOfMeasureVolume>()
                     .FirstOrDefault(x => x.GetDescription() == UnitOfMeasureVolumes[value]);
@@ -213,6 +215,7 @@ namespace ProjectHermes.Features.Settings
                 _selectedUnitOfMeasureLengthIndex = value;
                 RaisePropertyChanged();
 
+                if (value < 0 || value >= UnitOfMeasureLengths.Count) return;
                 _preferencesService.UnitOfMeasureLength = VelriVik.Common.ExtensionMethods.EnumExtensions
                     .GetValues<UnitOfMeasureLength>()
                     .FirstOrDefault(x => x.GetDescription() == UnitOfMeasureLengths[value]);
@@ -239,6 +242,7 @@ namespace ProjectHermes.Features.Settings
                 _selectedUnitOfMeasureTemperatureIndex = value;
                 RaisePropertyChanged();
 
+                if (value < 0 || value >= UnitOfMeasureTemperatures.Count) return;
                 _preferencesService.UnitOfMeasureTemperature = VelriVik.Common.ExtensionMethods.EnumExtensions
                     .GetValues<UnitOfMeasureTemperature>()
                     .FirstOrDefault(x => x.GetDescription() == UnitOfMeasureTemperatures[value]);
