@@ -227,14 +227,14 @@ namespace ProjectHermes.Features.Settings.ExportData
                 : new List<Child> { Children[SelectedChildIndex] };
 
             var activeAccountId = _preferencesService.ActiveAccountId;
-            // The earliest general-event date is the start for both general and child events, so
-            // child events logged before it are left out of the export.
+            // The earliest general-event date is the start for general events; child events are
+            // queried from the earliest possible date so none logged before it are left out.
             var startDate = await _generalEventRepository.GetMinimumLoggedDate(activeAccountId).ConfigureAwait(false);
 
             // The general-event query is started now and awaited only after the child queries
             // finish, so all of them run at the same time.
             var generalEventsTask = _generalEventRepository.RetrieveGeneralEvents(activeAccountId, startDate, SystemTime.UtcNow.LocalDateTime.Date);
-            var childEventsTasks = selectedChildren.Select(currentChild => _dailyChildEventRepository.RetrieveDailyEvents(startDate,
+            var childEventsTasks = selectedChildren.Select(currentChild => _dailyChildEventRepository.RetrieveDailyEvents(DateTime.MinValue,
                 SystemTime.UtcNow.LocalDateTime.Date, currentChild.ChildId)).ToList();
 
             // All per-child queries are awaited together; if any one fails, the exception reaches
