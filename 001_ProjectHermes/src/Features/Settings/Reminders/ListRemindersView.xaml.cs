@@ -24,7 +24,7 @@ namespace ProjectHermes.Features.Settings.Reminders
 
 		protected override void OnSizeAllocated(double width, double height)
 		{
-			if (DeviceInfo.Platform == DevicePlatform.Android)
+			if (_needsToPlayAnimation && DeviceInfo.Platform == DevicePlatform.Android)
 			{
 				// On Android, both panels start one page height below and one page width to the
 				// right, so they are off screen until they slide in.
