@@ -217,6 +217,7 @@ namespace ProjectHermes.Features.Settings.Reminders
         {
             // Reads the chosen child's list from the cache, in stored order, without fetching
             // again.
+            SelectedChild = Children.FirstOrDefault(x => x.ChildId == _preferencesService.SelectedChildId) ?? SelectedChild;
             LocalReminders = new ObservableCollection<LocalReminder>(_childReminders.FirstOrDefault(x => x.ChildId == SelectedChild.ChildId)?.LocalReminders ?? new List<LocalReminder>());
         }
         #endregion
