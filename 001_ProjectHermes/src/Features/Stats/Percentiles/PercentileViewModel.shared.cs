@@ -253,12 +253,15 @@ namespace ProjectHermes.Features.Stats.Percentiles
 
             var dataSet = _percentileService.RetrieveDataset(SelectedChild.Gender, Category);
             var chartData = new Dictionary<string, List<PercentileModel>>();
-            foreach (var dataSetKey in dataSet.Keys)
+            lock (dataSet)
             {
-                // Reference curves are trimmed to the same day range as the child's series, so the
-                // chart does not stretch to the end of the dataset.
-                var currentDataSet = dataSet[dataSetKey].Where(currentDataSetModel => currentDataSetModel.Days <= maxDayToShow).ToList();
-                chartData.Add(dataSetKey, currentDataSet);
+                foreach (var dataSetKey in dataSet.Keys)
+                {
+                    // Reference curves are trimmed to the same day range as the child's series, so the
+                    // chart does not stretch to the end of the dataset.
+                    var currentDataSet = dataSet[dataSetKey].Where(currentDataSetModel => currentDataSetModel.Days <= maxDayToShow).ToList();
+                    chartData.Add(dataSetKey, currentDataSet);
+                }
             }
             // The child's own series sits under its own key beside the reference curves, so the
             // chart draws it as one more line. A dataset key equal to this one would make Add

@@ -46,7 +46,7 @@ namespace ProjectHermes.Features.Stats.Percentiles.Services
             _childRepository = childRepository;
 
             // The tables fill in the background, so a lookup made right after construction can
-            // find an empty or partly filled dictionary.
+            // find an empty dictionary.
             TaskMonitor.Create(async () =>
             {
                 var weightFemaleTask = LoadPercentileData(PercentileCategory.Weight, Gender.Female.ToString(), _femaleWeight);
@@ -115,27 +115,30 @@ namespace ProjectHermes.Features.Stats.Percentiles.Services
                 childData.OrderByDescending(x => x.Days).FirstOrDefault();
             IDictionary<string, IList<PercentileModel>> dataSet = RetrieveDataset(child.Gender, category);
             double lastUpperBounds = 0;
-            // This walk assumes the rows are in ascending order of value, with each row the upper
-            // bound of its band, since it relies on dictionary key order following insertion
-            // order.
-            foreach (var key in dataSet.Keys)
+            lock (dataSet)
             {
-                PercentileModel possibleLastDataSet = dataSet[key].FirstOrDefault(x => x.Month == lastChildPercentileModel?.Month);
-                if (possibleLastDataSet == null)
+                // This walk assumes the rows are in ascending order of value, with each row the upper
+                // bound of its band, since it relies on dictionary key order following insertion
+                // order.
+                foreach (var key in dataSet.Keys)
                 {
-                    return "";
+                    PercentileModel possibleLastDataSet = dataSet[key].FirstOrDefault(x => x.Month == lastChildPercentileModel?.Month);
+                    if (possibleLastDataSet == null)
+                    {
+                        return "";
+                    }
+                    // A value equal to a boundary matches the lower band first. For example, with
+                    // bounds 3.0 and 3.5, the value 3.0 falls in the 3.0 row.
+                    if (possibleLastDataSet.Value >= lastChildPercentileModel?.Value &&
+                        lastUpperBounds <= lastChildPercentileModel?.Value)
+                    {
+                        return key;
+                    }
+                    lastUpperBounds = possibleLastDataSet.Value;
                 }
-                // A value equal to a boundary matches the lower band first. For example, with
-                // bounds 3.0 and 3.5, the value 3.0 falls in the 3.0 row.
-                if (possibleLastDataSet.Value >= lastChildPercentileModel?.Value &&
-                    lastUpperBounds <= lastChildPercentileModel?.Value)
-                {
-                    return key;
-                }
-                lastUpperBounds = possibleLastDataSet.Value;
+                // A value above every row is reported as the last, highest band.
+                return dataSet.Keys.LastOrDefault() ?? "";
             }
-            // A value above every row is reported as the last, highest band.
-            return dataSet.Keys.LastOrDefault() ?? "";
         }
 
         /// <summary>
@@ -145,9 +148,9 @@ namespace ProjectHermes.Features.Stats.Percentiles.Services
         /// </summary>
         private async Task LoadPercentileData(PercentileCategory category, string gender, IDictionary<string, IList<PercentileModel>> data)
         {
-            // Clearing first means a repeated load replaces the table instead of adding duplicate
-            // keys, which Add would reject.
-            data.Clear();
+            // Rows are read into a local table and then swapped in whole, so a repeated load
+            // replaces the table instead of adding duplicate keys, which Add would reject.
+            var loaded = new Dictionary<string, IList<PercentileModel>>();
             Stream percentileResourceStream = typeof(PercentileService).GetTypeInfo().Assembly
                 .GetManifestResourceStream(string.Format(FileNameFormat, category.ToString(), gender));
             using var reader = new StreamReader(percentileResourceStream);
@@ -172,7 +175,15 @@ namespace ProjectHermes.Features.Stats.Percentiles.Services
                     values.Add(new PercentileModel((x - 1) * 30.416666666666, value, unitOfMeasure));
                 }
                 // Add throws if two rows share a name.
-                data.Add(name, values);
+                loaded.Add(name, values);
+            }
+            lock (data)
+            {
+                data.Clear();
+                foreach (var entry in loaded)
+                {
+                    data.Add(entry.Key, entry.Value);
+                }
             }
         }
 
