@@ -23,10 +23,11 @@ namespace ProjectHermes.Features.Stats.SubEvents.Bath
 
         protected override void OnSizeAllocated(double width, double height)
         {
-            if (DeviceInfo.Platform == DevicePlatform.Android)
+            if (_needsToPlayAnimation && DeviceInfo.Platform == DevicePlatform.Android)
             {
-                // On Android every size allocation pushes the chart off-screen right and the mini
-                // stats below, before layout; the slide-in animations start from these offsets.
+                // On Android, until the slide-in has played, each size allocation pushes the chart
+                // off-screen right and the mini stats below, before layout; the slide-in
+                // animations start from these offsets.
                 GraphFrame.TranslationX = Page.Width;
                 TotalMiniStatsGrid.TranslationY = Page.Height;
             }
