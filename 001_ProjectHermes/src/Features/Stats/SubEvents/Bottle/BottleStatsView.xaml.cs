@@ -34,11 +34,11 @@ namespace ProjectHermes.Features.Stats.SubEvents.Bottle
 
         protected override void OnSizeAllocated(double width, double height)
         {
-            if (DeviceInfo.Platform == DevicePlatform.Android)
+            if (_needsToPlayAnimation && DeviceInfo.Platform == DevicePlatform.Android)
             {
                 // Parks the graph off-screen to the right and the mini stats below the page, so
-                // SlideIn and SlideUp have a start position. This runs on every size allocation,
-                // not just before the first animation.
+                // SlideIn and SlideUp have a start position. This runs only until the first
+                // animation has played.
                 GraphFrame.TranslationX = Page.Width;
                 BottlesMiniStatsGrid.TranslationY = Page.Height;
             }
