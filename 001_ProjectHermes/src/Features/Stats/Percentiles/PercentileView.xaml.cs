@@ -121,7 +121,7 @@ namespace ProjectHermes.Features.Stats.Percentiles {
         }
 
         async void SaveGraph(object sender, EventArgs e) {
-            if (BindingContext is PercentileViewModel viewModel) {
+            if (BindingContext is PercentileViewModel viewModel && viewModel.SelectedChild != null) {
                 switch (viewModel.Category) {
                     case PercentileCategory.Weight:
                         // The chart is saved under the selected child's name, with the event type

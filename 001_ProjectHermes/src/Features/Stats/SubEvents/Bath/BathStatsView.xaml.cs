@@ -54,7 +54,7 @@ namespace ProjectHermes.Features.Stats.SubEvents.Bath
         {
 
             // Saving does nothing unless the binding context is a BathStatsViewModel.
-            if (BindingContext is BathStatsViewModel vm)
+            if (BindingContext is BathStatsViewModel vm && vm.SelectedChild != null)
             {
               // The saved chart is named after the selected child.
               await TotalEventBarChart.SaveGraph<BathEvent>(vm.SelectedChild.Name);

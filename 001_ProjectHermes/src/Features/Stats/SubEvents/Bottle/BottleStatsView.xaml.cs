@@ -62,7 +62,7 @@ namespace ProjectHermes.Features.Stats.SubEvents.Bottle
         
         async void SaveGraph(object sender, EventArgs e)
         {
-            if (BindingContext is BottleStatsViewModel viewModel)
+            if (BindingContext is BottleStatsViewModel viewModel && viewModel.SelectedChild != null)
             {
                 // Each chart is checked separately, so the chart that is visible when the tap
                 // arrives is the one saved.

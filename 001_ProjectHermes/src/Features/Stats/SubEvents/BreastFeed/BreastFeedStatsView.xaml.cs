@@ -29,8 +29,8 @@ namespace ProjectHermes.Features.Stats.SubEvents.BreastFeed
         {
             // Parks the chart off the right edge and the summary grid below the bottom before the
             // page shows, so SlideIn and SlideUp in OnAppearing start from off-screen. Only
-            // Android plays these animations.
-            if(DeviceInfo.Platform == DevicePlatform.Android)
+            // Android plays these animations, and only until they have played.
+            if(_needsToPlayAnimation && DeviceInfo.Platform == DevicePlatform.Android)
             {
                 GraphFrame.TranslationX = Page.Width;
                 TotalMiniStatsGrid.TranslationY = Page.Height;
@@ -57,7 +57,7 @@ namespace ProjectHermes.Features.Stats.SubEvents.BreastFeed
         {
             var viewModel = BindingContext as BreastFeedStatsViewModel;
 
-            if (viewModel != null)
+            if (viewModel?.SelectedChild != null)
             {
                 // Saves whichever chart is visible, labelled with the selected child's name.
                 if (TotalEventBarChart.IsVisible)

@@ -61,7 +61,7 @@ namespace ProjectHermes.Features.Stats.SubEvents.Diaper
                 /// </summary>
                 private async void SaveGraph(object sender, EventArgs e)
                 {
-                        if (BindingContext is DiaperStatsViewModel viewModel)
+                        if (BindingContext is DiaperStatsViewModel viewModel && viewModel.SelectedChild != null)
                         {
                                 // Both checks run independently, so if both charts were visible
                                 // both would be saved.

@@ -58,7 +58,7 @@ namespace ProjectHermes.Features.Stats.SubEvents.Feeding
         {
             var viewModel = BindingContext as FeedingStatsViewModel;
 
-            if (viewModel != null)
+            if (viewModel?.SelectedChild != null)
             {
                 // Both charts are checked on their own, so if both happened to be visible both
                 // would be saved, one after the other.

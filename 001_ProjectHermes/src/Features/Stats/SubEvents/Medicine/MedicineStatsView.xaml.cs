@@ -56,7 +56,7 @@ namespace ProjectHermes.Features.Stats.SubEvents.Medicine
 
         private async void SaveGraph(object sender, EventArgs e)
         {
-            if (BindingContext is MedicineStatsViewModel viewModel)
+            if (BindingContext is MedicineStatsViewModel viewModel && viewModel.SelectedChild != null)
             {
                 // Both checks run independently, so if both charts were visible during a fade, two
                 // images would be saved.

@@ -56,7 +56,7 @@ namespace ProjectHermes.Features.Stats.SubEvents.Pump
         private async void SaveGraph(object sender, System.EventArgs e)
         {
             var viewModel = BindingContext as PumpStatsViewModel;
-            if (viewModel != null)
+            if (viewModel?.SelectedChild != null)
             {
                 // Both charts are checked independently, so whichever one is visible is the one
                 // saved for the selected child.

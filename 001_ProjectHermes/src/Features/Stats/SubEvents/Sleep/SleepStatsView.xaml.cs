@@ -55,7 +55,7 @@ namespace ProjectHermes.Features.Stats.SubEvents.Sleep
             var viewModel = this.BindingContext as SleepStatsViewModel;
 
             // Nothing is saved when the binding context is not of this view model type.
-            if (viewModel is not null)
+            if (viewModel?.SelectedChild is not null)
             {
                 // The two checks are independent, so if both charts were visible, both would be
                 // saved.

@@ -55,7 +55,7 @@ namespace ProjectHermes.Features.Stats.SubEvents.Temperature
         async void SaveGraph(object sender, EventArgs e)
         {
             // Saves nothing unless the binding context is a TemperatureStatsViewModel.
-            if (BindingContext is TemperatureStatsViewModel temperatureStatsViewModel)
+            if (BindingContext is TemperatureStatsViewModel temperatureStatsViewModel && temperatureStatsViewModel.SelectedChild != null)
                 await this.TotalEventBarChart.SaveGraph<TemperatureEvent>(temperatureStatsViewModel.SelectedChild.Name);
         }
     }
