@@ -288,7 +288,7 @@ namespace ProjectHermes.Features.Stats.SubEvents.Common
             else if (selection == MobileResources.TimePeriodLastYear)
                 StartDate = EndDate.AddYears(-1);
             else if (selection == MobileResources.TimePeriodSinceBirth)
-                StartDate = SelectedChild.DateOfBirth;
+                StartDate = SelectedChild?.DateOfBirth ?? StartDate;
             else
                 StartDate = StartDate;
 
