@@ -30,7 +30,7 @@ namespace ProjectHermes.Features.Stats.SubEvents.Diaper
 
                 protected override void OnSizeAllocated(double width, double height)
                 {
-                if (DeviceInfo.Platform == DevicePlatform.Android)
+                if (_needsToPlayAnimation && DeviceInfo.Platform == DevicePlatform.Android)
                 {
                         // Park both panels just off-screen before layout so the first OnAppearing
                         // slide has a start point; uses the page size, not the allocated size.
