@@ -26,10 +26,10 @@ namespace ProjectHermes.Features.Stats.SubEvents.Feeding
         // Override the OnSizeAllocated method to get width and height on screen rotation
         protected override void OnSizeAllocated(double width, double height)
         {
-            // Runs on every size change, including rotation, so on Android both panels are pushed
-            // fully off screen before the first slide-in; Page.Width and Page.Height are read
-            // rather than the width and height passed in.
-            if (DeviceInfo.Platform == DevicePlatform.Android)
+            // Runs on every size change, including rotation; on Android both panels are pushed
+            // fully off screen only while the first slide-in is still pending; Page.Width and
+            // Page.Height are read rather than the width and height passed in.
+            if (_needsToPlayAnimation && DeviceInfo.Platform == DevicePlatform.Android)
             {
                 GraphFrame.TranslationX = Page.Width;
                 TotalsMiniStatsGrid.TranslationY = Page.Height;
