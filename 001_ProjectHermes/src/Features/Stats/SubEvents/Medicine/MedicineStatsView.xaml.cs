@@ -29,9 +29,9 @@ namespace ProjectHermes.Features.Stats.SubEvents.Medicine
         protected override void OnSizeAllocated(double width, double height)
         {
             // On Android the panels are parked just off-screen by the page's full width and height
-            // so the slide-in in OnAppearing starts from outside the view. This runs on every size
-            // allocation, so they are pushed off again whenever the layout is resized.
-            if (DeviceInfo.Platform == DevicePlatform.Android)
+            // so the slide-in in OnAppearing starts from outside the view. This only happens while
+            // the slide-in is still pending, so later resizes leave the panels in place.
+            if (_needsToPlayAnimation && DeviceInfo.Platform == DevicePlatform.Android)
             {
                 GraphFrame.TranslationX = Page.Width;
                 TotalsMiniStatsGrid.TranslationY = Page.Height;
