@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using Acr.UserDialogs;
@@ -143,6 +144,20 @@ namespace ProjectHermes.Tests.Stats
             Assert.Equal(120, stats.LeftBreastAmounts.Last().Amount);
             Assert.Equal(60, stats.RightBreastAmounts.Last().Amount);
             Assert.Equal("2", stats.TotalNumberOfPumps);
+        }
+
+        [Fact]
+        public async Task Pump_InFluidOunces_AveragesTheChartedVolumes()
+        {
+            _database.Preferences.UnitOfMeasureVolume = UnitOfMeasureVolume.FluidOunce;
+            var day = new DailyGeneralEvent("account", Today.Date, Today, "Ann");
+            day.AddPump(new PumpEvent(Today, 120, 0, "", new List<string>(), "Ann"));
+            await new DailyGeneralEventRepository(_database.Factory).CreateOrUpdate(day);
+
+            var stats = await Open<PumpStatsViewModel, PumpEvent>();
+
+            Assert.Equal(4.06, stats.LeftBreastAmounts.Last().Amount, 2);
+            Assert.Equal(Math.Round(4.06 / stats.LeftBreastAmounts.Count, 1).ToString(CultureInfo.CurrentCulture), stats.AverageLeftBreastAmount);
         }
 
         [Fact]

@@ -191,13 +191,13 @@ namespace ProjectHermes.Features.Stats.SubEvents.Pump
             AverageLeftBreastAmount =
                 Math.Round(
                         LeftBreastAmounts.Sum(x => x.Amount) /
-                        Math.Max(1, LeftBreastAmounts.Count), 1).ToPreferredVolume(PreferencesService.UnitOfMeasureVolume, 1)
+                        Math.Max(1, LeftBreastAmounts.Count), 1)
                     .ToString(CultureInfo.CurrentCulture);
             // Mirrors the left-side average. It falls back to 0 when no event has a right amount.
             AverageRightBreastAmount =
                 Math.Round(
                         RightBreastAmounts.Sum(x => x.Amount) /
-                        Math.Max(1, RightBreastAmounts.Count), 1).ToPreferredVolume(PreferencesService.UnitOfMeasureVolume, 1)
+                        Math.Max(1, RightBreastAmounts.Count), 1)
                     .ToString(CultureInfo.CurrentCulture);
         }
 
