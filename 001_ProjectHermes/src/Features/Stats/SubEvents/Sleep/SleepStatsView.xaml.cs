@@ -24,11 +24,11 @@ namespace ProjectHermes.Features.Stats.SubEvents.Sleep
 
         protected override void OnSizeAllocated(double width, double height)
         {
-            if(DeviceInfo.Platform == DevicePlatform.Android)
+            if(_needsToPlayAnimation && DeviceInfo.Platform == DevicePlatform.Android)
             {
                 // On Android, the frame and grid are pushed off-screen by the page's width and
-                // height on every size allocation, so the slide-in animations start outside the
-                // visible area.
+                // height on each size allocation until the entry animation has run, so the
+                // slide-in animations start outside the visible area.
                 GraphFrame.TranslationX = Page.Width;
                 TotalMiniStatsGrid.TranslationY = Page.Height;
             }
