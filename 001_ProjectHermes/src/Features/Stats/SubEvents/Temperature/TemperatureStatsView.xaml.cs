@@ -24,11 +24,11 @@ namespace ProjectHermes.Features.Stats.SubEvents.Temperature
         protected override void OnSizeAllocated(double width, double height)
         {
             //Pointless to animate it on iOS, since it isn't visible on load.
-            if (DeviceInfo.Platform == DevicePlatform.Android)
+            if (DeviceInfo.Platform == DevicePlatform.Android && _needsToPlayAnimation)
             {
                 // Parks the chart one page width to the right and the figures one page height
-                // below, so the slide animations start off screen. This runs on every size change,
-                // including after the flag is cleared.
+                // below, so the slide animations start off screen. This runs only while the
+                // animation has not yet played.
                 this.GraphFrame.TranslationX = Page.Width;
                 this.TotalMiniStatsGrid.TranslationY = Page.Height;
             }
