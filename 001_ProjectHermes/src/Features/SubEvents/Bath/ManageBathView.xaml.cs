@@ -35,9 +35,9 @@ namespace ProjectHermes.Features.SubEvents.Bath
 
         protected override void OnSizeAllocated(double width, double height)
         {
-            if (DeviceInfo.Platform== DevicePlatform.Android)
+            if (_needsToPlayAnimation && DeviceInfo.Platform== DevicePlatform.Android)
             {
-                // Runs on every size allocation, so panels are pushed off-screen again each time:
+                // Until the entrance animation has played, panels are pushed off-screen:
                 // below by the page height and right by the page width, the start points for
                 // SlideUp and SlideIn.
                 DetailsFrame.TranslationY = Page.Height;
