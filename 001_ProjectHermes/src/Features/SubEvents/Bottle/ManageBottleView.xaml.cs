@@ -29,10 +29,10 @@ namespace ProjectHermes.Features.SubEvents.Bottle
         protected override void OnSizeAllocated(double width, double height)
         {
             //For some reason `HeaderFrame.TranslationX = Width;` and `DetailsFrame.TranslationY = Page.Height;` don't initialze the transition when setting the transition in `OnAppearing` i had to set it here
-            if (DeviceInfo.Platform == DevicePlatform.Android)
+            if (_needsToPlayAnimation && DeviceInfo.Platform == DevicePlatform.Android)
             {
                 // Parks the details panel one page height below and the header one page width to
-                // the right on every size pass, so the slide animations start off screen.
+                // the right on each size pass before the animation plays, so the slides start off screen.
                 DetailsFrame.TranslationY = Page.Height;
                 HeaderFrame.TranslationX = Page.Width;
             }
