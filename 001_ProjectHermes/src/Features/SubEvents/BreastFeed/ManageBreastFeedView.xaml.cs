@@ -27,7 +27,7 @@ namespace ProjectHermes.Features.SubEvents.BreastFeed
 
         protected override void OnSizeAllocated(double width, double height)
         {
-            if (DeviceInfo.Platform == DevicePlatform.Android)
+            if (_needsToPlayAnimation && DeviceInfo.Platform == DevicePlatform.Android)
             {
                 // Android only: parks both frames off-screen, below and to the right, so the
                 // entrance animations in OnAppearing can bring them into view.
