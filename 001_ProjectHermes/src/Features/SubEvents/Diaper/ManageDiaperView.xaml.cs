@@ -21,11 +21,11 @@ namespace ProjectHermes.Features.SubEvents.Diaper
 
         protected override void OnSizeAllocated(double width, double height)
         {
-            if(DeviceInfo.Platform == DevicePlatform.Android)
+            if(_needsToPlayAnimation && DeviceInfo.Platform == DevicePlatform.Android)
             {
                 // On Android each layout pass parks the card one page-height below and the header
                 // one page-width to the right, so the entrance animations can move them back in;
-                // this repeats on every size change.
+                // this repeats on every size change until the animations have been played.
                 DetailsFrame.TranslationY = Page.Height;
                 HeaderFrame.TranslationX = Page.Width;
             }
