@@ -25,9 +25,9 @@ namespace ProjectHermes.Features.SubEvents.Feeding
 
 		protected override void OnSizeAllocated(double width, double height)
 		{
-			// Android only: park both frames off-screen on every size pass so the entrance
-			// animation starts from outside the page; Page is the x:Name of this view.
-			if (DeviceInfo.Platform == DevicePlatform.Android)
+			// Android only: park both frames off-screen on each size pass until the entrance
+			// animation has played, so it starts from outside the page; Page is the x:Name of this view.
+			if (DeviceInfo.Platform == DevicePlatform.Android && _needsToPlayAnimation)
 			{
 				DetailsFrame.TranslationY = Page.Height;
 				HeaderFrame.TranslationX = Page.Width;
