@@ -23,11 +23,11 @@ namespace ProjectHermes.Features.SubEvents.HeadCircumference
         
         protected override void OnSizeAllocated(double width, double height)
         {
-            if (DeviceInfo.Platform == DevicePlatform.Android)
+            if (_needsToPlayAnimation && DeviceInfo.Platform == DevicePlatform.Android)
             {
-                // Android only: panels are pushed offscreen at every size allocation so the
-                // entrance animations start from outside the page. Page is the root element, so
-                // its Height and Width are the current page size.
+                // Android only: until the animation has played, panels are pushed offscreen at
+                // each size allocation so the entrance animations start from outside the page.
+                // Page is the root element, so its Height and Width are the current page size.
                 DetailsFrame.TranslationY = Page.Height;
                 HeaderFrame.TranslationX = Page.Width;
             }
