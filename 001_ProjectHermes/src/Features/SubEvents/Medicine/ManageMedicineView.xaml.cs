@@ -37,7 +37,7 @@ namespace ProjectHermes.Features.SubEvents.Medicine
 		
 		protected override void OnSizeAllocated (double width, double height)
 		{
-			if (DeviceInfo.Platform == DevicePlatform.Android) {
+			if (_needsToPlayAnimation && DeviceInfo.Platform == DevicePlatform.Android) {
 				// On Android the panels start off-screen, one page height below and one page width
 				// to the right, so the slide animations in OnAppearing bring them into place.
 				DetailsFrame.TranslationY = Page.Height;
