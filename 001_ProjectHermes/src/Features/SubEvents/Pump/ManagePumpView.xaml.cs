@@ -25,7 +25,7 @@ namespace ProjectHermes.Features.SubEvents.Pump
         /// </summary>
         protected override void OnSizeAllocated(double width, double height)
         {
-            if (DeviceInfo.Platform == DevicePlatform.Android)
+            if (_needsToPlayAnimation && DeviceInfo.Platform == DevicePlatform.Android)
             {
                 DetailsFrame.TranslationY = Page.Height; // push off screen so it can slide up from bottom
                 // Offsets the header by the full page width so it starts off screen and can slide
