@@ -187,7 +187,7 @@ namespace ProjectHermes.Features.SubEvents.Sleep
                     return;
 
                 // Parse endDate value and attach the end date to the time
-                var endDateTime = DateTime.SpecifyKind(value.Date + _endDate.TimeOfDay, DateTimeKind.Local);
+                var endDateTime = DateTime.SpecifyKind(value.Date + _endDate.LocalDateTime.TimeOfDay, DateTimeKind.Local);
 
                 // An end before the start is rejected, and _endDate and Duration keep their
                 // previous values.
@@ -216,7 +216,7 @@ namespace ProjectHermes.Features.SubEvents.Sleep
                     return;
 
                 // Parse endTime value and attach the end date to the time
-                var endDateTime = DateTime.SpecifyKind(_endDate.Date + value, DateTimeKind.Local);
+                var endDateTime = DateTime.SpecifyKind(_endDate.LocalDateTime.Date + value, DateTimeKind.Local);
 
                 if (endDateTime < LoggedDateAndTime)
                 {
@@ -291,6 +291,7 @@ namespace ProjectHermes.Features.SubEvents.Sleep
                     return;
 
                 _duration = value;
+                _endDate = LoggedDateAndTime.AddSeconds(value);
                 // EndDate and EndTime are computed from Duration, so bindings must refresh with
                 // it.
                 RaisePropertyChanged(nameof(EndDate));
