@@ -22,10 +22,11 @@ namespace ProjectHermes.Features.SubEvents.Sleep
 
         protected override void OnSizeAllocated(double width, double height)
         {
-            if (DeviceInfo.Platform == DevicePlatform.Android)
+            if (_needsToPlayAnimation && DeviceInfo.Platform == DevicePlatform.Android)
             {
-                // Runs on every size allocation, placing the card one page height below and the
-                // header one page width to the side, so the animations begin off screen.
+                // Runs on size allocation while the animation is pending, placing the card one
+                // page height below and the header one page width to the side, so the animations
+                // begin off screen.
                 DetailsFrame.TranslationY = Page.Height; //slide up
                 HeaderFrame.TranslationX = Page.Width; //slide in
             }
