@@ -41,12 +41,12 @@ namespace ProjectHermes.Features.SubEvents.Temperature
         private bool _needsToPlayAnimation;
 
         /// <summary>
-        /// Runs on every layout pass, so the frames are pushed off-screen again each time the size
-        /// changes, not just before the first appearance.
+        /// Runs on every layout pass, but the frames are pushed off-screen only while the entrance
+        /// animation is still pending.
         /// </summary>
         protected override void OnSizeAllocated(double width, double height)
         {
-            if(Device.RuntimePlatform == Device.Android)
+            if(_needsToPlayAnimation && Device.RuntimePlatform == Device.Android)
             {
                 //  Prepare animations
                 DetailsFrame.TranslationY = Page.Height;
