@@ -154,6 +154,20 @@ namespace ProjectHermes.Tests.SubEvents
             Assert.Equal(38.2, (await Logs<ManageTemperatureViewModel, TemperatureEvent>(vm => vm.Temperature = 38.2)).Temperature);
 
         [Fact]
+        public async Task ANewTemperatureInFahrenheit_StartsFromTheLastReadingConverted()
+        {
+            await Store((day, at) => day.AddTemperature(new TemperatureEvent(38, at, "", new List<string>(), "Mum Doe")), day => day.Temperatures[0]);
+            _database.Preferences.UnitOfMeasureTemperature = UnitOfMeasureTemperature.Fahrenheit;
+
+            var vm = await Open<ManageTemperatureViewModel>();
+            await Until(() => Task.FromResult(vm.Temperature == 100.4 ? vm : null));
+            vm.SaveEventCommand.Execute(null);
+
+            await Until(async () => (await Days.RetrieveAllSubEvents<TemperatureEvent>("c1")).Count == 2 ? "saved" : null);
+            Assert.All(await Days.RetrieveAllSubEvents<TemperatureEvent>("c1"), reading => Assert.Equal(38, reading.Temperature, 2));
+        }
+
+        [Fact]
         public async Task Weight() =>
             Assert.Equal(4.25, (await Logs<ManageWeightViewModel, WeightEvent>(vm => vm.Weight = 4.25)).Weight);
 

@@ -99,10 +99,11 @@ namespace ProjectHermes.Features.SubEvents.Temperature
                 {
                     MainThread.BeginInvokeOnMainThread(() =>
                     {
-                        // lastEvent.Temperature is stored in Celsius and is assigned here without
-                        // conversion, unlike the existing-event path, which converts to Fahrenheit
-                        // when that unit is selected.
-                        Temperature = lastEvent.Temperature;
+                        // lastEvent.Temperature is stored in Celsius, so, like the existing-event
+                        // path, it is converted to Fahrenheit when that unit is selected.
+                        Temperature = (PreferencesService.UnitOfMeasureTemperature == ProjectHermes.Common.Representations.Enums.UnitOfMeasureTemperature.Fahrenheit)
+                            ? Math.Round(lastEvent.Temperature * 9 / 5 + 32, 2)
+                            : lastEvent.Temperature;
                     });
                 }
             });
