@@ -27,7 +27,7 @@ namespace ProjectHermes.Features.SubEvents.Weight
 
         protected override void OnSizeAllocated(double width, double height)
         {
-            if (DeviceInfo.Platform == DevicePlatform.Android)
+            if (_needsToPlayAnimation && DeviceInfo.Platform == DevicePlatform.Android)
             {
                 // On Android, park the details panel below and the header to the right, off
                 // screen, so the appearing animations start from outside the view.
