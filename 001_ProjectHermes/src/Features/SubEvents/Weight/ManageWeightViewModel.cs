@@ -79,9 +79,9 @@ namespace ProjectHermes.Features.SubEvents.Weight
         /// </summary>
         public int ImperialWeightPound
         {
-            // In imperial mode Weight holds pounds with a fractional part, and the whole part is
-            // the pound count, e.g. 7.7 gives 7.
-            get => (int)Math.Truncate(Weight);
+            // In imperial mode Weight holds pounds with a fractional part, and the pound count is
+            // taken after rounding to whole ounces, e.g. 7.7 gives 7 and 7.98 gives 8.
+            get => (int)Math.Round(Weight * 16, MidpointRounding.AwayFromZero) / 16;
             set
             {
                 if (ImperialWeightPound == value)
@@ -89,7 +89,7 @@ namespace ProjectHermes.Features.SubEvents.Weight
 
                 // Keeps the fraction, which is the ounces, and swaps only the whole pounds, e.g.
                 // 7.7 set to 9 gives 9.7.
-                var decimalWeight = Weight - Math.Truncate(Weight);
+                var decimalWeight = Weight - ImperialWeightPound;
                 Weight = decimalWeight + value;
                 RaisePropertyChanged(() => ImperialWeightPound);
             }
@@ -101,8 +101,8 @@ namespace ProjectHermes.Features.SubEvents.Weight
         public int ImperialWeightOunce
         {
             // The fraction of a pound times 16, rounded to whole ounces, e.g. 7.7 gives 0.7 * 16 =
-            // 11.2, so 11. A fraction of 0.97 or more gives 16, above the picker's maximum of 15.
-            get => (int)Math.Round((Weight - Math.Truncate(Weight)) * 16, MidpointRounding.AwayFromZero);
+            // 11.2, so 11. A fraction of 0.97 or more carries over to the next pound and gives 0.
+            get => (int)Math.Round(Weight * 16, MidpointRounding.AwayFromZero) % 16;
             set
             {
                 if (ImperialWeightOunce == value)
@@ -110,7 +110,7 @@ namespace ProjectHermes.Features.SubEvents.Weight
 
                 // Replaces the fraction with value / 16 pounds, e.g. 7.7 with 8 ounces gives 7.5.
                 // Setting the ounces drops any fraction that was not a whole ounce.
-                Weight = Math.Truncate(Weight) + (value / 16d);
+                Weight = ImperialWeightPound + (value / 16d);
                 RaisePropertyChanged(() => ImperialWeightOunce);
             }
         }
