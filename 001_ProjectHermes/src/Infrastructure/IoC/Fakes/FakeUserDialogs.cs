@@ -38,12 +38,12 @@ namespace ProjectHermes.Infrastructure.IoC.Fakes
         }
 
         /// <summary>
-        /// This returns a null Task rather than a completed one, so awaiting it throws a
-        /// NullReferenceException.
+        /// This returns a completed Task carrying the cancel text, as if the sheet were
+        /// dismissed.
         /// </summary>
         public Task<string> ActionSheetAsync(string title, string cancel, string destructive, CancellationToken? cancelToken = null, params string[] buttons)
         {
-            return null;
+            return Task.FromResult(cancel);
         }
 
         public IDisposable Confirm(ConfirmConfig config)
