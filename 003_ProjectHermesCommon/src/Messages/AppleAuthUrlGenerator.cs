@@ -22,10 +22,10 @@ namespace ProjectHermes.Common.Messages
         public class Response
         {
             /// <summary>
-            /// This property is get-only, so a JSON deserialiser using the parameterless
-            /// constructor leaves it empty.
+            /// This property is settable, so a JSON deserialiser using the parameterless
+            /// constructor can populate it.
             /// </summary>
-            public string AuthRequestUrl { get; } = "";
+            public string AuthRequestUrl { get; set; } = "";
 
             public Response()
             { }
