@@ -1,4 +1,4 @@
-// Stand-in for Mono.Android: Android.OS.Bundle and Build.
+// Stand-in for Mono.Android: Android.OS.Bundle, Build and Environment.
 namespace Android.OS
 {
     public class Bundle
@@ -14,6 +14,14 @@ namespace Android.OS
             /// </summary>
             public static BuildVersionCodes SdkInt => (BuildVersionCodes)33;
         }
+    }
+
+    public static class Environment
+    {
+        /// <summary>
+        /// The stand-in device's shared storage root, which holds the app's external files folder.
+        /// </summary>
+        public static Java.IO.File ExternalStorageDirectory => new Java.IO.File(DeviceFolder.SubFolder("external"));
     }
 
     public enum BuildVersionCodes

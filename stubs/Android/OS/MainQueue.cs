@@ -19,7 +19,7 @@ namespace Android.OS
         private static long _order;
         private static int _mainThreadId = -1;
 
-        internal static bool IsMainThread => Environment.CurrentManagedThreadId == _mainThreadId;
+        internal static bool IsMainThread => System.Environment.CurrentManagedThreadId == _mainThreadId;
 
         /// <summary>
         /// Makes this thread the main thread. Like Android's main thread it gets a synchronization
@@ -27,7 +27,7 @@ namespace Android.OS
         /// </summary>
         internal static void SetMainThread()
         {
-            _mainThreadId = Environment.CurrentManagedThreadId;
+            _mainThreadId = System.Environment.CurrentManagedThreadId;
             if (SynchronizationContext.Current == null)
             {
                 SynchronizationContext.SetSynchronizationContext(new MainQueueSynchronizationContext());
@@ -40,7 +40,7 @@ namespace Android.OS
         {
             lock (_lock)
             {
-                _entries.Add((Environment.TickCount64 + (long)delay.TotalMilliseconds, _order++, action));
+                _entries.Add((System.Environment.TickCount64 + (long)delay.TotalMilliseconds, _order++, action));
             }
 
             _posted.Set();
@@ -64,11 +64,11 @@ namespace Android.OS
         /// </summary>
         internal static void RunFor(TimeSpan duration)
         {
-            var end = Environment.TickCount64 + (long)duration.TotalMilliseconds;
+            var end = System.Environment.TickCount64 + (long)duration.TotalMilliseconds;
             while (true)
             {
                 RunUntilIdle();
-                var now = Environment.TickCount64;
+                var now = System.Environment.TickCount64;
                 if (now >= end)
                 {
                     return;
@@ -92,7 +92,7 @@ namespace Android.OS
         {
             lock (_lock)
             {
-                var now = Environment.TickCount64;
+                var now = System.Environment.TickCount64;
                 var index = -1;
                 for (var i = 0; i < _entries.Count; i++)
                 {

@@ -64,7 +64,7 @@ namespace ProjectHermes.Tests.Start
     {
         private readonly string _folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
 
-        public StartTests() => Environment.SetEnvironmentVariable("HERMES_DEVICE_DIR", _folder);
+        public StartTests() => System.Environment.SetEnvironmentVariable("HERMES_DEVICE_DIR", _folder);
 
         public void Dispose() => DeviceFolderCollection.Delete(_folder);
 

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Android.Content;
 using Android.Database;
 using Android.Net;
@@ -42,9 +43,9 @@ namespace VelriVik.Mobile.Common.Platforms.Android.ExtensionMethods
                         return "";
                     }
 
-                    // The "primary" volume is resolved against the app's external files directory,
+                    // The "primary" volume is resolved against the shared external storage root,
                     // and other volumes fall back to the Uri's path.
-                    return split[0].Equals("primary", System.StringComparison.OrdinalIgnoreCase) ? $"{activity.GetExternalFilesDir(null)}/{split[1]}" : uri.Path ?? "";
+                    return split[0].Equals("primary", System.StringComparison.OrdinalIgnoreCase) ? $"{(global::Android.OS.Environment.ExternalStorageDirectory)}/{split[1]}" : uri.Path ?? "";
                 }
 
                 if (IsDownloadsDocument(uri))
@@ -55,8 +56,13 @@ namespace VelriVik.Mobile.Common.Platforms.Android.ExtensionMethods
                         return "";
                     }
 
-                    // long.Parse throws on a non-numeric id, and nothing here catches that.
-                    var contentUri = ContentUris.WithAppendedId(Uri.Parse("content://downloads/public_downloads"), long.Parse(id));
+                    // A non-numeric id falls back to the Uri's path.
+                    if (!long.TryParse(id, out var numericId))
+                    {
+                        return uri.Path ?? "";
+                    }
+
+                    var contentUri = ContentUris.WithAppendedId(Uri.Parse("content://downloads/public_downloads"), numericId);
                     return GetDataColumn(activity, contentUri, null, null);
                 }
 
@@ -124,9 +130,9 @@ namespace VelriVik.Mobile.Common.Platforms.Android.ExtensionMethods
                                 return "";
                         }
 
-                        // Only the last segment is appended, so files in subfolders of a cache
-                        // root resolve to the root folder.
-                        return Uri.Parse(path + "/" + uri.LastPathSegment)?.Path ?? "";
+                        // All segments after the root name are appended, so files in subfolders
+                        // of a cache root keep their subfolders.
+                        return Uri.Parse(path + "/" + string.Join("/", uri.PathSegments?.Skip(1) ?? Enumerable.Empty<string>()))?.Path ?? "";
                     }
 
                     return GetDataColumn(activity, uri, null, null);
