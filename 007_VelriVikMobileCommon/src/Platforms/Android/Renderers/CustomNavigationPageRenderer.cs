@@ -43,7 +43,7 @@ namespace VelriVik.Mobile.Common.Platforms.Android.Renderers
                 // content under the toolbar.
                 if (child is not AndroidX.AppCompat.Widget.Toolbar && child is not null)
                 {
-                    child.Layout(0, 0, r, b);
+                    child.Layout(0, 0, r - l, height);
                 }
             }
         }
