@@ -29,28 +29,27 @@ namespace VelriVik.Mobile.Common.Platforms.Android.Services.Media
                 return Array.Empty<byte>();
             }
 
-            var bmp = BitmapFactory.DecodeFile(realPath);
+            using var bmp = BitmapFactory.DecodeFile(realPath);
 
             if (bmp is null)
             {
                 return Array.Empty<byte>();
             }
 
-            // At a scale of exactly 1 the bitmap is only recompressed, so EXIF rotation is not
-            // applied on this path.
-            if (Math.Abs(scalePercentage - 1F) == 0)
+            var rotation = RetrieveRotation(realPath);
+            // At a scale of exactly 1 with no EXIF rotation the bitmap is only recompressed.
+            if (Math.Abs(scalePercentage - 1F) == 0 && rotation == 0)
             {
                 using var stream = new MemoryStream();
                 bmp.Compress(Bitmap.CompressFormat.Jpeg, compressionPercentage, stream);
                 return stream.ToArray();
             }
 
-            var rotation = RetrieveRotation(realPath);
             var matrix = new Matrix();
             // Scaling comes before rotation, so the rotation acts on the already scaled image.
             matrix.PostScale(scalePercentage, scalePercentage);
             matrix.PostRotate(rotation);
-            var resized = Bitmap.CreateBitmap(bmp, 0, 0, bmp.Width, bmp.Height, matrix, false);
+            using var resized = Bitmap.CreateBitmap(bmp, 0, 0, bmp.Width, bmp.Height, matrix, false);
             if (resized is null)
             {
                 return Array.Empty<byte>();
