@@ -53,6 +53,7 @@ namespace Android.Content
     [Flags]
     public enum ActivityFlags
     {
+        NewTask = 0x10000000,
         NoHistory = 0x40000000,
     }
 

@@ -24,6 +24,8 @@ namespace VelriVik.Mobile.Common.Platforms.Android.Services.OperatingSystem
             appSettingsIntent.SetData(Uri.Parse("package:" + Application.Context.PackageName));
             // NoHistory drops the settings screen from the back stack once the user leaves it.
             appSettingsIntent.AddFlags(ActivityFlags.NoHistory);
+            if (!(activity is Activity))
+                appSettingsIntent.AddFlags(ActivityFlags.NewTask);
             activity.StartActivity(appSettingsIntent);
         }
     }
