@@ -31,7 +31,9 @@ namespace VelriVik.Mobile.Common.Shared.Controls.FFImageLoading
                 var bindableCacheImage = (BindableCacheImage)bindable;
                 // The whole transformation list is replaced, so any transformations set earlier
                 // are dropped when the tint changes.
-                bindableCacheImage.Transformations = new List<ITransformation>()
+                bindableCacheImage.Transformations = newXamFormsColor.Equals(Color.Transparent)
+                    ? new List<ITransformation>()
+                    : new List<ITransformation>()
                 {
                     new TintTransformation(
                         (int)(newXamFormsColor.R * 255), 
