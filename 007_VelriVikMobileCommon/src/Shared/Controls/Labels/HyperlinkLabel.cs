@@ -19,7 +19,8 @@ namespace VelriVik.Mobile.Common.Shared.Controls.Labels
         }
 
         public static readonly BindableProperty HyperlinkColorProperty =
-            BindableProperty.Create("HyperlinkColor", typeof(Color), typeof(HyperlinkLabel), null);
+            BindableProperty.Create("HyperlinkColor", typeof(Color), typeof(HyperlinkLabel), null,
+                propertyChanged: (bindable, oldValue, newValue) => ((HyperlinkLabel)bindable).TextColor = (Color)newValue);
 
         public Color HyperlinkColor
         {
