@@ -19,7 +19,12 @@ namespace VelriVik.Mobile.Common.Shared.Controls.Labels
         /// HyperlinkSpan.HyperlinkColor.
         /// </summary>
         public static readonly BindableProperty HyperlinkColorProperty =
-            BindableProperty.Create("HyperlinkColor", typeof(Color), typeof(HyperlinkLabel), null);
+            BindableProperty.Create("HyperlinkColor", typeof(Color), typeof(HyperlinkLabel), null,
+                propertyChanged: (bindable, oldValue, newValue) =>
+                {
+                    if (bindable is HyperlinkSpan span)
+                        span.TextColor = (Color) newValue;
+                });
 
         public Color HyperlinkColor
         {
