@@ -15,7 +15,7 @@ namespace VelriVik.Mobile.Common.Shared.ExtensionMethods
         public static LoggerConfiguration WithMobileAppConfiguration(this LoggerConfiguration config,
             Environment environment, LoggingLevelSwitch loggingLevelSwitch)
         {
-            return new LoggerConfiguration()
+            return config
                 .Enrich.FromLogContext()
                 .Enrich.WithProperty("Environment", environment)
                 .Enrich.With<DeviceInfoEnricher>()
