@@ -128,9 +128,9 @@ namespace VelriVik.Mobile.Common.Shared.Infrastructure.MVVM
 
             if (_presentationRoot.MainPage is FlyoutPage flyoutPage)
             {
-                // The whole flyout is passed, so the handler gets the flyout's own binding
-                // context, not the old detail page's.
-                await RaiseOnNavigatedBack(flyoutPage);
+                // The old detail page is passed, so the handler gets the replaced page's binding
+                // context, not the flyout's own.
+                await RaiseOnNavigatedBack((flyoutPage.Detail as NavigationPage)?.RootPage ?? flyoutPage.Detail);
 
                 flyoutPage.Detail = new CustomNavigationPage(replacementPage);
 
