@@ -10,7 +10,7 @@ namespace VelriVik.Mobile.Common.Shared.Infrastructure.Validation.Rules
     {
         public override string ValidationMessage { get; set; } = Localisation.Common.InvalidEmailAddress;
 
-        private readonly Regex _emailRegex = new Regex("^([\\w\\.\\-]+)@([\\w\\-]+)((\\.(\\w){2,3})+)$",
+        private readonly Regex _emailRegex = new Regex("^([\\w\\.\\-]+)@([\\w\\-]+)((\\.(\\w){2,})+)$",
             RegexOptions.Compiled);
 
         public override bool ValidateValue(string value)
