@@ -1,5 +1,5 @@
 // Stand-in for the Hermes server's blob signatures: one container (on Azurite here) for every container
-// type, signed with 009's AzureBlobAccessSignatureGenerator.
+// type, signed with VelriVik.Storage.BlobStorage's AzureBlobAccessSignatureGenerator.
 using System.Threading.Tasks;
 using Azure.Storage.Blobs;
 using ProjectHermes.Common.Messages;
