@@ -124,7 +124,7 @@ namespace ProjectHermes.Features.Home
             popupView.SetValue(PopupView.PopupStyleProperty, popupStyle);
 
             var popupTemplate = new DataTemplate();
-            var popupTemplateLoader = new mo
+            var popupTemplateLoader = new AddActivityPopupTemplateLoader
             {
                 parentValues = new object[] { popupTemplate, popupView, popupLayout, MainGrid, this },
                 root = this
@@ -310,12 +310,12 @@ namespace ProjectHermes.Features.Home
             return Xamarin.Forms.Application.Current.Resources[key];
         }
 
-        private sealed partial class mo
+        private sealed partial class AddActivityPopupTemplateLoader
         {
             internal object[] parentValues;
             internal HomeView root;
 
-            public mo()
+            public AddActivityPopupTemplateLoader()
             {
             }
 
@@ -366,7 +366,7 @@ namespace ProjectHermes.Features.Home
                 // with the inherited values at indexes 3 and 4.
                 var itemParentValues = new object[parentValues.Length + 3];
                 Array.Copy(parentValues, 0, itemParentValues, 3, parentValues.Length);
-                var itemLoader = new mp
+                var itemLoader = new SubEventTemplateLoader
                 {
                     parentValues = itemParentValues,
                     root = root
@@ -383,12 +383,12 @@ namespace ProjectHermes.Features.Home
                 return grid;
             }
 
-            internal sealed partial class mp
+            internal sealed partial class SubEventTemplateLoader
             {
                 internal object[] parentValues;
                 internal HomeView root;
 
-                public mp()
+                public SubEventTemplateLoader()
                 {
                 }
 

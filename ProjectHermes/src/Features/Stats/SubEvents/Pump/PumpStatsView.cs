@@ -9,7 +9,7 @@ namespace ProjectHermes.Features.Stats.SubEvents.Pump
 {
     public partial class PumpStatsView : BasePageView
     {
-        private sealed partial class fu {
+        private sealed partial class RightBreastToolTipLoader {
             internal object[] parentValues;
 
             /// <summary>

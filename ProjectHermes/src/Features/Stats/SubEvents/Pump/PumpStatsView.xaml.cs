@@ -23,7 +23,7 @@ namespace ProjectHermes.Features.Stats.SubEvents.Pump
             InitializeComponent();
             TotalPumpsSeries.TooltipTemplate = TotalToolTipTemplate;
             LeftBreastSeries.TooltipTemplate = LeftBreastToolTipTemplate;
-            RightBreastSeries.TooltipTemplate = new DataTemplate(new fu { parentValues = new object[] { this } }.LoadDataTemplate);
+            RightBreastSeries.TooltipTemplate = new DataTemplate(new RightBreastToolTipLoader { parentValues = new object[] { this } }.LoadDataTemplate);
         }
 
         protected override void OnSizeAllocated(double width, double height)

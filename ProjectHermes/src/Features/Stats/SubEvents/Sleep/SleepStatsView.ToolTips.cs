@@ -22,7 +22,7 @@ namespace ProjectHermes.Features.Stats.SubEvents.Sleep
         /// point's Amount. A new Label is returned on each call, so tooltips never share one
         /// instance.
         /// </summary>
-        private object LoadDataTemplate()
+        private object CreateTotalSleepsToolTip()
         {
             var label = new Label
             {
@@ -41,10 +41,10 @@ namespace ProjectHermes.Features.Stats.SubEvents.Sleep
         }
 
         /// <summary>
-        /// Same layout as LoadDataTemplate, but with the sleep-hours caption for the duration
+        /// Same layout as CreateTotalSleepsToolTip, but with the sleep-hours caption for the duration
         /// chart.
         /// </summary>
-        private object LoadDataTemplate1()
+        private object CreateSleepDurationToolTip()
         {
             var label = new Label
             {

@@ -18,8 +18,8 @@ namespace ProjectHermes.Features.Stats.SubEvents.Sleep
         public SleepStatsView()
         {
             InitializeComponent();
-            TotalSleepsSeries.TooltipTemplate = new DataTemplate(LoadDataTemplate);
-            SleepDurationsSeries.TooltipTemplate = new DataTemplate(LoadDataTemplate1);
+            TotalSleepsSeries.TooltipTemplate = new DataTemplate(CreateTotalSleepsToolTip);
+            SleepDurationsSeries.TooltipTemplate = new DataTemplate(CreateSleepDurationToolTip);
         }
 
         protected override void OnSizeAllocated(double width, double height)
