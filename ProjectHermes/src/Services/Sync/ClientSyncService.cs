@@ -155,7 +155,7 @@ namespace ProjectHermes.Services.Sync
             {
                 Log
                     .Logger
-                    .Error(exception, "Client Sync Service - Sync Error2222222222 : {Message}", exception.TryGetDetails(App.Container));
+                    .Error(exception, "Client Sync Service - Container Error : {Message}", exception.TryGetDetails(App.Container));
             }
             catch (Exception exception)
             {

@@ -114,7 +114,7 @@ namespace ProjectHermes.Services.Sync
             }
             catch (ContainerException exception)
             {
-                Log.Logger.Error(exception, "333333333333333333 : {Message}", exception.TryGetDetails(App.Container));
+                Log.Logger.Error(exception, "Identity Provider Sync Service - Container Error : {Message}", exception.TryGetDetails(App.Container));
             }
             catch (Exception exception)
             {
