@@ -68,7 +68,7 @@ namespace ProjectHermes.Database
                                            // Materialised once so the save and the active-profile
                                            // search walk the same items.
                                            var profileList = profiles.ToList();
-                                           var task = await base.CreateOrUpdate(profileList);
+                                           var updateCount = await base.CreateOrUpdate(profileList);
 
                                            // SingleOrDefault throws when two profiles are flagged
                                            // active; that throw goes to the retry and then the
@@ -82,7 +82,7 @@ namespace ProjectHermes.Database
 
                                            _messagingCenter.Send(this, "ProfileUpdated");
 
-                                           return task;
+                                           return updateCount;
                                        });
         }
 
@@ -95,19 +95,19 @@ namespace ProjectHermes.Database
                                        .WrapAsync(LiteDbPolicies.CreateRetryPolicy())
                                        .ExecuteAsync(async () =>
                                        {
-                                           var retrieve = await Retrieve(x => x.IsActiveSyncProfile == true).ConfigureAwait(false);
+                                           var profiles = await Retrieve(x => x.IsActiveSyncProfile == true).ConfigureAwait(false);
 
                                            // With several flagged profiles the most recently seen
                                            // one wins.
-                                           var activeProfile = retrieve?.OrderByDescending(x => x.LastSeenDate)?.FirstOrDefault();
+                                           var activeProfile = profiles?.OrderByDescending(x => x.LastSeenDate)?.FirstOrDefault();
                                            if (activeProfile == null)
                                            {
                                                // No flagged profile: promote the most recently seen
                                                // profile of all and persist the flag so the next
                                                // call finds it directly.
-                                               retrieve = await RetrieveAll().ConfigureAwait(false);
+                                               profiles = await RetrieveAll().ConfigureAwait(false);
 
-                                               activeProfile = retrieve?.OrderByDescending(x => x.LastSeenDate)?.FirstOrDefault();
+                                               activeProfile = profiles?.OrderByDescending(x => x.LastSeenDate)?.FirstOrDefault();
 
                                                if (activeProfile != null)
                                                {

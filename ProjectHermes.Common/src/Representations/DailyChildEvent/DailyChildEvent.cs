@@ -156,8 +156,8 @@ namespace ProjectHermes.Common.Representations.DailyChildEvent
         /// </summary>
         public void UpdateDiaper(string id, DiaperState diaperState, DateTimeOffset loggedDate, string notes, IList<string> images, string userName)
         {
-            var exisitngDiaper = this.Diapers.FirstOrDefault(x => x.Id == id);
-            if (exisitngDiaper == null)
+            var existingDiaper = this.Diapers.FirstOrDefault(x => x.Id == id);
+            if (existingDiaper == null)
             {
                 throw new Exception("The Diaper doesn't exist. Please use AddDiaper instead");
             }
@@ -171,7 +171,7 @@ namespace ProjectHermes.Common.Representations.DailyChildEvent
 
             // The diaper's own Update takes notes before loggedDate, which is a different order
             // from this method's parameters. Keep the order when changing either signature.
-            exisitngDiaper.Update(diaperState, notes, loggedDate, images, userName);
+            existingDiaper.Update(diaperState, notes, loggedDate, images, userName);
             this.ChangeUpdatedBy(userName);
             this.ChangeUpdatedDate(SystemTime.UtcNow);
         }
@@ -182,15 +182,15 @@ namespace ProjectHermes.Common.Representations.DailyChildEvent
         /// </summary>
         public void DeleteDiaper(string id, string userName)
         {
-            var exisitngDiaper = this.Diapers.FirstOrDefault(x => x.Id == id);
-            if (exisitngDiaper == null)
+            var existingDiaper = this.Diapers.FirstOrDefault(x => x.Id == id);
+            if (existingDiaper == null)
             {
                 throw new Exception($"The DiaperEvent cant be found in the Diapers for the DailyChildEvent Date of {this.LoggedDate.Date}");
             }
 
             // This is a soft delete. The entry stays in Diapers so it is still saved and can still
             // be found by id.
-            exisitngDiaper.MarkDeleted(userName);
+            existingDiaper.MarkDeleted(userName);
             this.ChangeUpdatedBy(userName);
             this.ChangeUpdatedDate(SystemTime.UtcNow);
         }

@@ -206,25 +206,25 @@ namespace ProjectHermes.Infrastructure.IoC
             
             Container.RegisterDelegate(ctx =>
                 {
-                    var appAppIdentifier =
+                    var googleServerClientId =
                         "YOUR_GOOGLE_CLIENT_ID";
                     // iOS gets its own client identifier; every other platform receives an empty
                     // value.
-                    var iOSAppIdentifier = DeviceInfo.Platform == DevicePlatform.iOS
+                    var googleClientId = DeviceInfo.Platform == DevicePlatform.iOS
                         ? "YOUR_GOOGLE_IOS_CLIENT_ID"
                         : "";
 
-                    var authProviders = new AuthenticationManager(
+                    var authenticationManager = new AuthenticationManager(
                         ctx.Resolve<IFacebookAuthService>(),
                         ctx.Resolve<IGoogleAuthService>(),
                         ctx.Resolve<IAppleAuthService>(),
-                        appAppIdentifier,
-                        iOSAppIdentifier);
+                        googleServerClientId,
+                        googleClientId);
                     // The cast makes the delegate's return type the interface, so the registration
                     // is keyed by IAuthenticationManager. Without it, it would be keyed by the
                     // concrete AuthenticationManager, and a Resolve of the interface would not
                     // find it.
-                    return (IAuthenticationManager) authProviders;
+                    return (IAuthenticationManager) authenticationManager;
                 },
                 Reuse.Singleton);
 

@@ -50,11 +50,11 @@ namespace ProjectHermes.Services.Platform
             {
                 // When the key is unset, the default is the current time, so a fresh install reads
                 // as already synced now rather than at the minimum date.
-                var lastSynDateString = Preferences.Get(LastSyncDateSetting, SystemTime.UtcNow.ToString(Common.Constants.Formats.StandardDateTimeFormat, CultureInfo.InvariantCulture));
-                var result = DateTimeOffset.TryParse(lastSynDateString, out var lastSyncDate);
+                var lastSyncDateString = Preferences.Get(LastSyncDateSetting, SystemTime.UtcNow.ToString(Common.Constants.Formats.StandardDateTimeFormat, CultureInfo.InvariantCulture));
+                var result = DateTimeOffset.TryParse(lastSyncDateString, out var lastSyncDate);
                 if (!result)
                 {
-                    Log.Logger.Debug("Preferences Service - Resetting LastSyncDate - {lastSynDateString}", lastSynDateString);
+                    Log.Logger.Debug("Preferences Service - Resetting LastSyncDate - {lastSyncDateString}", lastSyncDateString);
                 }
                 // A stored value that cannot be parsed falls back to the minimum sync date.
                 return result ? lastSyncDate : Common.Constants.Date.MinimumSyncDate;
@@ -129,12 +129,12 @@ namespace ProjectHermes.Services.Platform
                 // The unset default is one minute ago, and an unparsable value reads as now.
                 // Either way the 5-day review wait starts from the present.
                 var lastReviewPromptDate = Preferences.Get(LastReviewPromptDateSetting, SystemTime.UtcNow.AddMinutes(-1).ToString(Common.Constants.Formats.StandardDateTimeFormat, CultureInfo.InvariantCulture));
-                var result = DateTimeOffset.TryParse(lastReviewPromptDate, out var lastSyncDate);
+                var result = DateTimeOffset.TryParse(lastReviewPromptDate, out var parsedReviewPromptDate);
                 if (!result)
                 {
                     Log.Logger.Debug("Preferences Service - Resetting LastReviewPromptDate - {LastReviewPromptDate}", lastReviewPromptDate);
                 }
-                return result ? lastSyncDate : SystemTime.UtcNow;
+                return result ? parsedReviewPromptDate : SystemTime.UtcNow;
             }
             set => Preferences.Set(LastReviewPromptDateSetting, value.ToString(Common.Constants.Formats.StandardDateTimeFormat, CultureInfo.InvariantCulture));
         }

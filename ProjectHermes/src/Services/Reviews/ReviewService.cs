@@ -32,9 +32,9 @@ namespace ProjectHermes.Services.Reviews
         {
             // The stored date falls back to one minute ago when unset, so a first install waits
             // about 5 days before the first prompt.
-            var numberOfDaysSocLastReview = (SystemTime.UtcNow - _preferencesService.LastReviewPromptDate).TotalDays;
+            var numberOfDaysSinceLastReview = (SystemTime.UtcNow - _preferencesService.LastReviewPromptDate).TotalDays;
 
-            if (_preferencesService.EventsSavedSinceLastReviewPrompt >= MinimumNumberOfEvents && numberOfDaysSocLastReview >= MinimumNumberOfDays)
+            if (_preferencesService.EventsSavedSinceLastReviewPrompt >= MinimumNumberOfEvents && numberOfDaysSinceLastReview >= MinimumNumberOfDays)
             {
                 Log.Logger.Information("Review Service - Prompted for Review");
 

@@ -1,7 +1,7 @@
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using SS = VelriVik.Mobile.Common.Shared.Infrastructure.MVVM;
+using Mvvm = VelriVik.Mobile.Common.Shared.Infrastructure.MVVM;
 
 namespace VelriVik.Mobile.Common.Shared.Controls
 {
@@ -38,35 +38,35 @@ namespace VelriVik.Mobile.Common.Shared.Controls
 		/// Change notification already comes from the bindable property, so the attribute keeps it
 		/// from being raised a second time.
 		/// </summary>
-		[SS.DoNotNotify]
+		[Mvvm.DoNotNotify]
 		public bool IsPlaying
 		{
 			get => (bool)GetValue(IsPlayingProperty);
 			set => SetValue(IsPlayingProperty, value);
 		}
 
-		[SS.DoNotNotify]
+		[Mvvm.DoNotNotify]
 		public string LottieAnimationFile
 		{
 			get => (string)GetValue(LottieAnimationFileProperty);
 			set => SetValue(LottieAnimationFileProperty, value);
 		}
 
-		[SS.DoNotNotify]
+		[Mvvm.DoNotNotify]
 		public float Speed
 		{
 			get => (float)GetValue(SpeedProperty);
 			set => SetValue(SpeedProperty, value);
 		}
 
-		[SS.DoNotNotify]
+		[Mvvm.DoNotNotify]
 		public Lottie.Forms.RepeatMode RepeatMode
 		{
 			get => (Lottie.Forms.RepeatMode)GetValue(RepeatModeProperty);
 			set => SetValue(RepeatModeProperty, value);
 		}
 
-		[SS.DoNotNotify]
+		[Mvvm.DoNotNotify]
 		public Color LoadingBackgroundColor
 		{
 			get => (Color)GetValue(LoadingBackgroundColorProperty);

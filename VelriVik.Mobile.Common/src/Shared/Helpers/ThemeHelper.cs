@@ -31,11 +31,11 @@ namespace VelriVik.Mobile.Common.Shared.Helpers
             // before Preferences.Set. Otherwise the dictionaries would never swap.
             if (preferredTheme != PreferredTheme)
             {
-                IList<ResourceDictionary> previourTheme = PreferredTheme == OSAppTheme.Dark ? _darkModeDictionaries : _lightModeDictionaries;
+                IList<ResourceDictionary> previousTheme = PreferredTheme == OSAppTheme.Dark ? _darkModeDictionaries : _lightModeDictionaries;
 
                 IList<ResourceDictionary> newPreferredTheme = preferredTheme == OSAppTheme.Dark ? _darkModeDictionaries : _lightModeDictionaries;
 
-                foreach (var resourceDictionary in previourTheme)
+                foreach (var resourceDictionary in previousTheme)
                 {
                     Application.Current.Resources.MergedDictionaries.Remove(resourceDictionary);
                 }

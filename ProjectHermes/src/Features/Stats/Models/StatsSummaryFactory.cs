@@ -133,12 +133,12 @@ namespace ProjectHermes.Features.Stats.Models
             
             // The category passed here must match the one used to load the data above, or the
             // range would be computed against the wrong chart.
-            string meanRange = _percentileService.DeterminePercentileRange(child, PercentileCategory.Weight, 
+            string percentileRange = _percentileService.DeterminePercentileRange(child, PercentileCategory.Weight, 
                 childData.Result.ToList());
 
             // The label is Percentile, not StatsTotal, because the value is a range rather than a
             // count.
-            return new StatsSummary(typeof(WeightEvent), meanRange,
+            return new StatsSummary(typeof(WeightEvent), percentileRange,
                 MobileResources.Percentile);
         }
 
@@ -151,10 +151,10 @@ namespace ProjectHermes.Features.Stats.Models
 
             var child = childrenTask.Result.FirstOrDefault(x => x.ChildId == childId);
             
-            string meanRange = _percentileService.DeterminePercentileRange(child, PercentileCategory.Height, 
+            string percentileRange = _percentileService.DeterminePercentileRange(child, PercentileCategory.Height, 
                 childData.Result.ToList());
 
-            return new StatsSummary(typeof(HeightEvent), meanRange,
+            return new StatsSummary(typeof(HeightEvent), percentileRange,
                 MobileResources.Percentile);
         }
 
@@ -167,10 +167,10 @@ namespace ProjectHermes.Features.Stats.Models
 
             var child = childrenTask.Result.FirstOrDefault(x => x.ChildId == childId);
             
-            string meanRange = _percentileService.DeterminePercentileRange(child, PercentileCategory.HeadCircumference, 
+            string percentileRange = _percentileService.DeterminePercentileRange(child, PercentileCategory.HeadCircumference, 
                 childData.Result.ToList());
 
-            return new StatsSummary(typeof(HeadCircumferenceEvent), meanRange,
+            return new StatsSummary(typeof(HeadCircumferenceEvent), percentileRange,
                 MobileResources.Percentile);
         }
     }

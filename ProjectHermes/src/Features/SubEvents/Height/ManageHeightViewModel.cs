@@ -30,16 +30,16 @@ namespace ProjectHermes.Features.SubEvents.Height
 		/// </summary>
 		double HeightInCentimeter => PreferencesService.UnitOfMeasureLength == ProjectHermes.Common.Representations.Enums.UnitOfMeasureLength.Inch ? Height.ToCentimeter() : Height;
 
-		double temp;
+		double _height;
 		public double Height
 		{
-			get => temp;
+			get => _height;
 			set
 			{
 				// Exact comparison on a double; an equal assignment raises no notifications.
-				if (temp == value) return;
+				if (_height == value) return;
 
-				temp = value;
+				_height = value;
 
 				// HeightInCentimeter depends on this field, so both properties are announced on
 				// every change.

@@ -43,11 +43,11 @@ namespace ProjectHermes.Features.Home.Summary.Models
 			// both tasks have already completed.
 			await Task.WhenAll(generalEventTask, childEventTask).ConfigureAwait(false);
 
-			// Only entries in the Active state count toward any total; wet and covered are flags,
+			// Only entries in the Active state count toward any total; wet and dirty are flags,
 			// so a nappy that is both counts in each sub-total.
 			int diaperCount = childEventTask.Result.Diapers.Count(x => x.State == ProjectHermes.Common.Representations.Enums.RepresentationState.Active);
 			int wetDiaperCount = childEventTask.Result.Diapers.Count(x => x.State == ProjectHermes.Common.Representations.Enums.RepresentationState.Active && x.DiaperState.HasFlag(ProjectHermes.Common.Representations.Enums.DiaperState.Wet));
-			int coveredDiaperCount = childEventTask.Result.Diapers.Count(x => x.State == ProjectHermes.Common.Representations.Enums.RepresentationState.Active && x.DiaperState.HasFlag(ProjectHermes.Common.Representations.Enums.DiaperState.Dirty));
+			int dirtyDiaperCount = childEventTask.Result.Diapers.Count(x => x.State == ProjectHermes.Common.Representations.Enums.RepresentationState.Active && x.DiaperState.HasFlag(ProjectHermes.Common.Representations.Enums.DiaperState.Dirty));
 
 			int bottleCount = childEventTask.Result.Bottles.Count(x => x.State == ProjectHermes.Common.Representations.Enums.RepresentationState.Active);
 			// Volumes are summed in stored units first and converted to the user's unit once.
@@ -82,7 +82,7 @@ namespace ProjectHermes.Features.Home.Summary.Models
 			string pumpVolume = generalEventTask.Result.Pumps.Where(x => x.State == ProjectHermes.Common.Representations.Enums.RepresentationState.Active)
 				.Sum(x => x.LeftBreastAmount + x.RightBreastAmount).ToPreferredFormattedVolume(_preferencesService.UnitOfMeasureVolume);
 
-			return new DailySummary(diaperCount, wetDiaperCount, coveredDiaperCount, bottleCount, bottleVolume, feedingCount, medicineCount, temperatureCount, averageTemperature, pumpCount, pumpVolume, breastFeedCount, breastFeedDuration, sleepCount, sleepDuration, bathCount);
+			return new DailySummary(diaperCount, wetDiaperCount, dirtyDiaperCount, bottleCount, bottleVolume, feedingCount, medicineCount, temperatureCount, averageTemperature, pumpCount, pumpVolume, breastFeedCount, breastFeedDuration, sleepCount, sleepDuration, bathCount);
 		}
 
 		/// <summary>
@@ -183,13 +183,13 @@ namespace ProjectHermes.Features.Home.Summary.Models
 
 		public async Task<EventSummary> CreateForBreastFeedEvent(string childId)
 		{
-			var lastFeedingEvent = await this._dailyChildEventRepository
+			var lastBreastFeedEvent = await this._dailyChildEventRepository
 				.RetrieveLastCompletedSubEvent<BreastFeedEvent>(childId).ConfigureAwait(false);
 
-			var date = lastFeedingEvent?.LoggedDate ?? DateTimeOffset.MinValue;
+			var date = lastBreastFeedEvent?.LoggedDate ?? DateTimeOffset.MinValue;
 
 			// A missing event shows 00:00:00, and a missing side counts as 0 seconds.
-			string data = $"\ue92d {TimeSpan.FromSeconds((lastFeedingEvent?.LeftBreastDuration ?? 0) + (lastFeedingEvent?.RightBreastDuration ?? 0)).ToString(@"hh\:mm\:ss")}";
+			string data = $"\ue92d {TimeSpan.FromSeconds((lastBreastFeedEvent?.LeftBreastDuration ?? 0) + (lastBreastFeedEvent?.RightBreastDuration ?? 0)).ToString(@"hh\:mm\:ss")}";
 
 			return new EventSummary(typeof(BreastFeedEvent), "\ue921", date, data);
 		}
@@ -252,9 +252,9 @@ namespace ProjectHermes.Features.Home.Summary.Models
 
 		public async Task<EventSummary> CreateForBathEvent(string childId)
 		{
-			var lastTemperatureEvent = await this._dailyChildEventRepository.RetrieveLastCompletedSubEvent<BathEvent>(childId).ConfigureAwait(false);
+			var lastBathEvent = await this._dailyChildEventRepository.RetrieveLastCompletedSubEvent<BathEvent>(childId).ConfigureAwait(false);
 
-			var date = lastTemperatureEvent?.LoggedDate ?? DateTimeOffset.MinValue;
+			var date = lastBathEvent?.LoggedDate ?? DateTimeOffset.MinValue;
 
 			return new EventSummary(typeof(BathEvent), "\ue90d", date, "");
 		}
@@ -263,12 +263,12 @@ namespace ProjectHermes.Features.Home.Summary.Models
 		{
 			// Pumps belong to the account, not the child, and use RetrieveLastSubEvent rather than
 			// the completed-only lookup the child events use.
-			var lastFeedingEvent = await this._dailyGeneralEventRepository
+			var lastPumpEvent = await this._dailyGeneralEventRepository
 				.RetrieveLastSubEvent<PumpEvent>(accountId).ConfigureAwait(false);
 
-			var date = lastFeedingEvent?.LoggedDate ?? DateTimeOffset.MinValue;
+			var date = lastPumpEvent?.LoggedDate ?? DateTimeOffset.MinValue;
 
-			string data = ((lastFeedingEvent?.LeftBreastAmount ?? 0) + (lastFeedingEvent?.RightBreastAmount ?? 0))
+			string data = ((lastPumpEvent?.LeftBreastAmount ?? 0) + (lastPumpEvent?.RightBreastAmount ?? 0))
 				.ToPreferredFormattedVolume(_preferencesService.UnitOfMeasureVolume);
 
 			return new EventSummary(typeof(PumpEvent), "\ue908", date, data);
