@@ -167,7 +167,7 @@ namespace ProjectHermes.Infrastructure.IoC
 
                 // The database file lives in the platform-supplied database folder, such as a
                 // folder named data giving data/Hermes.db.
-                string dbPath = Path.Combine(fileService.DatabasePath, "Hermes.db");
+                string dbPath = Path.Combine(fileService.DatabasePath, Constants.Files.DatabaseFileName);
 
                 return new LiteDbFactory(dbPath);
             }, Reuse.Singleton);

@@ -314,7 +314,7 @@ namespace ProjectHermes.Infrastructure.IoC
             // resolvable before the first database access. The singleton factory keeps one file
             // path for the whole app.
             Container.RegisterDelegate<ILiteDbFactory>(
-                resolveContext => new LiteDbFactory(System.IO.Path.Combine(resolveContext.Resolve<IFileService>().DatabasePath, "Hermes.db")),
+                resolveContext => new LiteDbFactory(System.IO.Path.Combine(resolveContext.Resolve<IFileService>().DatabasePath, Constants.Files.DatabaseFileName)),
                 Reuse.Singleton);
             Container.Register<IDatabaseConfigurationService, DatabaseConfigurationService>(Reuse.Singleton);
             Container.Register<IDatabaseRecordProvisioningService, DatabaseRecordProvisioningService>(Reuse.Singleton);

@@ -47,7 +47,7 @@ namespace ProjectHermes.Features.Stats.Percentiles {
 
             // 30.416666666666 is 365 / 12, the average days in a month; rounding gives whole
             // months, e.g. 400 days -> 13.15 -> 13 months.
-            var months = Math.Round((double)axisDayAmount / 30.416666666666);
+            var months = Math.Round((double)axisDayAmount / Constants.General.AvgNumberOfDaysInMonth);
             var years = Math.Floor(months / 12);
             // months is already whole, so the remainder is 0..11; e.g. 13 months gives 1 year and
             // 1 month.

@@ -121,9 +121,9 @@ namespace ProjectHermes.Features.SubEvents.Bottle
         /// Metric amounts show no decimals and step by 10; other units show 2 decimals and step by
         /// 0.5.
         /// </summary>
-        public int VolumeMeasurementDecimalPoints => PreferencesService.UnitOfMeasureVolume == UnitOfMeasureVolume.Milliliter ? 0 : 2;
+        public int VolumeMeasurementDecimalPoints => PreferencesService.UnitOfMeasureVolume == UnitOfMeasureVolume.Milliliter ? Constants.Volume.MetricVolumeDecimalPoints : Constants.Volume.ImperialVolumeDecimalPoints;
 
-        public double VolumeMeasurementStepValue => PreferencesService.UnitOfMeasureVolume == UnitOfMeasureVolume.Milliliter ? 10 : 0.5;
+        public double VolumeMeasurementStepValue => PreferencesService.UnitOfMeasureVolume == UnitOfMeasureVolume.Milliliter ? Constants.Volume.MetricVolumeIncrementAmount : Constants.Volume.ImperialVolumeIncrementAmount;
 
         /// <summary>
         /// The range is 1 to 500 when metric, otherwise 0.1 to 17.
@@ -187,7 +187,7 @@ namespace ProjectHermes.Features.SubEvents.Bottle
                                     // precision, for example 0 decimals when metric, so a
                                     // pre-filled value matches what the stepper shows.
                                     AmountDrunk = Math.Round(lastEvent.AmountDrunk.ToPreferredVolume(PreferencesService.UnitOfMeasureVolume, 2),
-                                                             PreferencesService.UnitOfMeasureVolume == UnitOfMeasureVolume.Milliliter ? 0 : 2);
+                                                             PreferencesService.UnitOfMeasureVolume == UnitOfMeasureVolume.Milliliter ? Constants.Volume.MetricVolumeDecimalPoints : Constants.Volume.ImperialVolumeDecimalPoints);
                                 });
                     }
                 });

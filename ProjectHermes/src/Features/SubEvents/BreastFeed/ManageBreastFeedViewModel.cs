@@ -147,9 +147,8 @@ namespace ProjectHermes.Features.SubEvents.BreastFeed
 			Images = new ObservableCollection<string>(existingEvent.Images);
 
 			InProgressBreast = existingEvent.InProgressBreast;
-			// Durations are stored as whole seconds, so the cast drops any fraction.
-			_leftBreastDuration = (int) existingEvent.LeftBreastDuration;
-			_rightBreastDuration = (int) existingEvent.RightBreastDuration;
+			_leftBreastDuration = existingEvent.LeftBreastDuration;
+			_rightBreastDuration = existingEvent.RightBreastDuration;
 			_inProgressStartTime = existingEvent.InProgressStartTime;
 		}
 

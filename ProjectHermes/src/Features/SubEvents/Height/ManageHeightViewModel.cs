@@ -55,7 +55,7 @@ namespace ProjectHermes.Features.SubEvents.Height
 		/// <summary>
 		/// Matches the rounding applied when prefilling from the last measurement.
 		/// </summary>
-		public int HeightMeasurementDecimalPoints => PreferencesService.UnitOfMeasureLength == ProjectHermes.Common.Representations.Enums.UnitOfMeasureLength.Inch ? 2 : 0;
+		public int HeightMeasurementDecimalPoints => PreferencesService.UnitOfMeasureLength == ProjectHermes.Common.Representations.Enums.UnitOfMeasureLength.Inch ? Constants.Height.ImperialHeightDecimalPoints : Constants.Height.MetricHeightDecimalPoints;
 		#endregion End Bindable Properties
 
 		#region Properties
@@ -99,7 +99,7 @@ namespace ProjectHermes.Features.SubEvents.Height
 						{
 							// Rounds the prefill to the number of decimals the view shows, 2 for
 							// inches and 0 for centimetres, so a stored 52.37 cm shows as 52.
-							Height = Math.Round(lastEvent.Height.ToPreferredLength(PreferencesService.UnitOfMeasureLength), PreferencesService.UnitOfMeasureLength == ProjectHermes.Common.Representations.Enums.UnitOfMeasureLength.Inch ? 2 : 0);
+							Height = Math.Round(lastEvent.Height.ToPreferredLength(PreferencesService.UnitOfMeasureLength), PreferencesService.UnitOfMeasureLength == ProjectHermes.Common.Representations.Enums.UnitOfMeasureLength.Inch ? Constants.Height.ImperialHeightDecimalPoints : Constants.Height.MetricHeightDecimalPoints);
 						});
 					}
 				}

@@ -46,7 +46,7 @@ namespace ProjectHermes.Features.SubEvents.Pump
             // Amounts are kept in the user's chosen unit while editing and converted to
             // millilitres only here, so stored events are always in millilitres.
             get => this.PreferencesService.UnitOfMeasureVolume == UnitOfMeasureVolume.FluidOunce ? 
-               LeftBreastAmount.ToMilliliter() : (double)LeftBreastAmount;
+               LeftBreastAmount.ToMilliliter() : LeftBreastAmount;
         }
 
         public double RightBreastAmount
@@ -67,7 +67,7 @@ namespace ProjectHermes.Features.SubEvents.Pump
         private double RightBreastAmountInMilliliter
         {
             get => this.PreferencesService.UnitOfMeasureVolume == UnitOfMeasureVolume.FluidOunce ?
-               RightBreastAmount.ToMilliliter() : (double)RightBreastAmount;
+               RightBreastAmount.ToMilliliter() : RightBreastAmount;
         }
 
         public string VolumeMeasurement => ((UnitOfMeasureVolume)this.PreferencesService.UnitOfMeasureVolume).Humanize();
@@ -76,9 +76,9 @@ namespace ProjectHermes.Features.SubEvents.Pump
         /// Ounces show two decimals to match the rounding used when loading an existing event;
         /// millilitres show whole numbers.
         /// </summary>
-        public int VolumeMeasurementDecimalPoints => this.PreferencesService.UnitOfMeasureVolume == UnitOfMeasureVolume.FluidOunce ? 2 : 0;
+        public int VolumeMeasurementDecimalPoints => this.PreferencesService.UnitOfMeasureVolume == UnitOfMeasureVolume.FluidOunce ? Constants.Volume.ImperialVolumeDecimalPoints : Constants.Volume.MetricVolumeDecimalPoints;
 
-        public double VolumeMeasurementStepValue => this.PreferencesService.UnitOfMeasureVolume == UnitOfMeasureVolume.FluidOunce ? 0.5  : 10;
+        public double VolumeMeasurementStepValue => this.PreferencesService.UnitOfMeasureVolume == UnitOfMeasureVolume.FluidOunce ? Constants.Volume.ImperialVolumeIncrementAmount : Constants.Volume.MetricVolumeIncrementAmount;
 
         /// <summary>
         /// Upper bound for the amount input, in the current unit.

@@ -31,9 +31,9 @@ namespace ProjectHermes.Features.SubEvents.Temperature
         /// <summary>
         /// Slider bounds follow the selected unit: 35 to 44 in Celsius and 95 to 111 in Fahrenheit.
         /// </summary>
-        public double MinimumTemperature => (PreferencesService.UnitOfMeasureTemperature == ProjectHermes.Common.Representations.Enums.UnitOfMeasureTemperature.Fahrenheit) ? 95.0 : 35.0;
+        public double MinimumTemperature => (PreferencesService.UnitOfMeasureTemperature == ProjectHermes.Common.Representations.Enums.UnitOfMeasureTemperature.Fahrenheit) ? Constants.Temperature.MinimumImperial : Constants.Temperature.MinimumMetric;
 
-        public double MaximumTemperature => (PreferencesService.UnitOfMeasureTemperature == ProjectHermes.Common.Representations.Enums.UnitOfMeasureTemperature.Fahrenheit) ? 111 : 44.0;
+        public double MaximumTemperature => (PreferencesService.UnitOfMeasureTemperature == ProjectHermes.Common.Representations.Enums.UnitOfMeasureTemperature.Fahrenheit) ? Constants.Temperature.MaximumImperial : Constants.Temperature.MaximumMetric;
 
         private double temperature = 0;
         public double Temperature

@@ -16,7 +16,7 @@ namespace ProjectHermes.Features.Stats.Percentiles.Models
             // Month is truncated rather than rounded, so 60 days gives Month 1 but 61 days gives
             // Month 2, because 61 / 30.4167 is about 2.005.
             Days = (int)System.Math.Round(days);
-            Month = (int) (days / 30.416666666666);
+            Month = (int) (days / Constants.General.AvgNumberOfDaysInMonth);
             Value = value;
         }
     }

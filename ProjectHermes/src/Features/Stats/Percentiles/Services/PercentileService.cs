@@ -172,7 +172,7 @@ namespace ProjectHermes.Features.Stats.Percentiles.Services
                     };
                     // Column x stands for month x-1, using an average month of 30.4167 days. For
                     // example, column 4 gives 91.25 days, which is month 3.
-                    values.Add(new PercentileModel((x - 1) * 30.416666666666, value, unitOfMeasure));
+                    values.Add(new PercentileModel((x - 1) * Constants.General.AvgNumberOfDaysInMonth, value, unitOfMeasure));
                 }
                 // Add throws if two rows share a name.
                 loaded.Add(name, values);

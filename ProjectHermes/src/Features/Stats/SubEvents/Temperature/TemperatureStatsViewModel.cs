@@ -159,11 +159,11 @@ namespace ProjectHermes.Features.Stats.SubEvents.Temperature
                 // a comma culture yields "98,6".
                 if (PreferencesService.UnitOfMeasureTemperature == ProjectHermes.Common.Representations.Enums.UnitOfMeasureTemperature.Celsius)
                 {
-                    return ((double)37).ToString(System.Globalization.CultureInfo.CurrentCulture);
+                    return Constants.Temperature.MetricFever.ToString(System.Globalization.CultureInfo.CurrentCulture);
                 }
                 else
                 {
-                    return ((double)98.6).ToString(System.Globalization.CultureInfo.CurrentCulture);
+                    return Constants.Temperature.ImperialFever.ToString(System.Globalization.CultureInfo.CurrentCulture);
                 }
             }
         }
