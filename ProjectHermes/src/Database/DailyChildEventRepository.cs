@@ -136,9 +136,8 @@ namespace ProjectHermes.Database
                     var startOfDayDates = eventDates.Distinct()
                                                     .Select(x => x.StartOfDay(DateTimeKind.Utc))
                                                     .ToList();
-                    var dailyChildEvents = (await Retrieve(x => x.ChildId == childId && startOfDayDates.Contains(x.LoggedDate))
+                    return (await Retrieve(x => x.ChildId == childId && startOfDayDates.Contains(x.LoggedDate))
                                                 .ConfigureAwait(false))?.ToList() ?? new List<DailyChildEvent>();
-                    return dailyChildEvents;
                 });
         }
 
@@ -178,17 +177,13 @@ namespace ProjectHermes.Database
                         return new List<DailyChildEvent>();
                     }
 
-                    var events = (await Retrieve(x => x.ChildId == childId && x.LoggedDate >= startDate.StartOfDay(DateTimeKind.Utc) && x.LoggedDate <= endDate.StartOfDay(DateTimeKind.Utc)))?.ToList() ?? new List<DailyChildEvent>();
-                    return events;
+                    return (await Retrieve(x => x.ChildId == childId && x.LoggedDate >= startDate.StartOfDay(DateTimeKind.Utc) && x.LoggedDate <= endDate.StartOfDay(DateTimeKind.Utc)))?.ToList() ?? new List<DailyChildEvent>();
                 });
         }
 
         public Task<DateTimeOffset> RetrieveLastCompletedSubEventDate<T>(string childId)
         {
-            Type type = typeof(T);
-            var date = RetrieveLastCompletedSubEventDate(type, childId);
-
-            return date;
+            return RetrieveLastCompletedSubEventDate(typeof(T), childId);
         }
 
         public Task<DateTime> RetrieveLastLoggedDate(string childId)
@@ -395,12 +390,7 @@ namespace ProjectHermes.Database
                     return result.Values
                                  .Where(x => x.IsDocument)
                                  .Select(x => x.AsDocument)
-                                 .Select(currentDocument =>
-                                 {
-                                     var entity = BsonMapper.Global.ToObject<T>(currentDocument);
-
-                                     return entity;
-                                 })
+                                 .Select(currentDocument => BsonMapper.Global.ToObject<T>(currentDocument))
                                  .FirstOrDefault();
                 }));
         }

@@ -48,8 +48,7 @@ namespace ProjectHermes.Rest
         {
             try
             {
-                var accessToken = await _easyAuthService.RetrieveToken();
-                return accessToken;
+                return await _easyAuthService.RetrieveToken();
             }
             catch(AuthorisationTokenException ex)
             {

@@ -77,9 +77,7 @@ namespace ProjectHermes.Rest.Services
             // Set our token source to cancel after 15 seconds -> WE ULTIMATELY DON'T WANT TO FIRE OFF A THREAD THAT'S GOING TO LIVE FOREVER
             tokenSource.CancelAfter(TimeSpan.FromSeconds(15));
 
-            ApiResponse<ProjectHermes.Common.Messages.LinkAccount.Response> response = await Call(() => RestApi.LinkAccount(request, token, tokenSource.Token));
-
-            return response;
+            return await Call(() => RestApi.LinkAccount(request, token, tokenSource.Token));
         }
     }
 }
