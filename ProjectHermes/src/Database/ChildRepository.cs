@@ -47,12 +47,12 @@ namespace ProjectHermes.Database
                 .WrapAsync(LiteDbPolicies.CreateRetryPolicy())
                 .ExecuteAsync(async () =>
                 {
-                    var ret = await base.CreateOrUpdate(items)
+                    var updateCount = await base.CreateOrUpdate(items)
                         .ConfigureAwait(false);
 
                     MessagingCenter.Send(this, "ChildrenModified");
 
-                    return ret;
+                    return updateCount;
                 });
         }
 

@@ -53,31 +53,31 @@ namespace ProjectHermes.Features.Common
                 return;
             }
 
-            if (bindable is BindableToolbarItem toolbar2)
+            if (bindable is BindableToolbarItem toolbarItem)
             {
                 // Assumes the parent is a ContentPage; any other parent type throws on this cast.
-                IList<ToolbarItem> items = ((ContentPage)toolbar2.Parent).ToolbarItems;
+                IList<ToolbarItem> items = ((ContentPage)toolbarItem.Parent).ToolbarItems;
                 if ((bool)newValue)
                 {
                     // The Contains checks keep the item from being added twice or removed when
                     // absent.
-                    if (items.Contains(toolbar2))
+                    if (items.Contains(toolbarItem))
                     {
                         return;
                     }
 
                     // Marshalled to the main thread because the toolbar list drives native UI; the
                     // change applies asynchronously.
-                    Device.BeginInvokeOnMainThread(() => items.Add(toolbar2));
+                    Device.BeginInvokeOnMainThread(() => items.Add(toolbarItem));
                 }
                 else
                 {
-                    if (!items.Contains(toolbar2))
+                    if (!items.Contains(toolbarItem))
                     {
                         return;
                     }
 
-                    Device.BeginInvokeOnMainThread(() => items.Remove(toolbar2));
+                    Device.BeginInvokeOnMainThread(() => items.Remove(toolbarItem));
                 }
             }
         }
