@@ -101,9 +101,7 @@ namespace ProjectHermes.Features.SubEvents.Temperature
                     {
                         // lastEvent.Temperature is stored in Celsius, so, like the existing-event
                         // path, it is converted to Fahrenheit when that unit is selected.
-                        Temperature = (PreferencesService.UnitOfMeasureTemperature == ProjectHermes.Common.Representations.Enums.UnitOfMeasureTemperature.Fahrenheit)
-                            ? Math.Round(lastEvent.Temperature * 9 / 5 + 32, 2)
-                            : lastEvent.Temperature;
+                        Temperature = lastEvent.Temperature.ToPreferredTemperature(PreferencesService.UnitOfMeasureTemperature);
                     });
                 }
             });
