@@ -83,11 +83,11 @@ namespace ProjectHermes.Features.SubEvents.Common
             });
             TaskMonitor.Create(async () =>
             {
-                var lastEventDate = await _dailyGeneralEventRepository.RetrieveLastCompletedSubEventDate<T>(PreferencesService.ActiveAccountId);
+                var date = await _dailyGeneralEventRepository.RetrieveLastCompletedSubEventDate<T>(PreferencesService.ActiveAccountId);
                 // DateTimeOffset.MinValue is treated as "no completed event yet" and shows an
                 // empty string instead of a duration.
-                LastEventDate = lastEventDate != DateTimeOffset.MinValue
-                    ? string.Format(LastEventText, lastEventDate.LocalDateTime.ToReadableDuration())
+                LastEventDate = date != DateTimeOffset.MinValue
+                    ? string.Format(LastEventText, date.LocalDateTime.ToReadableDuration())
                     : "";
             });
         }
