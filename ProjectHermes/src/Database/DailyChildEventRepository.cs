@@ -264,7 +264,7 @@ namespace ProjectHermes.Database
                     var query = type switch
                     {
                         Type breastFeedType when breastFeedType == typeof(BreastFeedEvent) =>
-                            $"SELECT MAX(*.{columnName}[@.state = {(int)RepresentationState.Active}].loggedDate) " +
+                            $"SELECT MAX(*.{columnName}[@.state = {(int)RepresentationState.Active} AND @.{nameof(IInProgressEvent.IsInProgress).ToCamelCase()} = false].loggedDate) " +
                             $"FROM {nameof(DailyChildEvent)} " +
                             $"WHERE childId = @childId AND " +
                             $"COUNT($.{columnName}[@.state = {(int)RepresentationState.Active}]) > 0 AND " +
@@ -274,7 +274,7 @@ namespace ProjectHermes.Database
                         
                         // NOTE: Must specifically skip since any in-progress sleeps with an active state will be included.
                         Type sleepEvent when sleepEvent == typeof(SleepEvent) =>
-                            $"SELECT MAX(*.{columnName}[@.state = {(int)RepresentationState.Active}].loggedDate) " +
+                            $"SELECT MAX(*.{columnName}[@.state = {(int)RepresentationState.Active} AND @.{nameof(IInProgressEvent.IsInProgress).ToCamelCase()} = false].loggedDate) " +
                             $"FROM {nameof(DailyChildEvent)} " +
                             $"WHERE childId = @childId AND " +
                             $"COUNT($.{columnName}[@.state = {(int)RepresentationState.Active}]) > 0 AND " +

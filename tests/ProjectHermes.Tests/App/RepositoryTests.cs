@@ -71,6 +71,19 @@ namespace ProjectHermes.Tests.App
         }
 
         [Fact]
+        public async Task LastCompletedSleep_SkipsALaterSleepInProgress()
+        {
+            var repository = new DailyChildEventRepository(_database.Factory);
+            var completed = new DateTimeOffset(Day1.AddHours(9), TimeSpan.Zero);
+            var day = new DailyChildEvent("c1", Day1, "mum");
+            day.AddSleep(new SleepEvent(completed, false, 60, "", new List<string>(), "mum"));
+            day.AddSleep(new SleepEvent(completed.AddHours(3), true, 0, "", new List<string>(), "mum"));
+            await repository.CreateOrUpdate(day);
+
+            Assert.Equal(completed, await repository.RetrieveLastCompletedSubEventDate<SleepEvent>("c1"));
+        }
+
+        [Fact]
         public async Task Children_AreKeptAndDeleted()
         {
             var repository = new ChildRepository(_database.Factory);
