@@ -47,11 +47,11 @@ namespace ProjectHermes.Droid.Service
             {
                 var operationFailed = false;
 
-                InitializeIoCContainer();
-                ConfigureDatabase();
-
                 try
                 {
+                    InitializeIoCContainer();
+                    ConfigureDatabase();
+
                     Log.Logger.Debug("Sync Client Worker Service - Started");
 
                     await SyncClient().ConfigureAwait(false);
