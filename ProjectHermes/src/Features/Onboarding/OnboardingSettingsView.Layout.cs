@@ -25,6 +25,7 @@ namespace ProjectHermes.Features.Onboarding
             SettingsGrid.Children.Add(languageLabel, 0, 0);
 
             var themeLabel = new Label();
+            themeLabel.SetBinding(Label.TextProperty, nameof(OnboardingSettingsViewModel.SelectedTheme));
             var themeTap = new TapGestureRecognizer();
             themeTap.SetBinding(TapGestureRecognizer.CommandProperty, nameof(OnboardingSettingsViewModel.ChangeThemeCommand));
             themeLabel.GestureRecognizers.Add(themeTap);
