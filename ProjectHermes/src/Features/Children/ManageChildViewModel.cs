@@ -313,11 +313,17 @@ namespace ProjectHermes.Features.Children
 
             IsBusy = true;
 
-            var savedChild = await _childManager.CreateChild(Name.Value, Gender, DateOfBirth.Value, IsPremature, ImageUrl);
-
-            // The manager awaits with ConfigureAwait(false), so this code may resume off the UI
-            // thread. The bound flag is therefore cleared on the main thread.
-            MainThread.BeginInvokeOnMainThread(() => IsBusy = false);
+            Child savedChild;
+            try
+            {
+                savedChild = await _childManager.CreateChild(Name.Value, Gender, DateOfBirth.Value, IsPremature, ImageUrl);
+            }
+            finally
+            {
+                // The manager awaits with ConfigureAwait(false), so this code may resume off the UI
+                // thread. The bound flag is therefore cleared on the main thread, also when the save fails.
+                MainThread.BeginInvokeOnMainThread(() => IsBusy = false);
+            }
             await PerformNavigation(savedChild);
         }
 
@@ -328,9 +334,14 @@ namespace ProjectHermes.Features.Children
                 return;
 
             IsBusy = true;
-            await _childManager.UpdateChild(_existingChild, Name.Value, Gender, DateOfBirth.Value, IsPremature, ImageUrl);
-
-            MainThread.BeginInvokeOnMainThread(() => IsBusy = false);
+            try
+            {
+                await _childManager.UpdateChild(_existingChild, Name.Value, Gender, DateOfBirth.Value, IsPremature, ImageUrl);
+            }
+            finally
+            {
+                MainThread.BeginInvokeOnMainThread(() => IsBusy = false);
+            }
             await PerformNavigation(_existingChild);
         }
 
