@@ -5,6 +5,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Acr.UserDialogs;
 using ProjectHermes.Common.Representations;
+using ProjectHermes.Common.Representations.Child;
 using ProjectHermes.Common.Representations.DailyChildEvent;
 using ProjectHermes.Common.Representations.DailyChildEvent.SubEvents;
 using ProjectHermes.Common.Representations.DailyGeneralEvent;
@@ -21,6 +22,7 @@ using ProjectHermes.Features.Stats.SubEvents.Feeding;
 using ProjectHermes.Features.Stats.SubEvents.Pump;
 using ProjectHermes.Features.Stats.SubEvents.Sleep;
 using ProjectHermes.Features.Stats.SubEvents.Temperature;
+using ProjectHermes.Infrastructure.IoC.Fakes;
 using ProjectHermes.Resources;
 using ProjectHermes.Services.Platform;
 using Xamarin.Forms;
@@ -210,6 +212,16 @@ namespace ProjectHermes.Tests.Stats
             Assert.Equal((stats.EndDate - stats.StartDate).Days + 1, stats.Baths.Count);
         }
 
+        [Fact]
+        public async Task AStoredChildNoLongerActive_ShowsTheFirstActiveChildWithItsOwnEvents()
+        {
+            await Store(Today, day => day.AddBath(new BathEvent(false, Today, "", new List<string>(), "Ann")));
+            await new ChildRepository(_database.Factory).Create(new Child("account", "sister", "Bo", Gender.Female, Today.Date.AddDays(-30), false));
+
+            var stats = await Open<BathStatsViewModel, BathEvent>();
+            await Until(() => stats.SelectedChild?.ChildId == "sister" && stats.TotalNumberOfBaths == "0");
+        }
+
         private async Task Store(DateTimeOffset date, Action<DailyChildEvent> add)
         {
             var days = new DailyChildEventRepository(_database.Factory);
@@ -223,7 +235,7 @@ namespace ProjectHermes.Tests.Stats
         /// </summary>
         private async Task<T> Open<T, TEvent>() where T : BaseStatsViewModel<TEvent> where TEvent : BaseRepresentation
         {
-            var stats = (T)Activator.CreateInstance(typeof(T), null, UserDialogs.Instance, null, new DailyChildEventRepository(_database.Factory), new ChildRepository(_database.Factory),
+            var stats = (T)Activator.CreateInstance(typeof(T), null, UserDialogs.Instance, new FakeBlobSignatureApiService(), new DailyChildEventRepository(_database.Factory), new ChildRepository(_database.Factory),
                 _database.Preferences, MessagingCenter.Instance, new ChartEventsFactory(_database.Preferences), new DailyGeneralEventRepository(_database.Factory));
             var loaded = new TaskCompletionSource<bool>();
             stats.PropertyChanged += (sender, e) =>

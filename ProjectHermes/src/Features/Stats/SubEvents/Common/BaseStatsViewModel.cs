@@ -84,8 +84,11 @@ namespace ProjectHermes.Features.Stats.SubEvents.Common
 
                 Children = new ObservableCollection<Child>(await childRepository.RetrieveActiveChildrenForAccount(PreferencesService.ActiveAccountId));
                 // Falls back to the first active child when the stored id is not among the active
-                // children. The result is null when the account has none.
+                // children, and then loads that child's own events. The result is null when the
+                // account has none.
                 SelectedChild = (Children.FirstOrDefault(x => x.ChildId == PreferencesService.SelectedChildId)) ?? Children.FirstOrDefault();
+                if (SelectedChild != null && SelectedChild.ChildId != PreferencesService.SelectedChildId)
+                    await LoadEventData();
             });
 
             TaskMonitor.Create(async () =>
@@ -103,10 +106,10 @@ namespace ProjectHermes.Features.Stats.SubEvents.Common
             var eventData = new List<T>();
             if (modelType != null)
             {
-                // Child events are filtered by the stored selected child, while general events use
-                // the active account.
+                // Child events are filtered by the shown child, or the stored selected child until
+                // the children are loaded, while general events use the active account.
                 if(typeof(DailyChildEvent) == modelType)
-                    eventData = await _dailyChildEventRepository.RetrieveFilteredSubEvents<T>(PreferencesService.SelectedChildId, StartDate, EndDate).ConfigureAwait(false);
+                    eventData = await _dailyChildEventRepository.RetrieveFilteredSubEvents<T>(SelectedChild?.ChildId ?? PreferencesService.SelectedChildId, StartDate, EndDate).ConfigureAwait(false);
 
                 if (typeof(DailyGeneralEvent) == modelType)
                     eventData = await _dailyGeneralEventRepository.RetrieveFilteredSubEvents<T>(PreferencesService.ActiveAccountId, StartDate, EndDate).ConfigureAwait(false);
