@@ -68,6 +68,18 @@ namespace ProjectHermes.Tests.Stats
             var headCircumference = new PercentileViewModel(null, new FakeBlobSignatureApiService(), new ChildRepository(_factory), preferences, MessagingCenter.Instance, service);
             headCircumference.Initialize(PercentileCategory.HeadCircumference);
             Assert.Equal(MobileResources.HeadCircumference, headCircumference.ChartTitle);
+
+            // A stored child id that no active child has falls back to the first child, with that child's own weights.
+            preferences.ActiveAccountId = "account";
+            preferences.SelectedChildId = "gone";
+            var weight = new PercentileViewModel(null, new FakeBlobSignatureApiService(), new ChildRepository(_factory), preferences, MessagingCenter.Instance, service);
+            weight.Initialize(PercentileCategory.Weight);
+            for (var i = 0; i < 200 && weight.ChildPercentile != "50"; i++)
+            {
+                await Task.Delay(25);
+            }
+
+            Assert.Equal(("child", "50"), (weight.SelectedChild?.ChildId, weight.ChildPercentile));
         }
     }
 }

@@ -208,7 +208,11 @@ namespace ProjectHermes.Features.Stats.Percentiles
                     // from blocking.
                     await Task.WhenAll(loadChildDataTask, retrieveChildrenTask).ConfigureAwait(false);
 
-                    var selectedChild = retrieveChildrenTask.Result.FirstOrDefault(x => x.ChildId == _preferencesService.SelectedChildId) ?? Children.FirstOrDefault();
+                    var selectedChild = retrieveChildrenTask.Result.FirstOrDefault(x => x.ChildId == _preferencesService.SelectedChildId) ?? retrieveChildrenTask.Result.FirstOrDefault();
+                    // A fallback child's own measurements replace those loaded for the stored id.
+                    var childData = selectedChild == null || selectedChild.ChildId == _preferencesService.SelectedChildId
+                        ? loadChildDataTask.Result
+                        : await _percentileService.LoadChildData(Category, selectedChild.ChildId).ConfigureAwait(false);
                     // Children and SelectedChild are bound to the view, so they are assigned on
                     // the main thread; the chart data follows them there, since it reads the
                     // selected child's sex and age. The percentile below is computed right after
@@ -217,9 +221,9 @@ namespace ProjectHermes.Features.Stats.Percentiles
                     {
                         Children = new ObservableCollection<Child>(retrieveChildrenTask.Result);
                         SelectedChild = selectedChild;
-                        UpdateChartData(loadChildDataTask.Result.ToList());
+                        UpdateChartData(childData.ToList());
                     });
-                    ChildPercentile = _percentileService.DeterminePercentileRange(selectedChild, Category, loadChildDataTask.Result.ToList());
+                    ChildPercentile = _percentileService.DeterminePercentileRange(selectedChild, Category, childData.ToList());
                 });
 
                 UpdateChartTitle();
